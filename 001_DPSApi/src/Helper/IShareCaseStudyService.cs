@@ -1,0 +1,12 @@
+#region
+
+
+#endregion
+
+namespace DPSApi.Helper
+{
+    public interface IShareCaseStudyService
+    {
+        void CheckAndGenLinkShare(string userId, string caseStudy);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Models
+{
+    /// <summary>
+    /// Carries only an annotation UUID.
+    /// </summary>
+    public class AnnotationInfo
+    {
+        public string UUID { get; set; }
+    }
+}

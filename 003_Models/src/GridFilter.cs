@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using MongoDB.Bson.Serialization.Attributes;
+using Utilities;
+
+namespace Models
+{
+    /// <summary>
+    /// A grid column with width and sort field added to the simple column.
+    /// </summary>
+    public class MColumn : MSimpleColumn
+    {
+        public string Width { get; set; }
+        public string SortField { get; set; }
+    }
+    public class MSimpleColumn
+    {
+        public string Field { get; set; }
+        public string Header { get; set; }
+    }
+    /// <summary>
+    /// A saved grid filter for groups, with up to two filter rules and two sort rules.
+    /// </summary>
+    public class GridFilter : MongoObject
+    {
+        /// <summary>
+        /// Each group id is stored as an ObjectId, so entries must be valid hex.
+        /// </summary>
+        [BsonRepresentation(MongoDB.Bson.BsonType.ObjectId)]
+        public List<string> GroupIds { get; set; }
+
+        public string GroupName { get; set; }
+        /// <summary>
+        /// Priority is stored here; ordering by it is left to the code that reads filters.
+        /// </summary>
+        public int Priority { get; set; }
+
+        public string Name { get; set; }
+
+        public Constants.RoleType Type { get; set; }
+
+        public RoleFilter RoleFilter1 { get; set; }
+
+        public RoleFilter RoleFilter2 { get; set; }
+        public RoleSort RoleSort1 { get; set; }
+        public RoleSort RoleSort2 { get; set; }
+
+        public bool Enable { get; set; }
+    }
+
+    /// <summary>
+    /// A single filter condition; Value is object, so its BSON type follows whatever value was
+    /// assigned.
+    /// </summary>
+    public class RoleFilter
+    {
+        public string Field { get; set; }
+
+        public string Key { get; set; }
+
+        public object Value { get; set; }
+    }
+    public class RoleSort
+    {
+        public string Field { get; set; }
+
+        public string Value { get; set; }
+    }
+}

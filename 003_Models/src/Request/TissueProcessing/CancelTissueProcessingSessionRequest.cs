@@ -1,0 +1,10 @@
+namespace Models.Request.TissueProcessing
+{
+    public class CancelTissueProcessingSessionRequest
+    {
+        /// <summary>
+        /// No validation attributes here, so a missing BatchId binds as null.
+        /// </summary>
+        public string BatchId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Models.Request.TissueProcessing
+{
+    public class CompleteTissueProcessingRequest
+    {
+        /// <summary>
+        /// BatchId has no Required attribute, so it can arrive null.
+        /// </summary>
+        public string BatchId { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+
+namespace Models.Request.TissueProcessing
+{
+    public class DismissTissueProcessingCassetteRequest
+    {
+        /// <summary>
+        /// An empty CassetteIds list passes Required, and only null is rejected.
+        /// </summary>
+        [Required]
+        public List<string> CassetteIds { get; set; }
+        [Required]
+        public string CassetteBatchId { get; set; }
+    }
+}

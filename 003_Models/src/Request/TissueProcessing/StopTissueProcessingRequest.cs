@@ -1,0 +1,15 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Models.Request.TissueProcessing
+{
+    public class StopTissueProcessingRequest
+    {
+        [Required]
+        public string BatchId { get; set; }
+        /// <summary>
+        /// Required on this int never fails, so an omitted SessionMode arrives as zero.
+        /// </summary>
+        [Required]
+        public int SessionMode { get; set; }
+    }
+}

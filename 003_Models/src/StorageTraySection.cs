@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Utilities.Constants;
+
+namespace Models
+{
+    public class StorageTraySection : MongoObject
+    {
+        public int NumOrder { get; set; }
+        /// <summary>
+        /// A public field rather than a property; the driver still maps it, and it starts empty.
+        /// </summary>
+        public List<StorageTrayItem> StorageTrayItems = new List<StorageTrayItem>();
+    }
+}

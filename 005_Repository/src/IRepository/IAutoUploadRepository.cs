@@ -1,0 +1,16 @@
+using Models;
+using Models.ItemView;
+using Models.Request.Slides;
+
+namespace Repository.IRepository
+{
+    /// <summary>
+    /// Lookup of auto-upload state by user or connection.
+    /// </summary>
+    public interface IAutoUploadRepository : IRepository<AutoUploadObject>
+    {
+        AutoUploadObject GetObjectByUserId(string userId);
+
+        AutoUploadObject GetObjectByConnectionId(string ConnectionId);
+    }
+}
