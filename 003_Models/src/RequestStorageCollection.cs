@@ -2,7 +2,7 @@ using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Bson;
 using System;
 using System.Collections.Generic;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

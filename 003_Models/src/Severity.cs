@@ -1,7 +1,7 @@
 using Models.Request;
 using MongoDB.Bson.Serialization.Attributes;
 using System.Collections.Generic;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

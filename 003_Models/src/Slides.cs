@@ -3,7 +3,7 @@ using MongoDB.Bson;
 using System;
 using System.Collections.Generic;
 using Utilities;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

@@ -3,7 +3,7 @@ using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Attributes;
 using System;
 using System.Collections.Generic;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

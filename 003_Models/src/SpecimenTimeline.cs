@@ -1,7 +1,7 @@
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Attributes;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

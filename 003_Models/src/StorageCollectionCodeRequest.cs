@@ -1,6 +1,6 @@
 using MongoDB.Bson.Serialization.Attributes;
 using System;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

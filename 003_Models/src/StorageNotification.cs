@@ -1,7 +1,7 @@
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Bson;
 using System.Linq;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

@@ -2,7 +2,7 @@ using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using System.Collections.Generic;
 using Models.Common;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models
 {

@@ -16,7 +16,7 @@ using Newtonsoft.Json;
 using Repository;
 using Repository.IRepository;
 using log4net;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Utilities;
 
 namespace DPSApi.Controllers

@@ -12,7 +12,7 @@ using Models;
 using Models.Request;
 using Utilities;
 using Models.ItemView;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Utilities.ErrorConstants;
 using Helpers;
 

@@ -9,7 +9,7 @@ using Models;
 using Models.Request;
 using Repository.IRepository;
 using Utilities;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Newtonsoft.Json;
 using Models.ItemView;
 

@@ -15,7 +15,7 @@ using Models;
 using Models.Request;
 using Repository;
 using Repository.IRepository;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace DPSApi.Controllers
 {

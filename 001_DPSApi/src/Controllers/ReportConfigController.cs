@@ -6,7 +6,7 @@ using Models;
 using Repository.IRepository;
 using System;
 using Utilities;
-using Utilities.Constants;
+using static Utilities.Constants;
 using DPSApi.Helper;
 using Helpers;
 

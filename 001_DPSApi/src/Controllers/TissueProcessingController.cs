@@ -9,7 +9,7 @@ using Repository.IRepository;
 using System;
 using System.Linq;
 using Utilities;
-using Utilities.Constants;
+using static Utilities.Constants;
 using static Utilities.ErrorConstants;
 
 namespace DPSApi.Controllers

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Request
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Request
 {

@@ -1,5 +1,5 @@
 using System.ComponentModel.DataAnnotations;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Request
 {

@@ -6,7 +6,7 @@ using Models;
 using Models.Request.Specimen;
 using Repository.IRepository;
 using Utilities;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Utilities.Extension;
 using static MongoDB.Driver.Builders<Models.AutoCompleteField>;
 

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Utilities;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Repository.Repository
 {

@@ -3,7 +3,7 @@ using MongoDB.Driver.Linq;
 using Repository.IRepository;
 using System.Collections.Generic;
 using System.Linq;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Repository.Repository
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Repository.IRepository;
 using Models;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Repository.Repository
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using Repository.IRepository;
 using Models;
 using Models.ItemView;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Utilities;
 
 namespace Repository.Repository

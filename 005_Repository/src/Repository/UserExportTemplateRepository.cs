@@ -3,7 +3,7 @@ using System.Linq;
 using MongoDB.Driver;
 using MongoDB.Driver.Linq;
 using Models;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Repository.IRepository;
 
 namespace Repository.Repository

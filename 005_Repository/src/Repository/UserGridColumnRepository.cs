@@ -3,7 +3,7 @@ using MongoDB.Driver;
 using System;
 using System.Linq;
 using Repository.IRepository;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Utilities.Exceptions;
 
 namespace Repository.Repository

@@ -6,7 +6,7 @@ using Repository.IRepository;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utilities.Constants;
+using static Utilities.Constants;
 using Utilities.Exceptions;
 using AppException = Utilities.Exceptions.AppException;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Response.Cassette
 {

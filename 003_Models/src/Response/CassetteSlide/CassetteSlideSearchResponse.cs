@@ -1,5 +1,5 @@
 using System;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Response.CassetteSlide
 {

@@ -1,4 +1,4 @@
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Response.CassetteSlideTray
 {

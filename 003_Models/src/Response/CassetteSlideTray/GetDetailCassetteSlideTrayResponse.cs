@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Utilities.Constants;
+using static Utilities.Constants;
 
 namespace Models.Response.CassetteSlideTray
 {

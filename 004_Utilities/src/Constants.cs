@@ -6,6 +6,7 @@ namespace Utilities
     /// </summary>
     public class Constants
     {
+        public const string OBJECT_ID_EMPTY = "000000000000000000000000";
         /// <summary>
         /// These values are stored as the Type of a grid layout document, so changing a number
         /// detaches existing layouts from their grid.
