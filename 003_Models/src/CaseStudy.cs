@@ -176,6 +176,7 @@ namespace Models
         public string Surgeon { get; set; }
         public string Specimen { get; set; }
         public PathologyTechnique PathologyTechnique { get; set; }
+        public GrossingData GrossingData { get; set; }
 
         [BsonRepresentation(BsonType.ObjectId)]
         public string CurrentUserId { get; set; }

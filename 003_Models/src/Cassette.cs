@@ -52,6 +52,12 @@ namespace Models
 		public PathologyTechnique PathologyTechnique { get; set; }
 		[BsonRepresentation(BsonType.ObjectId)]
 		public string StorageCollectionId { get; set; }
+		public string PatientName { get; set; }
+		[BsonRepresentation(BsonType.ObjectId)]
+		public string OrderTypeId { get; set; }
+		public string OrderTypeName { get; set; }
+		[BsonDateTimeOptions(Kind = DateTimeKind.Local)]
+		public DateTime? SpecimenExpectedDate { get; set; }
 
 		/// <summary>
 		/// No Local kind option here, so this date comes back in UTC.

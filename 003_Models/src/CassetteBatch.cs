@@ -34,7 +34,7 @@ namespace Models
 	/// <summary>
 	/// Tissue processing session for a batch; it repeats the batch id and code.
 	/// </summary>
-	public class TissueProcessingData
+	public class TissueProcessingData : MongoObject
 	{
 		public SESSION_STATUS Status { get; set; } = SESSION_STATUS.NOT_YET;
 		[BsonRepresentation(BsonType.ObjectId)]

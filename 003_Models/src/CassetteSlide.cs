@@ -99,5 +99,7 @@ namespace Models
 		public int NumOrder { get; set; } = 1;
 		[BsonRepresentation(BsonType.ObjectId)]
 		public string DoctorReadId { get; set; }
+		[BsonRepresentation(BsonType.ObjectId)]
+		public string CaseStudyId { get; set; }
 	}
 }

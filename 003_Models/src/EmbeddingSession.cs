@@ -26,5 +26,9 @@ namespace Models
         [BsonRepresentation(MongoDB.Bson.BsonType.ObjectId)]
         public string CurrentUserId { set; get; }
         public string CurrentUserFullname { set; get; }
+        [BsonRepresentation(MongoDB.Bson.BsonType.ObjectId)]
+        public string CassetteBatchId { set; get; }
+        [BsonRepresentation(MongoDB.Bson.BsonType.ObjectId)]
+        public string UserId { set; get; }
     }
 }

@@ -74,6 +74,12 @@ namespace Models
         public List<string> SlowDecalcificationCassetteCodes { get; set; } // Danh sach cac ma duong khu voi cham
         public List<string> FastDecalcificationCassetteCodes { get; set; } // Danh sach cac ma duong khu voi nhanh
         public List<string> CryosectionCassetteCodes { get; set; } // Danh sach cac ma duong cat dong
+        public List<string> DecalcificationCassetteCodes { get; set; }
+        /// <summary>
+        /// Decalcification cassettes confirmed when grossing is confirmed.
+        /// </summary>
+        public List<string> ConfirmedDecalcificationCassetteCodes { get; set; }
+        public bool ChoosingDecalcification { get; set; }
         public bool IsConfirmed { get; set; }
         public bool InStorage { get; set; } = false;
         public string StorageCode { get; set; }

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using Utilities;
-using Utilities.Validation;
 
 namespace Models.Request
 {

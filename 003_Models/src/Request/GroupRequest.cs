@@ -4,6 +4,16 @@ using System.ComponentModel.DataAnnotations;
 namespace Models.Request
 {
     /// <summary>
+    /// A group's name and description.
+    /// </summary>
+    public class GroupRequest
+    {
+        [Required]
+        public string Name { get; set; }
+        public string Desc { get; set; }
+    }
+
+    /// <summary>
     /// Both ids must be exactly 24 characters; null passes StringLength, so an absent id is not
     /// rejected here.
     /// </summary>

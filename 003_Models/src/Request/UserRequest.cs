@@ -5,6 +5,20 @@ using Models.ItemView;
 namespace Models.Request
 {
     /// <summary>
+    /// A user's account fields; Password is only used when the account is registered.
+    /// </summary>
+    public class UserRequest
+    {
+        public string Username { get; set; }
+        public string Password { get; set; }
+        [Required]
+        public string FullName { get; set; }
+        [Required]
+        public string Email { get; set; }
+        public string PhoneNo { get; set; }
+    }
+
+    /// <summary>
     /// Adds HisCode to UserRequest fields.
     /// </summary>
     public class UpdateUserRequest : UserRequest

@@ -5,6 +5,8 @@ namespace Models.Request.TissueProcessing
 {
     public class AssignTissueProcessingCassetteRequest
     {
+        public string SessionId { get; set; }
+        public string CassetteId { get; set; }
         /// <summary>
         /// Required fails only on a null list, so an empty CassetteIds list still passes
         /// validation.

@@ -2,6 +2,7 @@ namespace Models.Request.TissueProcessing
 {
     public class CancelTissueProcessingSessionRequest
     {
+        public string SessionId { get; set; }
         /// <summary>
         /// No validation attributes here, so a missing BatchId binds as null.
         /// </summary>

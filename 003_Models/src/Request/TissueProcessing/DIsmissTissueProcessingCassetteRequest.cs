@@ -5,6 +5,8 @@ namespace Models.Request.TissueProcessing
 {
     public class DismissTissueProcessingCassetteRequest
     {
+        public string SessionId { get; set; }
+        public string CassetteId { get; set; }
         /// <summary>
         /// An empty CassetteIds list passes Required, and only null is rejected.
         /// </summary>

@@ -4,6 +4,7 @@ namespace Models.Request.TissueProcessing
 {
     public class StopTissueProcessingRequest
     {
+        public string SessionId { get; set; }
         [Required]
         public string BatchId { get; set; }
         /// <summary>

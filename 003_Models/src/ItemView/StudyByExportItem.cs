@@ -1,0 +1,11 @@
+namespace Models.ItemView
+{
+    /// <summary>
+    /// A case study with its patient.
+    /// </summary>
+    public class StudyByExportItem
+    {
+        public CaseStudy CaseStudy { get; set; }
+        public Patient Patient { get; set; }
+    }
+}

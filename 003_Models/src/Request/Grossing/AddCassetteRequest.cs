@@ -1,0 +1,10 @@
+namespace Models.Request.Grossing
+{
+    /// <summary>
+    /// Names the case study a grossing step works on.
+    /// </summary>
+    public class AddCassetteRequest
+    {
+        public string StudyId { get; set; }
+    }
+}
