@@ -1,11 +1,21 @@
 using Microsoft.Extensions.Options;
 using Models;
 using MongoDB.Driver;
+using System;
 
 namespace Repository
 {
+    /// <summary>
+    /// Creates one MongoClient per instance and exposes every collection in the database as a typed
+    /// property.
+    /// </summary>
     public class DatabaseContext : IDatabaseContext
     {
+        /// <summary>
+        /// The lock is static, so constructions across all instances are serialized.
+        /// </summary>
+        private static readonly object syncLock = new object();
+
         public DatabaseContext(IOptions<AppSettings> settings)
         {
             // MongoClient's constructor either returns an instance or throws, so the null check
@@ -14,25 +24,36 @@ namespace Repository
             if (client != null)
             {
                 Client = client;
-                // Only the options-based constructor sets Client; the string-based one leaves it
-                // null, so callers that need the client must come through this path.
                 Database = client.GetDatabase(settings.Value.MongoDatabase);
             }
         }
 
-        public DatabaseContext(string MongoConnectionString, string MongoDatabase)
+        public DatabaseContext(string connectionString, string dbName)
         {
-            var client = new MongoClient(MongoConnectionString);
-            if (client != null)
+            var MongoUrl = connectionString;
+            var mongoSetting = MongoClientSettings.FromConnectionString(MongoUrl);
+            // Allows up to 100 pooled connections per client. Each DatabaseContext instance has
+            // its own client and therefore its own pool.
+            mongoSetting.MaxConnectionPoolSize = 100;
+            // A very large wait queue means callers queue for a pooled connection instead of
+            // failing quickly when all 100 are busy.
+            mongoSetting.WaitQueueSize = 1000000;
+            // A server that cannot be reached fails the connect attempt after 10 seconds.
+            mongoSetting.ConnectTimeout = TimeSpan.FromSeconds(10);
+            lock (syncLock)
             {
-                // Client is never assigned here, so it stays null for contexts built from raw
-                // strings.
-                Database = client.GetDatabase(MongoDatabase);
+                Client = new MongoClient(mongoSetting);
+                // GetDatabase and GetCollection do not contact the server, so construction
+                // succeeds even when the database is down.
+                Database = Client.GetDatabase(dbName);
             }
         }
 
         public MongoClient Client { get; }
 
+        /// <summary>  
+        ///  Configuring the connection and getting the Database  
+        /// </summary>  
         public IMongoDatabase Database { get; }
 
         /// <summary>
@@ -50,6 +71,10 @@ namespace Repository
 
         public IMongoCollection<Slides> Slides => Database.GetCollection<Slides>("Slides");
 
+        /// <summary>
+        /// The collection names below are the stored names and must match other code that
+        /// opens collections by string, such as "User" in UsersRepository.
+        /// </summary>
         public IMongoCollection<User> Users => Database.GetCollection<User>("User");
 
         public IMongoCollection<KeyImages> KeyImages => Database.GetCollection<KeyImages>("KeyImages");

@@ -1,6 +1,5 @@
 using Models;
 using Models.ItemView;
-using Models.Request.Slides;
 
 namespace Repository.IRepository
 {

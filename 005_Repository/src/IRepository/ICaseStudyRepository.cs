@@ -62,5 +62,9 @@ namespace Repository.IRepository
         /// Attaches the cassettes to the study using the given technique and returns the study.
         /// </summary>
         CaseStudy AddTrackCassette(CaseStudy study, Cassette[] listCassette, Constants.PathologyTechnique pathologyTechnique);
+        /// <summary>
+        /// Removes the last code of the case's cassette codes.
+        /// </summary>
+        bool RemoveLastCassetteCode(string caseStudyId);
     }
 }

@@ -41,6 +41,7 @@ namespace Repository.IRepository
         /// cassettes.
         /// </summary>
         List<Cassette> StoreListCassette(List<Cassette> cassettes, DateTime expireStorageDate, string userId, string userName);
+        void UpdateCurrentUserCassette(List<string> cassetteIds, string userId, string userName);
 
     }
 }

@@ -25,5 +25,11 @@ namespace Repository.IRepository
         /// total is passed by ref, so the caller must assign it first.
         /// </summary>
         List<CassetteSlideTray> GetListByFilter(FilterTrayRequest filter, ref int total);
+        /// <summary>
+        /// The tray holding the slide, with CaseStudyId set to the slide's case.
+        /// </summary>
+        CassetteSlideTray GetTrayBySlideCode(string cassetteSlideCode);
+        CassetteSlide Activate(ActivateCassetteSlideRequest request);
+        void SendOutCassetteSlide(SendOutCassetteSlideRequest request);
     }
 }

@@ -10,7 +10,7 @@ namespace Repository.IRepository
     /// </summary>
     public interface IFormRepository : IRepository<MForm>
     {
-        List<MForm> Search(GetListFormRequest request, out int total);
+        List<MForm> Search(GetListFormRequest request, ref int total);
 
         /// <summary>
         /// isUpdate and formId together let the check treat the form being edited differently.

@@ -11,8 +11,8 @@ namespace Repository.IRepository
     {
         List<Group> GetGroupsByUserId(string userId);
         /// <summary>
-        /// out total must be assigned by every implementation.
+        /// total is passed by ref and assigned by every implementation.
         /// </summary>
-        List<Group> FilterGroup(SearchAndSortRequest request, out int total);
+        List<Group> FilterGroup(SearchAndSortRequest request, ref int total);
     }
 }

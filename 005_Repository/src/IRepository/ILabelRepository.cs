@@ -11,8 +11,8 @@ namespace Repository.IRepository
     {
         List<Label> GetEnable();
         /// <summary>
-        /// out total must be assigned by every implementation.
+        /// total is passed by ref and assigned by every implementation.
         /// </summary>
-        List<Label> SearchByName(string name, int take, int skip, out int total, string sortField, string sortDir);
+        List<Label> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir);
     }
 }

@@ -13,8 +13,8 @@ namespace Repository.IRepository
         List<CasestudyLogItem> GetCasestudyLogByCasestudyId(string casestudyId);
         List<AnnotationLogItem> GetAnnotationLogBySlideId(string slideId);
         /// <summary>
-        /// Admin log is paged through an out count.
+        /// Admin log is paged through a ref count.
         /// </summary>
-        List<LogObject> GetAdminLog(LogRequest request, out int total);
+        List<LogObject> GetAdminLog(LogRequest request, ref int total);
     }
 }

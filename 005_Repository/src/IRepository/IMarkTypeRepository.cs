@@ -13,7 +13,7 @@ namespace Repository.IRepository
         /// Takes id first and then name, although the method name puts name first.
         /// </summary>
         MarkType GetByNameAndId(string id, string name);
-        List<MarkType> SearchByName(string name, int take, int skip, out int total, string sortField, string sortDir);
+        List<MarkType> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir);
 
     }
 }

@@ -12,7 +12,7 @@ namespace Repository.IRepository
         /// <summary>
         /// isEnable and all are nullable, so null is a distinct input from false.
         /// </summary>
-        List<ObservationType> Search(string name, int take, int skip, out int total, string sortField, string sortDir, bool? isEnable, bool? all);
+        List<ObservationType> Search(string name, int take, int skip, ref int total, string sortField, string sortDir, bool? isEnable, bool? all);
         List<ObservationType> Search(string keyword);
         /// <summary>
         /// Takes several group ids and returns every match as one list.

@@ -12,8 +12,8 @@ namespace Repository.IRepository
         Technician GetByHisCode(string code);
         Technician GetByName(string name);
         /// <summary>
-        /// out total must be assigned by every implementation.
+        /// total is passed by ref and assigned by every implementation.
         /// </summary>
-        List<Technician> SearchByName(string name, int take, int skip, out int total, string sortField, string sortDir);
+        List<Technician> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir);
     }
 }

@@ -315,5 +315,15 @@ _timelineRepository = timelineRepository;
             }
             return cassettes;
         }
+
+        /// <summary>
+        /// Marks the cassettes as held by the user.
+        /// </summary>
+        public void UpdateCurrentUserCassette(List<string> cassetteIds, string userId, string userName)
+        {
+            DbSet.UpdateMany(Builders<Cassette>.Filter.And(Builders<Cassette>.Filter.In(en => en.Id, cassetteIds), FilterDelete()),
+                        Builders<Cassette>.Update.Set(en => en.CurrentUserId, userId)
+                        .Set(en => en.CurrentUserFullname, userName));
+        }
     }
 }

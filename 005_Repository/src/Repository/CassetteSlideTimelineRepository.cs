@@ -3,6 +3,7 @@ using MongoDB.Driver.Linq;
 using Repository.IRepository;
 using System.Collections.Generic;
 using System.Linq;
+using Utilities;
 using static Utilities.Constants;
 
 namespace Repository.Repository

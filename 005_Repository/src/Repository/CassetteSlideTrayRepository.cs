@@ -2,7 +2,6 @@ using log4net;
 using Models;
 using MongoDB.Driver;
 using MongoDB.Driver.Linq;
-using Repository.Database;
 using Repository.IRepository;
 using System;
 using System.Collections.Generic;
@@ -305,6 +304,7 @@ namespace Repository.Repository
                 // A tray that receives slides is marked ON_SHELF even when it still has free
                 // slots.
                 availTray.Status = TRAY_STATUS.ON_SHELF;
+                availTray.CaseStudyId = slides.FirstOrDefault()?.StudyId ?? availTray.CaseStudyId;
                 // Cập nhật các slide 
                 availTray = Update(availTray.Id, availTray);
                 // Sets TrayId only on slides that are not deleted.
@@ -546,6 +546,80 @@ namespace Repository.Repository
                 }
             }
             return items;
+        }
+
+        public CassetteSlideTray GetTrayBySlideCode(string cassetteSlideCode)
+        {
+            var slide = _cassetteSlideRepository.GetByCode(cassetteSlideCode);
+            var tray = slide == null ? null : (slide.TrayId != null ? GetById(slide.TrayId) : GetBySlideId(slide.Id));
+            if (tray == null)
+            {
+                throw new MDataException("Không tìm thấy khay");
+            }
+            tray.CaseStudyId = slide.StudyId;
+            return tray;
+        }
+
+        /// <summary>
+        /// Marks the scanned slide as matched by the user; once every slide of its cassette is
+        /// matched, the cassette is tracked as available and the case is queued for a tray.
+        /// Returns null for an unknown code.
+        /// </summary>
+        public CassetteSlide Activate(Models.Request.CassetteSlideTray.ActivateCassetteSlideRequest request)
+        {
+            var slide = _cassetteSlideRepository.GetByCode(request.CassetteSlideCode);
+            if (slide == null)
+            {
+                return null;
+            }
+            slide.IsMatchTray = true;
+            slide.CurrentUserId = request.currentUserId;
+            slide.CurrentUserFullname = request.currentUserFullname;
+            _cassetteSlideRepository.Update(slide.Id, slide);
+
+            var caseStudy = _caseStudyRepository.GetById(slide.StudyId);
+            var cassette = _cassetteRepository.GetById(slide.CassetteId);
+            bool allMatched = !_cassetteSlideRepository.GetQueryable().Any(en => en.CassetteId == slide.CassetteId && en.IsMatchTray != true);
+            if (caseStudy != null && cassette != null && allMatched)
+            {
+                caseStudy = _caseStudyRepository.AddTrackCassette(caseStudy, new[] { cassette }, slide.PathologyTechnique);
+                if (!caseStudy.TrackPathologyData.CassetteIdsAvailMatch.Contains(cassette.Id))
+                {
+                    caseStudy.TrackPathologyData.CassetteIdsAvailMatch.Add(cassette.Id);
+                }
+                _caseStudyRepository.Update(caseStudy.Id, caseStudy);
+                CheckStatusJoinAndJoin(caseStudy, slide.PathologyTechnique);
+            }
+            return slide;
+        }
+
+        /// <summary>
+        /// Moves the case's slides on trays to the next step for the reading doctor; a tray with no
+        /// slide left on it is marked as sent out.
+        /// </summary>
+        public void SendOutCassetteSlide(Models.Request.CassetteSlideTray.SendOutCassetteSlideRequest request)
+        {
+            var caseStudy = _caseStudyRepository.GetById(request.studyId);
+            if (caseStudy == null)
+            {
+                throw new MDataException("Không tìm thấy chỉ định");
+            }
+            var slides = _cassetteSlideRepository.GetQueryable().Where(en => en.StudyId == request.studyId && en.Status == CASESTUDY_STATUS.ON_TRAY).ToList();
+            var nextStatus = PathologyUtilities.GetRegularNextStatus(caseStudy.PathologyTechnique, CASESTUDY_STATUS.ON_TRAY);
+            var slideIds = slides.Select(en => en.Id).ToList();
+            _context.CassetteSlides.UpdateMany(Builders<CassetteSlide>.Filter.In(en => en.Id, slideIds),
+                Builders<CassetteSlide>.Update.Set(en => en.Status, nextStatus).Set(en => en.CurrentUserId, null).Set(en => en.CurrentUserFullname, null));
+            foreach (var trayId in slides.Where(en => en.TrayId != null).Select(en => en.TrayId).Distinct().ToList())
+            {
+                var tray = GetById(trayId);
+                var trayslideIds = tray.CassetteSlidesOnTray.Select(en => en.Id).ToList();
+                if (!_cassetteSlideRepository.GetQueryable().Any(en => trayslideIds.Contains(en.Id) && en.Status == CASESTUDY_STATUS.ON_TRAY))
+                {
+                    tray.Status = TRAY_STATUS.RECEIVED_RESULTS_OF_THE_SCANNER;
+                    tray.CompletedSendOutDate = DateTime.Now;
+                    Update(tray.Id, tray);
+                }
+            }
         }
     }
 }

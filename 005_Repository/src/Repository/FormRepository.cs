@@ -23,7 +23,7 @@ namespace Repository.Repository
         /// Case-insensitive search on Name or on the accent-free UnsignName; Keyword must not be
         /// null. Without a sort field or direction the newest Id comes first.
         /// </summary>
-        public List<MForm> Search(GetListFormRequest request, out int total)
+        public List<MForm> Search(GetListFormRequest request, ref int total)
         {
             string keyword = request.Keyword.ToUpper();
             string unsignKeyword = Utilities.Utilities.ConvertToUnSign(keyword);
@@ -53,7 +53,7 @@ namespace Repository.Repository
                     default: break;
                 }
             }
-            return GetPaginated(fQ, out total, skip: request.Skip, take: request.Take);
+            return GetPaginated(fQ, out total, request.Skip, request.Take);
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Repository.Repository
         /// Keyword search is case-insensitive on Name; total is counted after filtering but before
         /// paging, so it reflects all matches.
         /// </summary>
-        public List<Group> FilterGroup(SearchAndSortRequest request, out int total)
+        public List<Group> FilterGroup(SearchAndSortRequest request, ref int total)
         {
             var keyword = request.Keyword;
 

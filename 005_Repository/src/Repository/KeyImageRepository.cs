@@ -1,5 +1,4 @@
 using Models;
-using Models.Request.KeyImage;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using MongoDB.Driver.Linq;

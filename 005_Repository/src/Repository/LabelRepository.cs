@@ -23,7 +23,7 @@ namespace Repository.Repository
         /// <summary>
         /// name must not be null; it is upper-cased for a case-insensitive substring match.
         /// </summary>
-        public List<Label> SearchByName(string name, int take, int skip, out int total, string sortField, string sortDir)
+        public List<Label> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir)
         {
             name = name.ToUpper();
             var data = GetQueryable().Where(t => t.Name.ToUpper().Contains(name));
@@ -56,7 +56,7 @@ namespace Repository.Repository
                 }
             }
 
-            return GetPaginated(data, out total, skip: skip, take: take);
+            return GetPaginated(data, out total, skip, take);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Repository.Repository
             }
         }
 
-        public List<MarkType> SearchByName(string name, int take, int skip, out int total, string sortField, string sortDir)
+        public List<MarkType> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir)
         {
             // Both sides are upper-cased so the keyword match ignores case; a null name skips the
             // filter.

@@ -28,7 +28,7 @@ namespace Repository.Repository
             return GetQueryable().Where(t => otGroupIds.Contains(t.OTGroupId)).ToList();
         }
 
-        public List<ObservationType> Search(string name, int take, int skip, out int total, string sortField, string sortDir, bool? isEnable, bool? all)
+        public List<ObservationType> Search(string name, int take, int skip, ref int total, string sortField, string sortDir, bool? isEnable, bool? all)
         {
             // Lower-cased so the Contains match below ignores case; a null name skips the filter.
             name = name?.ToLower();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Repository.IRepository;
 using Models;
+using MongoDB.Driver;
 using Models.ItemView;
 using static Utilities.Constants;
 using Utilities;

@@ -1,7 +1,5 @@
 using Models;
 using Repository.IRepository;
-using Repository.Resources.Config;
-using Repository.Resources.Constants;
 using Utilities;
 using System.Linq;
 using Models.Common;

@@ -29,7 +29,7 @@ namespace Repository.Repository
         /// Case-insensitive substring search by name, sorted and paged; total is the count before
         /// paging.
         /// </summary>
-        public List<Technician> SearchByName(string name, int take, int skip, out int total, string sortField, string sortDir)
+        public List<Technician> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir)
         {
             // name must be non-null, or ToUpper throws.
             name = name.ToUpper();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Models;
 using MongoDB.Driver;
 using MongoDB.Driver.Linq;
+using System.Linq;
 using Repository.IRepository;
 using Models.Request.StorageNotification;
 
