@@ -281,6 +281,12 @@ namespace Service.Authen
             }
         }
 
+        public async Task<bool> Logout(string token)
+        {
+            // the directory keeps no session: a token of ours ends when it expires
+            return await Validate(token);
+        }
+
         public async Task<UserToken> SSOTokenLogin(string token)
         {
             try

@@ -21,7 +21,7 @@ namespace Service.Authen
 
         Task<bool> Logout(string token);
 
-        Task<object> GetByUsername(string username);
+        Task<dynamic> GetByUsername(string username);
 
         /// <summary>
         /// accountId is passed alongside the user request.
