@@ -10,7 +10,7 @@ using Models.ItemView;
 using Models.Request;
 using Repository.IRepository;
 using Utilities;
-using Utilities.ErrorConstants;
+using static Utilities.ErrorConstants;
 
 namespace DPSApi.Controllers
 {

@@ -16,18 +16,16 @@ using Utilities;
 using ExcelDataReader;
 using DPSApi.Helper;
 using Models.Request;
-using Models.XML;
 using System.Xml.Schema;
 using NHapi.Base.Model.Primitive;
 using NHapi.Base.Parser;
 using System.Linq;
-using Utilities.Http;
 using System.Text;
 using NHapi.Base.Model;
 using NHapi.Model.V27.Message;
 using NHapi.Model.V27.Group;
 using NHapi.Model.V27.Segment;
-using Models.XML.Models;
+using NHapi.Model.V27.Datatype;
 
 namespace DPSApi.Controllers
 {
@@ -599,7 +597,7 @@ namespace DPSApi.Controllers
                     }
                     else
                     {
-                        if (report.State != (int)ReportState.Approved)
+                        if (report.State != (int)Constants.ReportState.Approved)
                         {
                             errs.AddError("AA", "8", "8", "Báo cáo đang " + report.GetStringState());
                             break;

@@ -131,7 +131,7 @@ namespace DPSApi.Controllers
                 }
 
                 var caseStudy = _caseStudyRepository.GetById(slide.Id);
-                var create = new Models.Response.CassetteSlideTray.GetByCodeResponse
+                var create = new Models.Response.CassetteSlideTray.GetCassetteSlideByCodeResponse
                 {
                     Id = slide.Id,
                     Code = slide.Code,

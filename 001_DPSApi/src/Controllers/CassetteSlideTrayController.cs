@@ -11,7 +11,7 @@ using Repository.IRepository;
 using System;
 using System.Linq;
 using Utilities;
-using Utilities.ErrorConstants;
+using static Utilities.ErrorConstants;
 
 namespace DPSApi.Controllers
 {

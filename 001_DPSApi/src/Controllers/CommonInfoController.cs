@@ -6,7 +6,7 @@ using Repository.IRepository;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utilities.ErrorConstants;
+using static Utilities.ErrorConstants;
 
 namespace DPSApi.Controllers
 {

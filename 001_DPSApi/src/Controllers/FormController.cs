@@ -10,26 +10,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Utilities;
-using Utilities.Lib;
 
 namespace DPSApi.Controllers
 {
     using Helpers;
     using log4net;
-    using Models.ExportData;
     using Models.ItemView;
-    using Models.LisData.BioRad;
-    using Models.LisData.Borstel;
-    using Models.LisData.mAbbottArch;
-    using Models.LisData.Ortho;
-    using Models.LisData.RocheCobas;
-    using Models.LisData.RocheCobas.e411;
-    using Models.LisData.RocheData;
-    using Models.LisData.RocheData.Hitachi;
-    using Models.LisData.Sysmex;
     using Models.Request;
-    using OfficeOpenXml;
-    using Utilities.Query;
     using Microsoft.AspNetCore.Http;
 
     /// <summary>
@@ -57,7 +44,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpPost]
-        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
+        [global::Helpers.Authorize("Quản lý mẫu báo cáo / mẫu in")]
         public ActionResult AddForm([FromBody] FormRequest request)
         {
             // Decides below whether the name check excludes the form's own record and whether to
@@ -146,7 +133,7 @@ namespace DPSApi.Controllers
 
 
         [HttpGet("{id}")]
-        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
+        [global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         public async Task<IActionResult> GetById(string id)
         {
             try
@@ -179,7 +166,7 @@ namespace DPSApi.Controllers
         /// Same lookup and response as GetById, served on a separate route.
         /// </summary>
         [HttpGet("Data/{id}")]
-        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
+        [global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         public async Task<IActionResult> GetDataById(string id)
         {
             try
@@ -210,7 +197,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpPost("Search")]
-        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
+        [global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         public async Task<IActionResult> GetListForm([FromBody] GetListFormRequest request)
         {
             try
@@ -236,7 +223,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpDelete("{id}")]
-        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
+        [global::Helpers.Authorize("Quản lý mẫu báo cáo / mẫu in")]
         public async Task<IActionResult> Delete(string id)
         {
             try

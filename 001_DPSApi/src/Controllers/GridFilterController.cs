@@ -10,8 +10,6 @@ namespace DPSApi.Controllers
 {
     using log4net;
     using Models.Request;
-    using OfficeOpenXml;
-    using Utilities.Lib;
 
     /// <summary>
     /// The policy on the class applies to every action, so all grid filter rules need system
@@ -20,7 +18,7 @@ namespace DPSApi.Controllers
     [ApiController]
     [Route("api/[controller]")]
     [Produces("application/json")]
-    [Authorize("Cấu hình hệ thống")]
+    [global::Helpers.Authorize("Cấu hình hệ thống")]
     public class GridFilterController : ControllerBase
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(GridFilterController));

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using MongoDB.Bson;
 using Newtonsoft.Json;
-using OfficeOpenXml;
 using Repository;
 using Repository.IRepository;
 using DPSApi.Helper;
@@ -14,7 +13,7 @@ using Models.Request;
 using Utilities;
 using Models.ItemView;
 using static Utilities.Constants;
-using Utilities.ErrorConstants;
+using static Utilities.ErrorConstants;
 using Helpers;
 
 namespace DPSApi.Controllers

@@ -7,7 +7,7 @@ using Models;
 using Models.ItemView;
 using Models.Request;
 using Repository.IRepository;
-using Utilities.ErrorConstants;
+using static Utilities.ErrorConstants;
 
 namespace DPSApi.Controllers
 {

@@ -12,7 +12,6 @@ using Microsoft.Extensions.Options;
 using Models;
 using Models.ItemView;
 using Models.Request;
-using Nancy;
 using Repository;
 using Repository.IRepository;
 using Utilities;

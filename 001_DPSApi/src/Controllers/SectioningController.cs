@@ -4,7 +4,6 @@ using Models;
 using Models.ItemView;
 using Models.Request.Sectioning;
 using Models.Response;
-using Models.Validation.Study;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using System;
@@ -16,7 +15,7 @@ using Repository;
 using Repository.IRepository;
 using Utilities;
 using Result = DPSApi.Result;
-using Utilities.ErrorConstants;
+using static Utilities.ErrorConstants;
 using Models.ItemView.CaseStudyItem;
 using static Utilities.Utilities;
 
@@ -120,7 +119,7 @@ namespace DPSApi.Controllers
                 _caseStudyRepository.Update(csId, csItem);
                 _cassetteRepository.Update(cassetteItem.Id, cassetteItem);
 
-                _logService.Save(csItem, patient, Constants.LogType.LOG_SECTIONING, "Bắt đầu cắt mảnh lam", csItem.SpecimensCode);
+                _logService.Save(csItem, patient, Constants.LogType.LOG_SECTIONING, "Bắt đầu cắt mảnh lam", csItem.SpecimensCode, Constants.OBJECT_ID_EMPTY);
                 return Ok(new Result(true));
             }
             catch (Exception ex)
@@ -355,7 +354,8 @@ namespace DPSApi.Controllers
                     caseStudy.Id,
                     Constants.LogType.LOG_SCAN_SLIDE_BARCODE,
                     "Quét lam kính",
-                    request.CassetteSlideCode);
+                    request.CassetteSlideCode,
+                    Constants.OBJECT_ID_EMPTY);
 
                 return Ok(new Result(true, new { cassette.SectioningData.ActiveCassetteSlideCodes }));
             }
@@ -415,7 +415,8 @@ namespace DPSApi.Controllers
                     caseStudy.Id,
                     Constants.LogType.LOG_SECTIONING_DESELECT_SLIDE_LABEL,
                     "Hủy lam kính",
-                    request.CassetteSlideCode);
+                    request.CassetteSlideCode,
+                    Constants.OBJECT_ID_EMPTY);
 
                 return Ok(new Result(true, new { cassette.SectioningData.ActiveCassetteSlideCodes }));
             }
@@ -489,7 +490,7 @@ namespace DPSApi.Controllers
                 _cassetteRepository.Update(cassetteId, cassette);
                 _caseStudyRepository.Update(cassette.StudyId, casestudy);
 
-                _logService.Save(casestudy, patient, Constants.LogType.LOG_FINISH_SECTIONING, "Hoàn thành cắt mảnh lam", casestudy.SpecimensCode);
+                _logService.Save(casestudy, patient, Constants.LogType.LOG_FINISH_SECTIONING, "Hoàn thành cắt mảnh lam", casestudy.SpecimensCode, Constants.OBJECT_ID_EMPTY);
 
                 return Ok(new Result(true));
             }

@@ -77,7 +77,7 @@ namespace DPSApi.Controllers
             }
         }
 
-        [Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
+        [global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         [HttpGet("CaseStudy/{casestudyId}")]
         public ActionResult GetListSharedCasestudy(string casestudyId)
         {
@@ -93,7 +93,7 @@ namespace DPSApi.Controllers
             }
         }
 
-        [Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
+        [global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         [HttpPost]
         public ActionResult AddSharedCasestudy([FromBody] SharedCasestudyRequest request)
         {
@@ -145,7 +145,7 @@ namespace DPSApi.Controllers
             }
         }
 
-        [Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
+        [global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         [HttpDelete("{token}")]
         public ActionResult DisposeSharedCasestudy(string token)
         {
@@ -168,7 +168,7 @@ namespace DPSApi.Controllers
                     response.Errors.Add(error);
                 }
                 response.IsValid = flag;
-                return Ok(new ResultEnvelope<Result>(response));
+                return Ok(new ApiResponse<Result>(response));
             }
             catch(Exception ex)
             {
@@ -194,7 +194,7 @@ namespace DPSApi.Controllers
                 }
             }
             response.IsValid = flag;
-            return Ok(new ResultEnvelope<Result>(response));
+            return Ok(new ApiResponse<Result>(response));
         }
 
         private bool ValidTime(int time)

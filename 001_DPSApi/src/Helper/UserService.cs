@@ -11,19 +11,6 @@ using System.Text;
 
 namespace DPSApi.Helper
 {
-    public interface IUserService
-    {
-        string GetUserIdOnline();
-        string GetUsernameOnline();
-        string GetFullNameOnline();
-        List<string> GetRoles();
-        string GetSystemCodeId();
-        List<string> GetBlockTokens();
-        bool Validate(string token);
-        void Logout(string token);
-        string GetShareCasestudyIdToken();
-    }
-
     public class UserService : IUserService
     {
         private readonly AppSettings _appSettings;
