@@ -2,6 +2,9 @@
 // directory stand-in, and prints the JWT that the API accepts, or null. From the repository root,
 // with the stand-ins started:  dotnet run examples/Login.cs -- jdoe jdoe@123
 #:project ../001_DPSApi/DPSApi.csproj
+#:property PublishAot=false
+using System;
+using System.IO;
 using DPSApi;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;

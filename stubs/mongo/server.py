@@ -43,8 +43,7 @@ def _index_of(p, v):
     s, sub = p.parse(v[0]), p.parse(v[1])
     if s is None:
         return None
-    r = s.find(sub, *[p.parse(x) for x in v[2:]])
-    return r
+    return s.find(sub, *[p.parse(x) for x in v[2:]])
 
 
 EXTRA = {
@@ -79,7 +78,6 @@ agg._PIPELINE_HANDLERS['$project'] = lambda c, d, o: _project(c, d, {
     k: {'$literal': v} if not v and v not in (0, False) else v for k, v in o.items()})
 
 
-
 def _elem_match(doc_val, query):  # {$elemMatch: {$not: ...}} on scalars matches values, not documents
     if not isinstance(doc_val, list) or not isinstance(query, dict):
         return False
@@ -91,6 +89,10 @@ def _elem_match(doc_val, query):  # {$elemMatch: {$not: ...}} on scalars matches
 F = filtering._filterer_inst
 F._operator_map['$elemMatch'], _not = _elem_match, F._not_op
 F._not_op = lambda d, k, s: _not(d, k, filtering._combine_regex_options(s) if isinstance(s, dict) and '$options' in s else s)
+
+H = agg._PIPELINE_HANDLERS
+H['$replaceWith'] = lambda c, d, o: H['$replaceRoot'](c, d, {'newRoot': o})
+H['$unset'] = lambda c, d, o: _project(c, d, {k: 0 for k in _as_list(o)})
 
 # --- the server ---
 client = mongomock.MongoClient()
@@ -247,8 +249,8 @@ def handle(request):
             reply = f(cmd, client[request.namespace or 'admin']) or {}
         except Exception as e:
             traceback.print_exc()
-            reply = {'ok': 0, 'errmsg': str(e), 'code': getattr(e, 'code', None) or 8000}
-    if not request.flags & 2:  # OP_MSG moreToCome: no answer
+            reply = {'ok': 0, 'errmsg': str(e), 'code': getattr(e, 'code', None) or 2}
+    if not (isinstance(request, mockupdb.OpMsg) and request.flags & 2):  # moreToCome: no answer
         request.replies(reply)
     return True
 
