@@ -1,0 +1,28 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace DPS.Tests
+{
+    [Collection("api")]
+    public class StartTests
+    {
+        private readonly ApiFixture _api;
+
+        public StartTests(ApiFixture api)
+        {
+            _api = api;
+        }
+
+        [Fact]
+        public async Task ProtectedRouteAnswersByTokenAndRole()
+        {
+            Assert.Equal(401, (int)(await _api.CreateClient().GetAsync("/api/Role")).StatusCode);
+
+            var client = await _api.SignedIn();
+            var roles = await ApiFixture.Json(await client.GetAsync("/api/Role"));
+            Assert.True(roles.GetProperty("isValid").GetBoolean());
+            Assert.Contains(roles.GetProperty("jsonData").EnumerateArray(), r => r.GetProperty("name").GetString() == "admin");
+        }
+    }
+}
