@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using Utilities;
 
@@ -57,7 +61,26 @@ namespace Models
 
         public string Key { get; set; }
 
+        [JsonConverter(typeof(PlainValueConverter))]
         public object Value { get; set; }
+    }
+
+    /// <summary>
+    /// Reads a JSON value as the plain value the driver can store (string, number, bool, list,
+    /// dictionary) rather than a JsonElement, which it refuses to serialize.
+    /// </summary>
+    public class PlainValueConverter : JsonConverter<object>
+    {
+        public override object Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        {
+            using var document = JsonDocument.ParseValue(ref reader);
+            return BsonTypeMapper.MapToDotNetValue(BsonDocument.Parse("{\"v\":" + document.RootElement.GetRawText() + "}")["v"]);
+        }
+
+        public override void Write(Utf8JsonWriter writer, object value, JsonSerializerOptions options)
+        {
+            JsonSerializer.Serialize(writer, value, value.GetType(), options);
+        }
     }
     public class RoleSort
     {

@@ -61,15 +61,13 @@ namespace DPSApi.Controllers
             }
             try
             {
-                // isAdd is never set to true in this method. A newly constructed UserSettings
-                // therefore goes through Update with its Id and not through Add.
                 bool isAdd = false;
                 string userId = _userService.GetUserIdOnline();
                 var settings = userSettingsRepository.SelectByUserId(userId);
                 if (settings == null)
                 {
-
                     settings = new UserSettings(userId);
+                    isAdd = true;
                 }
 
                 settings.Layout = request.Layout;
