@@ -164,6 +164,8 @@ namespace DPSApi.Controllers
                     report.CaseStudyId = request.CasestudyId;
                     // A new report starts with State 1; an existing report keeps its State.
                     report.State = 1;
+                    report.ReadDoctor = Utilities.Constants.OBJECT_ID_EMPTY;
+                    report.ApproveDoctor = Utilities.Constants.OBJECT_ID_EMPTY;
                 }
 
                 report.Consultation = request.Conclusion;
