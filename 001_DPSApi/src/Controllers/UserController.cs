@@ -177,7 +177,7 @@ namespace DPSApi.Controllers
                 // replaced below with the id the service returns.
                 string accountId = user.GenerateId();
                 string privateKey = _settings.Value.PrivateKeyXML;
-                var elronexUser = await _ELRONEXAuthenService.GetByUsername(request.Username);
+                dynamic elronexUser = await _ELRONEXAuthenService.GetByUsername(request.Username);
                 // A non-zero code from the lookup is treated as "username not known remotely",
                 // which is the only path that registers; code 0 means the name already exists
                 // there.
@@ -195,7 +195,7 @@ namespace DPSApi.Controllers
                         // The returned accountId is RSA-encrypted with the configured private key;
                         // on failure only a log entry is written and id stays empty, so the user
                         // is still stored with an empty Id.
-                        if (!Utilities.Utilities.RSADecrypt(privateKey, rs.accountId.ToString(), out id))
+                        if (!Utilities.Utilities.RSADecrypt(privateKey, rs.accountId.ToString(), ref id))
                         {
                             log.Fatal("Username : " + request.Username + " Id : " + elronexUser.id);
                         }
@@ -284,12 +284,12 @@ namespace DPSApi.Controllers
                 string id = "";
                 // Id and email come back RSA-encrypted; a decrypt failure is logged but the user
                 // is still added with the empty value.
-                if (!Utilities.Utilities.RSADecrypt(privateKey, rs.id.ToString(), out id))
+                if (!Utilities.Utilities.RSADecrypt(privateKey, rs.id.ToString(), ref id))
                 {
                     log.Fatal("Username : " + request.Username + " Id : " + rs.id);
                 }
                 string email = "";
-                if (!Utilities.Utilities.RSADecrypt(privateKey, rs.email.ToString(), out email))
+                if (!Utilities.Utilities.RSADecrypt(privateKey, rs.email.ToString(), ref email))
                 {
                     log.Fatal("Username : " + request.Username + " Email : " + rs.email);
                 }

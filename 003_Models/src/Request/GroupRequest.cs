@@ -8,7 +8,6 @@ namespace Models.Request
     /// </summary>
     public class GroupRequest
     {
-        [Required]
         public string Name { get; set; }
         public string Desc { get; set; }
     }

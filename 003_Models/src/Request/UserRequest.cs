@@ -11,9 +11,7 @@ namespace Models.Request
     {
         public string Username { get; set; }
         public string Password { get; set; }
-        [Required]
         public string FullName { get; set; }
-        [Required]
         public string Email { get; set; }
         public string PhoneNo { get; set; }
     }

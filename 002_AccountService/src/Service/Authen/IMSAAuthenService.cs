@@ -21,7 +21,7 @@ namespace Service.Authen
 
         Task<bool> Logout(string token);
 
-        Task<dynamic> GetByUsername(string username);
+        Task<object> GetByUsername(string username);
 
         /// <summary>
         /// accountId is passed alongside the user request.
