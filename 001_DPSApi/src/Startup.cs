@@ -32,7 +32,8 @@ namespace DPSApi
         {
             XmlConfigurator.Configure(LogManager.GetRepository(Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()), new FileInfo(Path.Combine(System.AppContext.BaseDirectory, "log4net.config")));
             services.Configure<AppSettings>(Configuration.GetSection("AppSetting"));
-            services.AddControllers();
+            // The controllers answer an invalid body themselves, with Ok(new Result(ModelState)).
+            services.AddControllers().ConfigureApiBehaviorOptions(options => options.SuppressModelStateInvalidFilter = true);
             services.AddMemoryCache();
             services.AddHttpContextAccessor();
 
