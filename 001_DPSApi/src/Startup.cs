@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
+using Models.Common;
 using MongoDBMigrations;
 using Repository;
 using Service.Authen;
@@ -35,6 +36,7 @@ namespace DPSApi
             services.AddControllers();
             services.AddMemoryCache();
             services.AddHttpContextAccessor();
+            services.AddSingleton<ApplicationInstance>();
 
             services.AddSingleton<IDatabaseContext>(sp => new DatabaseContext(sp.GetRequiredService<IOptions<AppSettings>>()));
             // Every repository under its interface (IXRepository for XRepository).

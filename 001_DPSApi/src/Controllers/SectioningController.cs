@@ -190,6 +190,9 @@ namespace DPSApi.Controllers
                     CreatedDate = DateTime.Now,
                     ModifiedDate = DateTime.Now,
                     CassetteId = cassette.Id,
+                    StudyId = cassette.StudyId,
+                    PatientId = cassette.PatientId,
+                    PathologyTechnique = cassette.PathologyTechnique,
                     IsDeleted = false,
                     Status = Constants.CASESTUDY_STATUS.CASSETTE_BEING_SECTIONED,
 

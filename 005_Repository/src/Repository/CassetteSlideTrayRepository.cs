@@ -562,7 +562,8 @@ namespace Repository.Repository
 
         /// <summary>
         /// Marks the scanned slide as matched by the user; once every slide of its cassette is
-        /// matched, the cassette is tracked as available and the case is queued for a tray.
+        /// matched, the cassette is available, and the case, which waits for all of its
+        /// cassettes, is queued for a tray.
         /// Returns null for an unknown code.
         /// </summary>
         public CassetteSlide Activate(Models.Request.CassetteSlideTray.ActivateCassetteSlideRequest request)
@@ -582,7 +583,8 @@ namespace Repository.Repository
             bool allMatched = !_cassetteSlideRepository.GetQueryable().Any(en => en.CassetteId == slide.CassetteId && en.IsMatchTray != true);
             if (caseStudy != null && cassette != null && allMatched)
             {
-                caseStudy = _caseStudyRepository.AddTrackCassette(caseStudy, new[] { cassette }, slide.PathologyTechnique);
+                caseStudy = _caseStudyRepository.AddTrackCassette(caseStudy, _cassetteRepository.GetByIds(caseStudy.CassetteIds).ToArray(), slide.PathologyTechnique);
+                caseStudy.CassetteSlideIds.AddRange(cassette.CassetteSlideIds.Except(caseStudy.CassetteSlideIds).ToList());
                 if (!caseStudy.TrackPathologyData.CassetteIdsAvailMatch.Contains(cassette.Id))
                 {
                     caseStudy.TrackPathologyData.CassetteIdsAvailMatch.Add(cassette.Id);

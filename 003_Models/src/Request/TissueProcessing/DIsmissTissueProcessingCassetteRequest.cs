@@ -7,12 +7,7 @@ namespace Models.Request.TissueProcessing
     {
         public string SessionId { get; set; }
         public string CassetteId { get; set; }
-        /// <summary>
-        /// An empty CassetteIds list passes Required, and only null is rejected.
-        /// </summary>
-        [Required]
         public List<string> CassetteIds { get; set; }
-        [Required]
         public string CassetteBatchId { get; set; }
     }
 }

@@ -5,7 +5,6 @@ namespace Models.Request.TissueProcessing
     public class StopTissueProcessingRequest
     {
         public string SessionId { get; set; }
-        [Required]
         public string BatchId { get; set; }
         /// <summary>
         /// Required on this int never fails, so an omitted SessionMode arrives as zero.
