@@ -951,9 +951,9 @@ namespace DPSApi.Controllers
         [HttpGet("CurrentStorageBoxNumber")]
         public ActionResult CurrentStorageBoxNumber()
         {
-            // The stored value is cast to byte. When nothing has been stored yet, the default is
-            // box 1.
-            var number = (byte)_applicationInstance.Get("StorageBoxNumber", (byte)1);
+            // The stored value is cast to byte?, as a case may be finished without a box number.
+            // When nothing has been stored yet, the default is box 1.
+            var number = (byte?)_applicationInstance.Get("StorageBoxNumber", (byte)1);
             return Ok(new Result(true, new { number }));
         }
 
