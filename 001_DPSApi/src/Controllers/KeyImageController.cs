@@ -173,7 +173,7 @@ namespace DPSApi.Controllers
             if (Utilities.ValidationObject.ValidObjectId(keyImageId))
             {
                 var path = _keyImageRepository.GetImage(keyImageId);
-                string temp = path.Replace("/", "\\");
+                string temp = path.Replace('\\', Path.DirectorySeparatorChar);
                 if (System.IO.File.Exists(temp))
                 {
                     byte[] b = System.IO.File.ReadAllBytes(temp);
@@ -198,7 +198,7 @@ namespace DPSApi.Controllers
             if (Utilities.ValidationObject.ValidObjectId(keyImageId))
             {
                 var path = _keyImageRepository.GetImage(keyImageId);
-                string temp = path.Replace("/", "\\");
+                string temp = path.Replace('\\', Path.DirectorySeparatorChar);
                 temp = temp.Replace(".jpg", "_big.jpg");
                 if (System.IO.File.Exists(temp))
                 {
@@ -223,7 +223,7 @@ namespace DPSApi.Controllers
             if (Utilities.ValidationObject.ValidObjectId(keyImageId))
             {
                 var path = _keyImageRepository.GetImage(keyImageId);
-                string temp = path.Replace("/", "\\");
+                string temp = path.Replace('\\', Path.DirectorySeparatorChar);
                 temp = temp.Replace(".jpg", "_clean2x.jpg");
                 if (System.IO.File.Exists(temp))
                 {
