@@ -58,7 +58,7 @@ namespace DPSApi.Controllers
             draft.Recommendation = request.Recommendation;
             draft.Consultation = request.Consultation;
             draft.ModifiedDate = DateTime.Now;
-            var result = _draftReportRepository.Update(reportId, draft);
+            var result = _draftReportRepository.Update(draft.Id, draft);
             return Ok(new Result(true, result));
         }
     }
