@@ -1,0 +1,270 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using Models;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using Repository;
+using Xunit;
+
+namespace DPS.Tests
+{
+    /// <summary>
+    /// Annotations, key images and reports (J18, J19, J21). Slides and key images come from the
+    /// scanner and the viewer, not from a route of this API, so they are written to the database.
+    /// </summary>
+    [Collection("api")]
+    public class ReviewTests
+    {
+        private readonly ApiFixture _api;
+
+        public ReviewTests(ApiFixture api)
+        {
+            _api = api;
+        }
+
+        private static string Unique() => ObjectId.GenerateNewId().ToString().Substring(14);
+
+        private static async Task<JsonElement> Data(Task<HttpResponseMessage> call)
+        {
+            var json = await ApiFixture.Json(await call);
+            Assert.True(json.GetProperty("isValid").GetBoolean(), json.ToString());
+            return json.GetProperty("jsonData");
+        }
+
+        private static async Task<string> Error(Task<HttpResponseMessage> call)
+        {
+            var json = await ApiFixture.Json(await call);
+            Assert.False(json.GetProperty("isValid").GetBoolean());
+            return json.GetProperty("errors")[0].GetProperty("errorMessage").GetString();
+        }
+
+        private static async Task<string> NewCaseStudy(HttpClient client)
+        {
+            var u = Unique();
+            var data = await Data(client.PostAsJsonAsync("/api/Visit/Save", new
+            {
+                CaseStudy = new { BranchId = "665000000000000000000301", IsDirty = true, VisitCode = "V" + u },
+                Patient = new { PatientCode = "P" + u, PatientsName = "Review " + u, PatientsSex = "1", YOB = 1980, IsDirty = true },
+                Report = new { IsDirty = false }
+            }));
+            return data.GetProperty("casestudy").GetProperty("id").GetString();
+        }
+
+        private string NewSlide(string caseStudyId, int? width = 2000)
+        {
+            using var scope = _api.Services.CreateScope();
+            var slide = new Slides { CaseStudyId = caseStudyId, SlideCode = "SL" + Unique(), Width = width, Height = 1000 };
+            scope.ServiceProvider.GetRequiredService<IDatabaseContext>().Slides.InsertOne(slide);
+            return slide.Id;
+        }
+
+        private static object Polygon(string slideId, string uuid, params double[] xy) => new
+        {
+            SlideId = slideId, UUID = uuid, Type = "4", Label = uuid,
+            Points = Enumerable.Range(0, xy.Length / 2).Select(i => new { X = xy[2 * i], Y = xy[2 * i + 1] })
+        };
+
+        [Fact]
+        public async Task AnnotationsAreSavedSyncedByUuidAndLogged()
+        {
+            var client = await _api.SignedIn();
+            var slideId = NewSlide(await NewCaseStudy(client));
+
+            var a = await Data(client.PostAsJsonAsync("/api/Annotation/Save", Polygon(slideId, "a", 2, 5, 7, 1)));
+            Assert.Equal(7, a.GetProperty("maxX").GetDouble());
+            var again = await Data(client.PostAsJsonAsync("/api/Annotation/Save", Polygon(slideId, "a", 20, 50, 70, 10)));
+            Assert.Equal(a.GetProperty("id").GetString(), again.GetProperty("id").GetString());
+
+            var list = JsonSerializer.Serialize(new[] { Polygon(slideId, "b", 100, 100, 120, 130) });
+            await Data(client.PostAsJsonAsync("/api/Annotation/UpdateBySlide", new { slideId, listAnnotation = list }));
+            var stored = await Data(client.GetAsync("/api/Annotation/Slide/" + slideId));
+            var b = Assert.Single(stored.EnumerateArray());
+            Assert.Equal("b", b.GetProperty("uuid").GetString());
+            Assert.Equal(130, b.GetProperty("maxY").GetDouble());
+
+            var hits = await Data(client.PostAsJsonAsync("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 0, MinY = 0, MaxX = 99, MaxY = 99 }));
+            Assert.Empty(hits.EnumerateArray());
+            hits = await Data(client.PostAsJsonAsync("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 110, MinY = 0, MaxX = 200, MaxY = 101 }));
+            Assert.Single(hits.EnumerateArray());
+
+            await Data(client.DeleteAsync("/api/Annotation/" + b.GetProperty("id").GetString()));
+            Assert.Empty((await Data(client.GetAsync("/api/Annotation/Slide/" + slideId))).EnumerateArray());
+            Assert.Equal("Không tìm thấy dữ liệu", await Error(client.DeleteAsync("/api/Annotation/" + b.GetProperty("id").GetString())));
+
+            var logs = await Data(client.GetAsync("/api/Log/Annotation/" + slideId));
+            Assert.Equal(new[] { "Xóa annotation", "Cập nhật annotation", "Cập nhật annotation", "Tạo annotation" },
+                logs.EnumerateArray().Select(l => l.GetProperty("info").GetString()));
+            Assert.Equal(a.GetProperty("id").GetString(), logs[3].GetProperty("annotationId").GetString());
+        }
+
+        [Fact]
+        public async Task UploadScalesAsapPolygonsToTheSlideAndExportWritesThemBack()
+        {
+            var client = await _api.SignedIn();
+            var caseStudyId = await NewCaseStudy(client);
+            var slideId = NewSlide(caseStudyId);
+            const string xml = "<ASAP_Annotations><Annotations><Annotation Name=\"U\" Color=\"#F4FA58\"><Coordinates>"
+                + "<Coordinate Order=\"0\" X=\"200\" Y=\"100\" /><Coordinate Order=\"1\" X=\"400.5\" Y=\"300\" /></Coordinates></Annotation></Annotations></ASAP_Annotations>";
+            MultipartFormDataContent Form(string id) => new MultipartFormDataContent
+            {
+                { new StringContent(id), "SlideId" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes(xml)), "FormFile", "a.xml" }
+            };
+
+            Assert.Equal(1, (await Data(client.PostAsync("/api/Annotation/Upload", Form(slideId)))).GetInt32());
+            var anno = (await Data(client.GetAsync("/api/Annotation/Slide/" + slideId)))[0];
+            Assert.Equal(200.25, anno.GetProperty("maxX").GetDouble());
+            Assert.Equal(50, anno.GetProperty("minY").GetDouble());
+            Assert.Equal("Slide không hợp lệ", await Error(client.PostAsync("/api/Annotation/Upload", Form(NewSlide(caseStudyId, null)))));
+
+            var file = await client.PostAsJsonAsync("/api/Annotation/Export", new { SlideId = slideId });
+            var export = await file.Content.ReadAsStringAsync();
+            Assert.Contains("<Annotation Name=\"U\" Type=\"Polygon\" PartOfGroup=\"None\" Color=\"#F4FA58\">", export);
+            Assert.Contains("<Coordinate Order=\"1\" X=\"200.25\" Y=\"150\"", export);
+        }
+
+        [Fact]
+        public async Task KeyImageFilesAreServedFromTheFileDirectory()
+        {
+            var client = await _api.SignedIn();
+            var caseStudyId = await NewCaseStudy(client);
+            var slideId = NewSlide(caseStudyId);
+            var key = new KeyImages { Title = "K" + Unique(), SlideId = slideId, CasestudyId = caseStudyId, x = 100, y = 100, w = 50 };
+            key.SetNewId();
+            key.ImagePath = "review/" + key.Id + ".jpg";
+            using (var scope = _api.Services.CreateScope())
+            {
+                var directory = scope.ServiceProvider.GetRequiredService<IOptions<AppSettings>>().Value.FileDirectory;
+                key.FileDirectory = directory;
+                var folder = Path.Combine(directory, "Uploads", "KeyImage", "review");
+                Directory.CreateDirectory(folder);
+                foreach (var part in new[] { "", "_big", "_clean2x" })
+                {
+                    File.WriteAllText(Path.Combine(folder, key.Id + part + ".jpg"), "jpg" + part);
+                }
+                scope.ServiceProvider.GetRequiredService<IDatabaseContext>().KeyImages.InsertOne(key);
+            }
+
+            Assert.Equal("jpg", await client.GetStringAsync("/api/KeyImage/Image/" + key.Id));
+            Assert.Equal("jpg_big", await client.GetStringAsync("/api/KeyImage/BigImage/" + key.Id));
+            Assert.Equal("jpg_clean2x", await client.GetStringAsync("/api/KeyImage/CleanImage/" + key.Id));
+            var found = await Data(client.PostAsJsonAsync("/api/KeyImage/ImageTitle", new { title = key.Title }));
+            Assert.Equal(key.Id, Assert.Single(found.EnumerateArray()).GetProperty("id").GetString());
+
+            await Data(client.DeleteAsync("/api/KeyImage/" + key.Id));
+            Assert.Empty((await Data(client.GetAsync("/api/KeyImage/Casestudy/" + caseStudyId))).EnumerateArray());
+            Assert.Equal("Xóa Key Image", (await Data(client.GetAsync("/api/Log/Casestudy/" + caseStudyId)))[0].GetProperty("info").GetString());
+        }
+
+        [Fact]
+        public async Task ReportIsLockedWhileReadApprovedIntoTheConclusionAndUnapproved()
+        {
+            var client = await _api.SignedIn();
+            var caseStudyId = await NewCaseStudy(client);
+            var id = (await Data(client.PostAsJsonAsync("/api/Report", new { CaseStudyId = caseStudyId, Consultation = "c" }))).GetProperty("id").GetString();
+
+            var saved = await Data(client.PostAsJsonAsync("/api/Report/Read/" + id, new { Diagnose = "<p>Carcinoma</p>" }));
+            Assert.Equal(2, saved.GetProperty("state").GetInt32());
+            Assert.Equal(1, (await Data(client.GetAsync("/api/Report/Check/" + id))).GetInt32());
+            await Data(client.GetAsync("/api/Report/Reading/" + id));
+            Assert.Equal("Báo cáo đang được BS jdoe chỉnh sửa.", await Error(client.GetAsync("/api/Report/Approving/" + id)));
+            Assert.Equal(2, (await Data(client.GetAsync("/api/Report/Discard/" + id))).GetProperty("state").GetInt32());
+
+            await Data(client.GetAsync("/api/Report/Approving/" + id));
+            var approved = await Data(client.PostAsJsonAsync("/api/Report/ApproveReport/" + id, new { Diagnose = "<p>Carcinoma</p>", MicrobodyDescribe = "m" }));
+            Assert.Equal(4, approved.GetProperty("state").GetInt32());
+            Assert.Equal("Báo cáo đã duyệt", await Error(client.PostAsJsonAsync("/api/Report/ApproveReport/" + id, new { })));
+            var log = (await Data(client.GetAsync("/api/Log/Report/" + id)))[0];
+            Assert.Equal("Duyệt báo cáo", log.GetProperty("info").GetString());
+            Assert.Equal("m", log.GetProperty("microbodyDescribe").GetString());
+            Assert.Equal("Carcinoma; ", CaseStudy(caseStudyId).Conclusion);
+
+            Assert.Equal(2, (await Data(client.GetAsync("/api/Report/UnApprove/" + id))).GetProperty("state").GetInt32());
+            Assert.Equal("", CaseStudy(caseStudyId).Conclusion);
+            Assert.Equal("Không tồn tại báo cáo", await Error(client.GetAsync("/api/Report/UnApprove/" + ObjectId.GenerateNewId())));
+        }
+
+        [Fact]
+        public async Task DraftIsStoredAndANeverSavedReportIsDeletedOnDiscard()
+        {
+            var client = await _api.SignedIn();
+            var caseStudyId = await NewCaseStudy(client);
+            var id = (await Data(client.PostAsJsonAsync("/api/Report", new { CaseStudyId = caseStudyId }))).GetProperty("id").GetString();
+
+            await Data(client.PutAsJsonAsync("/api/DraftReport/Report/" + id, new { Diagnose = "draft" }));
+            Assert.Equal("draft", (await Data(client.GetAsync("/api/DraftReport/" + id))).GetProperty("diagnose").GetString());
+
+            await Data(client.GetAsync("/api/Report/Discard/" + id));
+            Assert.Empty((await Data(client.GetAsync("/api/Report/CaseStudy/" + caseStudyId))).EnumerateArray());
+            Assert.Equal(0, CaseStudy(caseStudyId).State);
+        }
+
+        [Fact]
+        public async Task ApprovalOfAHisCaseSendsTheResultAsOruR01()
+        {
+            var client = await _api.SignedIn();
+            var obr = "OBR" + Unique();
+            var caseStudyId = (await Data(client.PostAsJsonAsync("/api/CaseStudyOBRForHis/AddCS", new
+            {
+                Id = obr, PatientCode = "H" + obr, PatientName = "His " + obr, PatientYOB = 1975, PatientSex = 0, SystemCode = "HIS"
+            }))).GetProperty("id").GetString();
+
+            // The HIS: it hands the message to this API's own receiving side and answers its ACK.
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            var port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+            tcp.Stop();
+            using var his = new HttpListener();
+            his.Prefixes.Add($"http://127.0.0.1:{port}/");
+            his.Start();
+            string oru = null;
+            var answered = Task.Run(async () =>
+            {
+                var context = await his.GetContextAsync();
+                var body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+                oru = Encoding.UTF8.GetString(Convert.FromBase64String(JsonDocument.Parse(body).RootElement.GetProperty("message").GetString()));
+                var ack = await client.PostAsync("/api/UpdateResult", new StringContent(body, Encoding.UTF8, "application/json"));
+                var bytes = await ack.Content.ReadAsByteArrayAsync();
+                context.Response.ContentType = "application/json";
+                await context.Response.OutputStream.WriteAsync(bytes);
+                context.Response.Close();
+            });
+
+            using var withHis = _api.WithWebHostBuilder(b => b.ConfigureServices(s => s.PostConfigure<AppSettings>(o =>
+            {
+                o.IsReturnResult = true;
+                o.HodoResultUrl = $"http://127.0.0.1:{port}/";
+            })));
+            var hisClient = withHis.CreateClient();
+            hisClient.DefaultRequestHeaders.Authorization = client.DefaultRequestHeaders.Authorization;
+            var id = (await Data(hisClient.PostAsJsonAsync("/api/Report", new { CaseStudyId = caseStudyId }))).GetProperty("id").GetString();
+            await Data(hisClient.PostAsJsonAsync("/api/Report/ApproveReport/" + id, new { Diagnose = "d", MicrobodyDescribe = "<p>a &amp; b</p>" }));
+            await answered.WaitAsync(TimeSpan.FromSeconds(10));
+
+            Assert.StartsWith("MSH|^~\\&|DPS|", oru);
+            Assert.Contains("ORU^R01^ORU_R01", oru);
+            Assert.Contains($"OBR|1|{obr}|{id}|", oru);
+            Assert.Contains("|22635-7^Mô tả vi thể^LN||a \\T\\ b|", oru);
+            using var scope = _api.Services.CreateScope();
+            var report = scope.ServiceProvider.GetRequiredService<IDatabaseContext>().Reports.Find(r => r.Id == id).Single();
+            Assert.Equal("a & b", report.MicrobodyDescribe);
+        }
+
+        private CaseStudy CaseStudy(string id)
+        {
+            using var scope = _api.Services.CreateScope();
+            return scope.ServiceProvider.GetRequiredService<IDatabaseContext>().CaseStudys.Find(c => c.Id == id).Single();
+        }
+    }
+}
