@@ -112,7 +112,7 @@ namespace DPSApi.Controllers
 
             CaseStudy newCaseStudy = new CaseStudy();
             newCaseStudy.Id = request.Id;
-            newCaseStudy.PatientId = request.PatientId;
+            newCaseStudy.PatientId = patient.Id;
             newCaseStudy.ClinicalDiagnosis = Utilities.Utilities.RemoveTabAndNewLine(request.ClinicalDiagnosis);
             newCaseStudy.SourceHospital = request.SourceHospital;
             newCaseStudy.CSType = Constants.From_WithLove.HIS;
@@ -957,7 +957,7 @@ namespace DPSApi.Controllers
                 newCaseStudy.OrderFacility = GetOrderingFacility(omi, orcSeg);
                 newCaseStudy.SourceHospital = orcSeg.OBR.SpecimenSource.Value;
 
-                if (hl7Action.Equals("NW"))
+                if (hl7Action.Equals("NW") && _studyRepository.GetById(newCaseStudy.Id) == null)
                 {
                     CaseStudy newCS = _studyRepository.Add(newCaseStudy);
                     _shareCaseStudyService.CheckAndGenLinkShare(null, newCaseStudy.Id);

@@ -42,8 +42,8 @@ namespace DPSApi.Helper
                 {
                     sharedCasestudy.ExpiredTime = sharedCasestudy.StartTime.AddHours(systemConfig.TimeShare);
                 }
+                _sharedCasestudyRepository.AddSharedCasestudy(sharedCasestudy);
             }
-            _sharedCasestudyRepository.AddSharedCasestudy(sharedCasestudy);
         }
     }
 }
