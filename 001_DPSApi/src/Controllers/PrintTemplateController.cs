@@ -71,9 +71,9 @@ namespace DPSApi.Controllers
                         if (Utilities.ValidationObject.ValidObjectId(request.KeyImages[i]))
                         {
                             KeyImages keyImage = keyImageRepository.GetById(request.KeyImages[i]);
-                            string imagePath = Regex.Replace(keyImage.ImagePath, "/", "\\");
+                            string imagePath = keyImage.ImagePath.Replace('/', Path.DirectorySeparatorChar);
                             var rootPath = string.IsNullOrEmpty(keyImage.FileDirectory) ? _settings.Value.WebRootPath : keyImage.FileDirectory;
-                            string filePath = rootPath + "\\Uploads\\KeyImage\\" + imagePath;
+                            string filePath = Path.Combine(rootPath, "Uploads", "KeyImage", imagePath);
                             string filePath1 = filePath.Replace(".jpg", "_big.jpg");
                             byte[] imageArray = System.IO.File.ReadAllBytes(filePath1);
                             string base64ImageRepresentation = Convert.ToBase64String(imageArray);
@@ -263,10 +263,10 @@ namespace DPSApi.Controllers
             bool isValid = false;
             #region save pdf
 
-            string PathHtml = "\\Reports\\Html\\" + DateTime.Now.Year + "\\" + DateTime.Now.Month + "\\" + DateTime.Now.Day;
-            string pathPDF = "\\Reports\\Pdf\\" + DateTime.Now.Year + "\\" + DateTime.Now.Month + "\\" + DateTime.Now.Day;
-            string pathPdfFile = _hostingEnvironment.ContentRootPath + "\\" + pathPDF;
-            string pathHtmlPathPath = _hostingEnvironment.ContentRootPath + "\\" + PathHtml;
+            string PathHtml = Path.Combine("Reports", "Html", DateTime.Now.Year.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Day.ToString());
+            string pathPDF = Path.Combine("Reports", "Pdf", DateTime.Now.Year.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Day.ToString());
+            string pathPdfFile = Path.Combine(_hostingEnvironment.ContentRootPath, pathPDF);
+            string pathHtmlPathPath = Path.Combine(_hostingEnvironment.ContentRootPath, PathHtml);
             if (!Directory.Exists(pathPdfFile))
             {
                 Directory.CreateDirectory(pathPdfFile);
@@ -280,8 +280,8 @@ namespace DPSApi.Controllers
             string namePdf = requestSavePDF.ReportId + "_" + milliseconds + ".pdf";
             string pdfFolder = pathPdfFile;
             string htmlFolder = pathHtmlPathPath;
-            pathPdfFile = pathPdfFile + "\\" + namePdf;
-            pathHtmlPathPath = pathHtmlPathPath + "\\" + nameHtml;
+            pathPdfFile = Path.Combine(pathPdfFile, namePdf);
+            pathHtmlPathPath = Path.Combine(pathHtmlPathPath, nameHtml);
             if (!IsInsideFolder(pdfFolder, pathPdfFile) || !IsInsideFolder(htmlFolder, pathHtmlPathPath))
             {
                 errorObject.ErrorMessage = "Tham số không hợp lệ !!!";

@@ -231,7 +231,7 @@ namespace DPSApi.Controllers
             bool IsValid = false;
             if (ValidationObject.ValidObjectId(templateId))
             {
-                result.JsonData = _templateRepository.GetById(templateId);
+                result.JsonData = _templateRepository.GetCustomTemplate(templateId);
                 IsValid = true;
             }
             else
