@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Starts what the program needs on 127.0.0.1, each in the background: Redis.
+# Starts what the program needs on 127.0.0.1, each in the background: Redis, the MongoDB stand-in
+# with the seed, and the account directory stand-in.
 set -euo pipefail
 cd "$(dirname "$0")"
 redis-cli -h 127.0.0.1 ping >/dev/null 2>&1 || redis-server --bind 127.0.0.1 --port 6379 --daemonize yes --save "" >/dev/null
