@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Repository.IRepository;
 using Service.Authen;
 using Xunit;
+using static DPS.Tests.ApiFixture;
 
 namespace DPS.Tests
 {
@@ -27,30 +27,6 @@ namespace DPS.Tests
             _api = api;
         }
 
-        private async Task<JsonElement> Send(HttpMethod method, string url, object body = null)
-        {
-            var request = new HttpRequestMessage(method, url) { Content = body == null ? null : JsonContent.Create(body) };
-            return await ApiFixture.Json(await (await _api.SignedIn()).SendAsync(request));
-        }
-
-        private Task<JsonElement> Get(string url) => Send(HttpMethod.Get, url);
-        private Task<JsonElement> Post(string url, object body) => Send(HttpMethod.Post, url, body);
-        private Task<JsonElement> Put(string url, object body) => Send(HttpMethod.Put, url, body);
-
-        private static JsonElement Data(JsonElement result)
-        {
-            Assert.True(result.GetProperty("isValid").GetBoolean(), result.ToString());
-            return result.GetProperty("jsonData");
-        }
-
-        private static string Error(JsonElement result)
-        {
-            Assert.False(result.GetProperty("isValid").GetBoolean());
-            return result.GetProperty("errors")[0].GetProperty("errorMessage").GetString();
-        }
-
-        private static string Id(JsonElement result) => Data(result).GetProperty("id").GetString();
-
         private string[] Names(JsonElement page, string field) =>
             Data(page).GetProperty("data").EnumerateArray().Select(t => t.GetProperty(field).GetString()).ToArray();
 
@@ -59,7 +35,7 @@ namespace DPS.Tests
         /// <summary>Registers a user through UserController and returns its id.</summary>
         private async Task<string> Register(string name, string fullName)
         {
-            Data(await Post("/api/User/Register", new { username = name + _s, password = "pw@123", fullName = fullName + _s, email = name + _s + "@x.vn", phoneNo = "0912345678" }));
+            Data(await _api.Post("/api/User/Register", new { username = name + _s, password = "pw@123", fullName = fullName + _s, email = name + _s + "@x.vn", phoneNo = "0912345678" }));
             return Repository<IUsersRepository>().GetUserByUserName(name + _s).Id;
         }
 
@@ -79,9 +55,9 @@ namespace DPS.Tests
             var client = await SignIn("norole");
             Assert.Equal(403, (int)(await client.GetAsync("/api/Role")).StatusCode);
 
-            Data(await Get("/api/User/Disable/" + id));
+            Data(await _api.Get("/api/User/Disable/" + id));
             Assert.Equal(401, (int)(await client.GetAsync("/api/Role")).StatusCode);
-            Data(await Get("/api/User/Disable/" + id));
+            Data(await _api.Get("/api/User/Disable/" + id));
             Assert.Equal(403, (int)(await client.GetAsync("/api/Role")).StatusCode);
         }
 
@@ -90,13 +66,13 @@ namespace DPS.Tests
         {
             var first = await Register("ua", "Nguyen Van A");
             await Register("ub", "Tran Thi B");
-            Assert.Equal(new[] { "ub" + _s, "ua" + _s }, Names(await Post("/api/User/Get", new { keyword = _s, skip = 0, take = 10, sortField = "Username", sortDir = "desc" }), "username"));
-            Assert.Single(Data(await Post("/api/User/Search", new { keyword = "Van A" + _s, skip = 0, take = 10 })).EnumerateArray());
+            Assert.Equal(new[] { "ub" + _s, "ua" + _s }, Names(await _api.Post("/api/User/Get", new { keyword = _s, skip = 0, take = 10, sortField = "Username", sortDir = "desc" }), "username"));
+            Assert.Single(Data(await _api.Post("/api/User/Search", new { keyword = "Van A" + _s, skip = 0, take = 10 })).EnumerateArray());
 
-            Data(await Put("/api/User/" + first, new { fullName = "Le Van Cuong" + _s, email = "c" + _s + "@x.vn", phoneNo = "0987654321", hisCode = "H" + _s }));
+            Data(await _api.Put("/api/User/" + first, new { fullName = "Le Van Cuong" + _s, email = "c" + _s + "@x.vn", phoneNo = "0987654321", hisCode = "H" + _s }));
             var user = Repository<IUsersRepository>().GetById(first);
             Assert.Equal(("Cuong" + _s, "c" + _s + "@x.vn", "H" + _s), (user.FirstName, user.Email, user.HisCode));
-            var role = Data(await Post("/api/User/Role", new { keyword = "Cuong" + _s, skip = 0, take = 10 }));
+            var role = Data(await _api.Post("/api/User/Role", new { keyword = "Cuong" + _s, skip = 0, take = 10 }));
             Assert.Empty(role.GetProperty("data")[0].GetProperty("roles").EnumerateArray());
         }
 
@@ -105,13 +81,13 @@ namespace DPS.Tests
         {
             var id = await Register("da", "Dup A");
             await Register("db", "Dup B");
-            Assert.Equal("Tên đăng nhập đã tồn tại", Error(await Post("/api/User/Register", new { username = "da" + _s, password = "p", fullName = "X", email = "new" + _s + "@x.vn" })));
-            Assert.Equal("Email người dùng đã tồn tại", Error(await Post("/api/User/Register", new { username = "dc" + _s, password = "p", fullName = "X", email = "da" + _s + "@x.vn" })));
-            Assert.Equal("Email đã được sử dụng", Error(await Put("/api/User/" + id, new { fullName = "Dup A", email = "db" + _s + "@x.vn" })));
-            Assert.Equal(NotFound, Error(await Put("/api/User/000000000000000000000abc", new { fullName = "X", email = "y" })));
-            Assert.Equal(NotFound, Error(await Get("/api/User/Disable/000000000000000000000abc")));
-            Assert.Equal("Tên đăng nhập đã tồn tại", Error(await Post("/api/User/Username", new { username = "da" + _s })));
-            Assert.Equal("Không tồn tại người sử dụng trên ELRONEX", Error(await Post("/api/User/Username", new { username = "none" + _s })));
+            Assert.Equal("Tên đăng nhập đã tồn tại", Error(await _api.Post("/api/User/Register", new { username = "da" + _s, password = "p", fullName = "X", email = "new" + _s + "@x.vn" })));
+            Assert.Equal("Email người dùng đã tồn tại", Error(await _api.Post("/api/User/Register", new { username = "dc" + _s, password = "p", fullName = "X", email = "da" + _s + "@x.vn" })));
+            Assert.Equal("Email đã được sử dụng", Error(await _api.Put("/api/User/" + id, new { fullName = "Dup A", email = "db" + _s + "@x.vn" })));
+            Assert.Equal(NotFound, Error(await _api.Put("/api/User/000000000000000000000abc", new { fullName = "X", email = "y" })));
+            Assert.Equal(NotFound, Error(await _api.Get("/api/User/Disable/000000000000000000000abc")));
+            Assert.Equal("Tên đăng nhập đã tồn tại", Error(await _api.Post("/api/User/Username", new { username = "da" + _s })));
+            Assert.Equal("Không tồn tại người sử dụng trên ELRONEX", Error(await _api.Post("/api/User/Username", new { username = "none" + _s })));
         }
 
         [Fact]
@@ -122,7 +98,7 @@ namespace DPS.Tests
             {
                 await scope.ServiceProvider.GetRequiredService<IMSAAuthenService>().Register("6650aaaaaaaaaaaaaaaa" + _s.Substring(0, 4), new Models.Request.UserRequest { Username = username, Password = "pw@123", Email = username + "@dir.vn" });
             }
-            var user = Data(await Post("/api/User/Username", new { username }));
+            var user = Data(await _api.Post("/api/User/Username", new { username }));
             Assert.Equal(("6650aaaaaaaaaaaaaaaa" + _s.Substring(0, 4), username + "@dir.vn"), (user.GetProperty("id").GetString(), user.GetProperty("email").GetString()));
             Assert.Equal(username, Repository<IUsersRepository>().GetById(user.GetProperty("id").GetString()).Username);
         }
@@ -131,124 +107,124 @@ namespace DPS.Tests
         public async Task GroupRolesFollowTheirUsers()
         {
             var user = await Register("gu", "Group User");
-            var group = Id(await Post("/api/Group", new { name = "G" + _s, desc = "d" }));
-            var other = Id(await Post("/api/Group", new { name = "H" + _s }));
-            Data(await Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000102", "665000000000000000000104" } }));
-            Data(await Post("/api/Group/AddUser", new { userId = user, groupId = group }));
+            var group = Id(await _api.Post("/api/Group", new { name = "G" + _s, desc = "d" }));
+            var other = Id(await _api.Post("/api/Group", new { name = "H" + _s }));
+            Data(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000102", "665000000000000000000104" } }));
+            Data(await _api.Post("/api/Group/AddUser", new { userId = user, groupId = group }));
             Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Repository<IUsersRepository>().GetById(user).Roles.OrderBy(t => t).ToArray());
-            Assert.Equal(user, Data(await Get("/api/Group/User/" + group))[0].GetProperty("id").GetString());
-            Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Data(await Post("/api/Group/Search", new { keyword = "G" + _s, skip = 0, take = 10 })).GetProperty("data")[0].GetProperty("roles").EnumerateArray().Select(t => t.GetString()).OrderBy(t => t).ToArray());
+            Assert.Equal(user, Data(await _api.Get("/api/Group/User/" + group))[0].GetProperty("id").GetString());
+            Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Data(await _api.Post("/api/Group/Search", new { keyword = "G" + _s, skip = 0, take = 10 })).GetProperty("data")[0].GetProperty("roles").EnumerateArray().Select(t => t.GetString()).OrderBy(t => t).ToArray());
 
-            Data(await Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { other } }));
-            Assert.Equal(other, Data(await Get("/api/Group/UserGroup/" + user))[0].GetProperty("id").GetString());
+            Data(await _api.Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { other } }));
+            Assert.Equal(other, Data(await _api.Get("/api/Group/UserGroup/" + user))[0].GetProperty("id").GetString());
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Roles);
-            Data(await Put("/api/Group/" + other, new { name = "H2" + _s, desc = "e" }));
-            Assert.Equal("H2" + _s, Data(await Get("/api/Group/" + other)).GetProperty("name").GetString());
-            Data(await Send(HttpMethod.Delete, "/api/Group/" + other));
-            Assert.Equal(JsonValueKind.Null, Data(await Get("/api/Group/" + other)).ValueKind);
+            Data(await _api.Put("/api/Group/" + other, new { name = "H2" + _s, desc = "e" }));
+            Assert.Equal("H2" + _s, Data(await _api.Get("/api/Group/" + other)).GetProperty("name").GetString());
+            Data(await _api.Delete("/api/Group/" + other));
+            Assert.Equal(JsonValueKind.Null, Data(await _api.Get("/api/Group/" + other)).ValueKind);
         }
 
         [Fact]
         public async Task GroupsRefuseDuplicatesAndUnknowns()
         {
             var user = await Register("gv", "Group V");
-            var group = Id(await Post("/api/Group", new { name = "K" + _s }));
-            var other = Id(await Post("/api/Group", new { name = "L" + _s }));
-            Assert.Equal("Tên nhóm đã tồn tại", Error(await Post("/api/Group", new { name = "K" + _s })));
-            Assert.Equal("Tên nhóm đã tồn tại", Error(await Put("/api/Group/" + other, new { name = "K" + _s })));
-            Data(await Post("/api/Group/AddUser", new { userId = user, groupId = group }));
-            Assert.Equal("Thành viên đã ở trong nhóm", Error(await Post("/api/Group/AddUser", new { userId = user, groupId = group })));
-            Data(await Post("/api/Group/RemoveUser", new { userId = user, groupId = group }));
-            Assert.Equal("Thành viên không ở trong nhóm", Error(await Post("/api/Group/RemoveUser", new { userId = user, groupId = group })));
-            Assert.Equal(NotFound, Error(await Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { "000000000000000000000abc" } })));
-            Assert.Equal("Không tồn tại nhóm", Error(await Post("/api/Group/Role/000000000000000000000abc", new { roleIds = new string[0] })));
-            Assert.Equal(NotFound, Error(await Send(HttpMethod.Delete, "/api/Group/000000000000000000000abc")));
+            var group = Id(await _api.Post("/api/Group", new { name = "K" + _s }));
+            var other = Id(await _api.Post("/api/Group", new { name = "L" + _s }));
+            Assert.Equal("Tên nhóm đã tồn tại", Error(await _api.Post("/api/Group", new { name = "K" + _s })));
+            Assert.Equal("Tên nhóm đã tồn tại", Error(await _api.Put("/api/Group/" + other, new { name = "K" + _s })));
+            Data(await _api.Post("/api/Group/AddUser", new { userId = user, groupId = group }));
+            Assert.Equal("Thành viên đã ở trong nhóm", Error(await _api.Post("/api/Group/AddUser", new { userId = user, groupId = group })));
+            Data(await _api.Post("/api/Group/RemoveUser", new { userId = user, groupId = group }));
+            Assert.Equal("Thành viên không ở trong nhóm", Error(await _api.Post("/api/Group/RemoveUser", new { userId = user, groupId = group })));
+            Assert.Equal(NotFound, Error(await _api.Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { "000000000000000000000abc" } })));
+            Assert.Equal("Không tồn tại nhóm", Error(await _api.Post("/api/Group/Role/000000000000000000000abc", new { roleIds = new string[0] })));
+            Assert.Equal(NotFound, Error(await _api.Delete("/api/Group/000000000000000000000abc")));
         }
 
         [Fact]
         public async Task BranchMembersFollowToggleAndDelete()
         {
             var user = await Register("bu", "Branch User");
-            var branch = Data(await Post("/api/Branch", new { name = " B" + _s + " ", description = "one" }));
+            var branch = Data(await _api.Post("/api/Branch", new { name = " B" + _s + " ", description = "one" }));
             var id = branch.GetProperty("id").GetString();
             Assert.Equal("B" + _s, branch.GetProperty("name").GetString());
-            Data(await Post("/api/Branch/AddUser", new { userId = user, branchId = id }));
-            Assert.Equal(user, Data(await Get("/api/Branch/User/" + id))[0].GetProperty("id").GetString());
+            Data(await _api.Post("/api/Branch/AddUser", new { userId = user, branchId = id }));
+            Assert.Equal(user, Data(await _api.Get("/api/Branch/User/" + id))[0].GetProperty("id").GetString());
             Assert.Equal(new[] { id }, Repository<IUsersRepository>().GetById(user).Branchs);
 
-            Assert.False(Data(await Put("/api/Branch/Toggle/" + id, null)).GetProperty("isEnabled").GetBoolean());
+            Assert.False(Data(await _api.Put("/api/Branch/Toggle/" + id, null)).GetProperty("isEnabled").GetBoolean());
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
-            Data(await Put("/api/Branch/Toggle/" + id, null));
+            Data(await _api.Put("/api/Branch/Toggle/" + id, null));
             Assert.Equal(new[] { id }, Repository<IUsersRepository>().GetById(user).Branchs);
 
-            Assert.Equal("C" + _s, Data(await Put("/api/Branch/" + id, new { name = "C" + _s })).GetProperty("name").GetString());
-            Assert.Equal(new[] { "C" + _s }, Names(await Post("/api/Branch/Search", new { keyword = _s, skip = 0, take = 10 }), "name"));
-            Data(await Send(HttpMethod.Delete, "/api/Branch/" + id));
+            Assert.Equal("C" + _s, Data(await _api.Put("/api/Branch/" + id, new { name = "C" + _s })).GetProperty("name").GetString());
+            Assert.Equal(new[] { "C" + _s }, Names(await _api.Post("/api/Branch/Search", new { keyword = _s, skip = 0, take = 10 }), "name"));
+            Data(await _api.Delete("/api/Branch/" + id));
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
-            Assert.Equal(NotFound, Error(await Get("/api/Branch/User/" + id)));
+            Assert.Equal(NotFound, Error(await _api.Get("/api/Branch/User/" + id)));
         }
 
         [Fact]
         public async Task BranchesRefuseDuplicatesAndUnknowns()
         {
             var user = await Register("bv", "Branch V");
-            var id = Id(await Post("/api/Branch", new { name = "D" + _s }));
-            var other = Id(await Post("/api/Branch", new { name = "E" + _s }));
-            Assert.Equal("Tên đã bị trùng", Error(await Post("/api/Branch", new { name = "D" + _s })));
-            Assert.Equal("Tên đã bị trùng", Error(await Put("/api/Branch/" + other, new { name = "D" + _s })));
-            Data(await Put("/api/Branch/" + id, new { name = "D" + _s, description = "same name" }));
-            Data(await Post("/api/Branch/AddUser", new { userId = user, branchId = id }));
-            Assert.Equal("Người dùng đã thuộc chi nhánh", Error(await Post("/api/Branch/AddUser", new { userId = user, branchId = id })));
-            Assert.Equal("Người dùng không thuộc chi nhánh", Error(await Post("/api/Branch/RemoveUser", new { userId = user, branchId = other })));
-            Data(await Post("/api/Branch/RemoveUser", new { userId = user, branchId = id }));
+            var id = Id(await _api.Post("/api/Branch", new { name = "D" + _s }));
+            var other = Id(await _api.Post("/api/Branch", new { name = "E" + _s }));
+            Assert.Equal("Tên đã bị trùng", Error(await _api.Post("/api/Branch", new { name = "D" + _s })));
+            Assert.Equal("Tên đã bị trùng", Error(await _api.Put("/api/Branch/" + other, new { name = "D" + _s })));
+            Data(await _api.Put("/api/Branch/" + id, new { name = "D" + _s, description = "same name" }));
+            Data(await _api.Post("/api/Branch/AddUser", new { userId = user, branchId = id }));
+            Assert.Equal("Người dùng đã thuộc chi nhánh", Error(await _api.Post("/api/Branch/AddUser", new { userId = user, branchId = id })));
+            Assert.Equal("Người dùng không thuộc chi nhánh", Error(await _api.Post("/api/Branch/RemoveUser", new { userId = user, branchId = other })));
+            Data(await _api.Post("/api/Branch/RemoveUser", new { userId = user, branchId = id }));
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
-            Assert.Equal(NotFound, Error(await Put("/api/Branch/Toggle/000000000000000000000abc", null)));
-            Assert.Equal(NotFound, Error(await Post("/api/Branch/AddUser", new { userId = "000000000000000000000abc", branchId = id })));
+            Assert.Equal(NotFound, Error(await _api.Put("/api/Branch/Toggle/000000000000000000000abc", null)));
+            Assert.Equal(NotFound, Error(await _api.Post("/api/Branch/AddUser", new { userId = "000000000000000000000abc", branchId = id })));
         }
 
         [Fact]
         public async Task TechniciansSearchSortedAndRefuseDuplicates()
         {
-            var first = Id(await Post("/api/Technician", new { name = " T1" + _s + " ", phoneNo = "0911", hisCode = "K1" + _s }));
-            var second = Id(await Post("/api/Technician", new { name = "T2" + _s }));
-            Assert.Equal("Mã HIS đã bị trùng", Error(await Post("/api/Technician", new { name = "T3" + _s, hisCode = "K1" + _s })));
-            Assert.Equal("Tên đã bị trùng", Error(await Post("/api/Technician", new { name = "T1" + _s })));
-            Assert.Equal("Tên đã bị trùng", Error(await Put("/api/Technician/" + second, new { name = "T1" + _s })));
-            Assert.Equal("Mã HIS đã bị trùng", Error(await Put("/api/Technician/" + second, new { name = "T2" + _s, hisCode = "K1" + _s })));
-            Data(await Put("/api/Technician/" + second, new { name = "T0" + _s, hisCode = "K2" + _s }));
-            Assert.Equal(new[] { "T0" + _s, "T1" + _s }, Names(await Post("/api/Technician/Search", new { keyword = _s, skip = 0, take = 10, sortField = "Name", sortDir = "asc" }), "name"));
+            var first = Id(await _api.Post("/api/Technician", new { name = " T1" + _s + " ", phoneNo = "0911", hisCode = "K1" + _s }));
+            var second = Id(await _api.Post("/api/Technician", new { name = "T2" + _s }));
+            Assert.Equal("Mã HIS đã bị trùng", Error(await _api.Post("/api/Technician", new { name = "T3" + _s, hisCode = "K1" + _s })));
+            Assert.Equal("Tên đã bị trùng", Error(await _api.Post("/api/Technician", new { name = "T1" + _s })));
+            Assert.Equal("Tên đã bị trùng", Error(await _api.Put("/api/Technician/" + second, new { name = "T1" + _s })));
+            Assert.Equal("Mã HIS đã bị trùng", Error(await _api.Put("/api/Technician/" + second, new { name = "T2" + _s, hisCode = "K1" + _s })));
+            Data(await _api.Put("/api/Technician/" + second, new { name = "T0" + _s, hisCode = "K2" + _s }));
+            Assert.Equal(new[] { "T0" + _s, "T1" + _s }, Names(await _api.Post("/api/Technician/Search", new { keyword = _s, skip = 0, take = 10, sortField = "Name", sortDir = "asc" }), "name"));
 
-            Data(await Send(HttpMethod.Delete, "/api/Technician/" + first));
-            Assert.Equal(NotFound, Error(await Send(HttpMethod.Delete, "/api/Technician/" + first)));
-            Assert.Equal(new[] { "T0" + _s }, Names(await Post("/api/Technician/Search", new { keyword = _s, skip = 0, take = 10 }), "name"));
-            Assert.DoesNotContain(Data(await Get("/api/Technician")).EnumerateArray(), t => t.GetProperty("id").GetString() == first);
+            Data(await _api.Delete("/api/Technician/" + first));
+            Assert.Equal(NotFound, Error(await _api.Delete("/api/Technician/" + first)));
+            Assert.Equal(new[] { "T0" + _s }, Names(await _api.Post("/api/Technician/Search", new { keyword = _s, skip = 0, take = 10 }), "name"));
+            Assert.DoesNotContain(Data(await _api.Get("/api/Technician")).EnumerateArray(), t => t.GetProperty("id").GetString() == first);
         }
 
         [Fact]
         public async Task ConfigCommonInfoAndUploadCodes()
         {
-            var config = Data(await Get("/api/SystemConfig"));
+            var config = Data(await _api.Get("/api/SystemConfig"));
             var changed = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(config.GetRawText());
             changed["imageName"] = "logo" + _s;
             try
             {
-                Assert.Equal("logo" + _s, Data(await Post("/api/SystemConfig", changed)).GetProperty("imageName").GetString());
-                Assert.Equal("logo" + _s, Data(await Get("/api/SystemConfig")).GetProperty("imageName").GetString());
+                Assert.Equal("logo" + _s, Data(await _api.Post("/api/SystemConfig", changed)).GetProperty("imageName").GetString());
+                Assert.Equal("logo" + _s, Data(await _api.Get("/api/SystemConfig")).GetProperty("imageName").GetString());
             }
             finally
             {
-                Data(await Post("/api/SystemConfig", config));
+                Data(await _api.Post("/api/SystemConfig", config));
             }
-            Assert.True(Data(await Get("/api/SystemConfig/AppSettings")).GetProperty("allowOldCasestudyInNewDPS").GetBoolean());
+            Assert.True(Data(await _api.Get("/api/SystemConfig/AppSettings")).GetProperty("allowOldCasestudyInNewDPS").GetBoolean());
 
-            var titles = Data(await Get("/api/CommonInfo")).EnumerateArray().Select(t => t.GetProperty("title").GetString()).ToList();
+            var titles = Data(await _api.Get("/api/CommonInfo")).EnumerateArray().Select(t => t.GetProperty("title").GetString()).ToList();
             Assert.Equal(titles.OrderBy(t => t).ToList(), titles);
-            Assert.True(Guid.TryParse(Data(await Get("/api/CommonInfo/uuid")).GetString(), out _));
+            Assert.True(Guid.TryParse(Data(await _api.Get("/api/CommonInfo/uuid")).GetString(), out _));
 
-            var code = Data(await Get("/api/UploadToolCode")).GetString();
-            var saved = Data(await Post("/api/UploadToolCode", new { code })).GetString();
-            Assert.Equal(saved, Data(await Post("/api/UploadToolCode", new { code })).GetString());
-            Assert.NotEqual(code, Data(await Get("/api/UploadToolCode")).GetString());
+            var code = Data(await _api.Get("/api/UploadToolCode")).GetString();
+            var saved = Data(await _api.Post("/api/UploadToolCode", new { code })).GetString();
+            Assert.Equal(saved, Data(await _api.Post("/api/UploadToolCode", new { code })).GetString());
+            Assert.NotEqual(code, Data(await _api.Get("/api/UploadToolCode")).GetString());
         }
     }
 }

@@ -16,7 +16,9 @@ namespace DPS.Tests
     /// </summary>
     public class ApiFixture : WebApplicationFactory<Program>
     {
+        private const string Branch = "665000000000000000000301";
         private string _token;
+        private HttpClient _client;
 
         public async Task<HttpClient> SignedIn()
         {
@@ -34,6 +36,55 @@ namespace DPS.Tests
         {
             Assert.Equal(200, (int)response.StatusCode);
             return await response.Content.ReadFromJsonAsync<JsonElement>();
+        }
+
+        /// <summary>
+        /// Sends the body as JSON (or as is, when it is already content) with the given client, else
+        /// with one signed-in client kept for all tests, and reads the Result.
+        /// </summary>
+        public async Task<JsonElement> Send(HttpMethod method, string url, object body = null, HttpClient client = null)
+        {
+            if (client == null)
+            {
+                _client ??= await SignedIn();
+                client = _client;
+            }
+            var request = new HttpRequestMessage(method, url) { Content = body as HttpContent ?? (body == null ? null : JsonContent.Create(body)) };
+            return await Json(await client.SendAsync(request));
+        }
+
+        public Task<JsonElement> Get(string url, HttpClient client = null) => Send(HttpMethod.Get, url, null, client);
+        public Task<JsonElement> Post(string url, object body, HttpClient client = null) => Send(HttpMethod.Post, url, body, client);
+        public Task<JsonElement> Put(string url, object body, HttpClient client = null) => Send(HttpMethod.Put, url, body, client);
+        public Task<JsonElement> Delete(string url, HttpClient client = null) => Send(HttpMethod.Delete, url, null, client);
+
+        public static JsonElement Data(JsonElement result)
+        {
+            Assert.True(result.GetProperty("isValid").GetBoolean(), result.ToString());
+            return result.GetProperty("jsonData");
+        }
+
+        public static string Error(JsonElement result)
+        {
+            Assert.False(result.GetProperty("isValid").GetBoolean());
+            return result.GetProperty("errors")[0].GetProperty("errorMessage").GetString();
+        }
+
+        public static string Id(JsonElement result) => Data(result).GetProperty("id").GetString();
+
+        /// <summary>
+        /// A visit saved at the desk of the main branch for a new patient; returns the saved visit
+        /// (casestudy, patient, report). The report is left out unless given.
+        /// </summary>
+        public async Task<JsonElement> NewVisit(string patientCode, string patientsName, string patientsSex, int yob,
+            string visitCode = null, string specimensCode = null, object report = null)
+        {
+            return Data(await Post("/api/Visit/Save", new
+            {
+                CaseStudy = new { IsDirty = true, BranchId = Branch, VisitCode = visitCode, SpecimensCode = specimensCode },
+                Patient = new { IsDirty = true, PatientCode = patientCode, PatientsName = patientsName, PatientsSex = patientsSex, YOB = yob },
+                Report = report ?? new { IsDirty = false }
+            }));
         }
     }
 

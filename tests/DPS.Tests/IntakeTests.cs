@@ -9,6 +9,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Models;
 using Repository.IRepository;
 using Xunit;
+using static DPS.Tests.ApiFixture;
 
 namespace DPS.Tests
 {
@@ -25,11 +26,6 @@ namespace DPS.Tests
         public IntakeTests(ApiFixture api)
         {
             _api = api;
-        }
-
-        private static async Task<JsonElement> Post(HttpClient client, string url, object body)
-        {
-            return await ApiFixture.Json(await client.PostAsJsonAsync(url, body));
         }
 
         private static object Hl7(params string[] segments)
@@ -61,53 +57,51 @@ namespace DPS.Tests
         [Fact]
         public async Task PatientAddCheckCodeUpdateSearch()
         {
-            var client = await _api.SignedIn();
             var patient = new { PatientCode = "PC" + _s, PatientsName = "Nguyễn Văn " + _s, PatientsSex = "1", YOB = 1980, PhoneNo = "0912345678" };
-            var added = await Post(client, "/api/Patient/true", patient);
+            var added = await _api.Post("/api/Patient/true", patient);
             Assert.True(added.GetProperty("isValid").GetBoolean());
             Assert.Equal("NGUYEN VAN " + _s, added.GetProperty("jsonData").GetProperty("patientsUnsignedName").GetString());
             string id = added.GetProperty("jsonData").GetProperty("id").GetString();
 
-            var duplicate = await Post(client, "/api/Patient/true", new { PatientCode = "PC" + _s, PatientsName = "Khác", PatientsSex = "0", YOB = 1990 });
+            var duplicate = await _api.Post("/api/Patient/true", new { PatientCode = "PC" + _s, PatientsName = "Khác", PatientsSex = "0", YOB = 1990 });
             Assert.False(duplicate.GetProperty("isValid").GetBoolean());
             Assert.Equal("Mã bệnh nhân", duplicate.GetProperty("jsonData")[0].GetProperty("type").GetString());
-            var badPhone = await Post(client, "/api/Patient/false", new { PatientCode = "PX" + _s, PatientsName = "X", PatientsSex = "0", YOB = 1990, PhoneNo = "abc" });
-            Assert.Equal("Giá trị số điện thoại nhập vào chưa hợp lệ", badPhone.GetProperty("errors")[0].GetProperty("errorMessage").GetString());
+            var badPhone = await _api.Post("/api/Patient/false", new { PatientCode = "PX" + _s, PatientsName = "X", PatientsSex = "0", YOB = 1990, PhoneNo = "abc" });
+            Assert.Equal("Giá trị số điện thoại nhập vào chưa hợp lệ", Error(badPhone));
 
-            var updated = await ApiFixture.Json(await client.PutAsJsonAsync("/api/Patient/" + id, new { PatientCode = "PC" + _s, PatientsName = "Trần Thị " + _s, PatientsSex = "0", YOB = 1981 }));
+            var updated = await _api.Put("/api/Patient/" + id, new { PatientCode = "PC" + _s, PatientsName = "Trần Thị " + _s, PatientsSex = "0", YOB = 1981 });
             Assert.True(updated.GetProperty("isValid").GetBoolean());
-            var byCode = await ApiFixture.Json(await client.GetAsync("/api/Patient/Code/pc" + _s.ToLower()));
+            var byCode = await _api.Get("/api/Patient/Code/pc" + _s.ToLower());
             Assert.Equal("Trần Thị " + _s, byCode.GetProperty("jsonData").EnumerateArray().Single().GetProperty("patientsName").GetString());
-            var found = await Post(client, "/api/Patient/Search", new { Keyword = "tran thi " + _s.ToLower(), Take = 10, Skip = 0 });
+            var found = await _api.Post("/api/Patient/Search", new { Keyword = "tran thi " + _s.ToLower(), Take = 10, Skip = 0 });
             Assert.Equal(id, found.GetProperty("jsonData").EnumerateArray().Single().GetProperty("id").GetString());
-            var missing = await ApiFixture.Json(await client.PutAsJsonAsync("/api/Patient/000000000000000000000001", new { PatientCode = "P", PatientsName = "P", PatientsSex = "0", YOB = 1 }));
-            Assert.Equal("Không tìm thấy bệnh nhân", missing.GetProperty("errors")[0].GetProperty("errorMessage").GetString());
+            var missing = await _api.Put("/api/Patient/000000000000000000000001", new { PatientCode = "P", PatientsName = "P", PatientsSex = "0", YOB = 1 });
+            Assert.Equal("Không tìm thấy bệnh nhân", Error(missing));
         }
 
         [Fact]
         public async Task VisitSavesPatientCaseStudyAndReport()
         {
-            var client = await _api.SignedIn();
             object Visit(string branch) => new
             {
                 CaseStudy = new { IsDirty = true, BranchId = branch, VisitCode = "V" + _s, BodyPart = "Dạ dày" },
                 Patient = new { IsDirty = true, PatientCode = "VP" + _s, PatientsName = "Lê Văn " + _s, PatientsSex = "1", YOB = 1975 },
                 Report = new { IsDirty = true, Consultation = "Viêm dạ dày", State = 1 }
             };
-            var unknownBranch = await Post(client, "/api/Visit/Save", Visit("000000000000000000000001"));
-            Assert.Equal("Không tồn tại chi nhánh", unknownBranch.GetProperty("errors")[0].GetProperty("errorMessage").GetString());
+            var unknownBranch = await _api.Post("/api/Visit/Save", Visit("000000000000000000000001"));
+            Assert.Equal("Không tồn tại chi nhánh", Error(unknownBranch));
 
-            var saved = (await Post(client, "/api/Visit/Save", Visit(Branch))).GetProperty("jsonData");
+            var saved = (await _api.Post("/api/Visit/Save", Visit(Branch))).GetProperty("jsonData");
             var cs = saved.GetProperty("casestudy");
             Assert.Equal(saved.GetProperty("patient").GetProperty("id").GetString(), cs.GetProperty("patientId").GetString());
             Assert.Equal("Chi nhánh chính", cs.GetProperty("branchName").GetString());
             Assert.Equal("Viem da day", cs.GetProperty("conclusionUnsigned").GetString());
             Assert.Equal(cs.GetProperty("id").GetString(), saved.GetProperty("report").GetProperty("caseStudyId").GetString());
-            var byCode = await ApiFixture.Json(await client.GetAsync("/api/Patient/Code/VP" + _s));
+            var byCode = await _api.Get("/api/Patient/Code/VP" + _s);
             Assert.Equal("Viêm dạ dày", byCode.GetProperty("jsonData")[0].GetProperty("conclusion").GetString());
 
             // The same patient again without its id is a duplicate by name and year of birth.
-            var again = await Post(client, "/api/Visit/Save", Visit(Branch));
+            var again = await _api.Post("/api/Visit/Save", Visit(Branch));
             Assert.False(again.GetProperty("isValid").GetBoolean());
         }
 
@@ -127,19 +121,18 @@ namespace DPS.Tests
                 (first.ModalityName, first.ModalityDoctor, first.ClinicalDiagnosis, first.SourceHospital, first.ModalityTime.Value.ToLocalTime()));
             Assert.Equal("Polyp", second.ClinicalDiagnosis);
 
-            var adt = await Post(client, "/api/UpdatePatient", Hl7(Msh("ADT^A08"), "EVN|A08", Pid("Hoàng Sửa " + _s), "PV1|1|O|NGOAI^P305"));
+            var adt = await _api.Post("/api/UpdatePatient", Hl7(Msh("ADT^A08"), "EVN|A08", Pid("Hoàng Sửa " + _s), "PV1|1|O|NGOAI^P305"), client);
             Assert.Contains("MSA|AA|M" + _s, Ack(adt));
             Assert.Equal("Hoàng Sửa " + _s, ByObr("OBR2" + _s).PatientName);
-            var unknown = await Post(client, "/api/UpdatePatient", Hl7(Msh("ADT^A01"), "PID|1||X" + _s + "||X||19900101|F", "PV1|1|O"));
+            var unknown = await _api.Post("/api/UpdatePatient", Hl7(Msh("ADT^A01"), "PID|1||X" + _s + "||X||19900101|F", "PV1|1|O"), client);
             Assert.Contains("Không tìm thấy bệnh nhân có mã X" + _s, Ack(unknown));
 
-            var doctor = await _api.SignedIn();
-            string reportId = (await Post(doctor, "/api/Report", new { CaseStudyId = first.Id })).GetProperty("jsonData").GetProperty("id").GetString();
-            await Post(doctor, "/api/Report/ApproveReport/" + reportId, new { Consultation = "Tạm" });
-            var result = await Post(client, "/api/UpdateResult", Hl7(Msh("ORU^R01^ORU_R01"), "OBR|1|OBR1" + _s + "|" + reportId,
-                "PRT||||AI|BS001^John Doe", "PRT||||PI|BS001^John Doe", "OBX|1|CWE|22635-7^Mô tả vi thể^LN||Niêm mạc viêm \\T\\ phù nề", "OBX|2|CWE|34574-4^Hội chẩn^LN||Viêm mạn"));
+            string reportId = (await _api.Post("/api/Report", new { CaseStudyId = first.Id })).GetProperty("jsonData").GetProperty("id").GetString();
+            await _api.Post("/api/Report/ApproveReport/" + reportId, new { Consultation = "Tạm" });
+            var result = await _api.Post("/api/UpdateResult", Hl7(Msh("ORU^R01^ORU_R01"), "OBR|1|OBR1" + _s + "|" + reportId,
+                "PRT||||AI|BS001^John Doe", "PRT||||PI|BS001^John Doe", "OBX|1|CWE|22635-7^Mô tả vi thể^LN||Niêm mạc viêm \\T\\ phù nề", "OBX|2|CWE|34574-4^Hội chẩn^LN||Viêm mạn"), client);
             Assert.Contains("MSA|AA\rERR|||^0||^0||Cập nhật thành công", Ack(result.GetProperty("data")));
-            var report = (await ApiFixture.Json(await doctor.GetAsync("/api/Report/CaseStudy/" + first.Id))).GetProperty("jsonData")[0];
+            var report = (await _api.Get("/api/Report/CaseStudy/" + first.Id)).GetProperty("jsonData")[0];
             Assert.Equal(("Niêm mạc viêm & phù nề", "Viêm mạn"), (report.GetProperty("microbodyDescribe").GetString(), report.GetProperty("consultation").GetString()));
         }
 
@@ -160,40 +153,38 @@ namespace DPS.Tests
             Assert.Contains("MSA|AA", await Order(client, order));
             Assert.Equal(0, ByObr("OBR3" + _s).CsStatus);
 
-            var json = await Post(client, "/api/CaseStudyForHis/AddCS", new { Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString(), PatientId = "HIS-" + _s, PatientCode = "HJ" + _s, PatientName = "Json " + _s, PatientYOB = 1970, PatientSex = 1 });
-            var desk = await _api.SignedIn();
-            string patientId = (await ApiFixture.Json(await desk.GetAsync("/api/Patient/Code/HJ" + _s))).GetProperty("jsonData")[0].GetProperty("id").GetString();
+            var json = await _api.Post("/api/CaseStudyForHis/AddCS", new { Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString(), PatientId = "HIS-" + _s, PatientCode = "HJ" + _s, PatientName = "Json " + _s, PatientYOB = 1970, PatientSex = 1 }, client);
+            string patientId = (await _api.Get("/api/Patient/Code/HJ" + _s)).GetProperty("jsonData")[0].GetProperty("id").GetString();
             Assert.Equal(patientId, json.GetProperty("jsonData").GetProperty("patientId").GetString());
-            var hisPatient = await ApiFixture.Json(await desk.PutAsJsonAsync("/api/Patient/" + patientId, new { PatientCode = "HJ" + _s, PatientsName = "Sửa", PatientsSex = "0", YOB = 1970 }));
-            Assert.Equal("Không thể cập nhật bệnh nhân từ HIS", hisPatient.GetProperty("errors")[0].GetProperty("errorMessage").GetString());
-            var obr = await Post(client, "/api/CaseStudyOBRForHis/AddCS", new { Id = "OBRJ" + _s, PatientCode = "HJ" + _s, PatientName = "Json " + _s, PatientYOB = 1970, PatientSex = 1 });
+            var hisPatient = await _api.Put("/api/Patient/" + patientId, new { PatientCode = "HJ" + _s, PatientsName = "Sửa", PatientsSex = "0", YOB = 1970 });
+            Assert.Equal("Không thể cập nhật bệnh nhân từ HIS", Error(hisPatient));
+            var obr = await _api.Post("/api/CaseStudyOBRForHis/AddCS", new { Id = "OBRJ" + _s, PatientCode = "HJ" + _s, PatientName = "Json " + _s, PatientYOB = 1970, PatientSex = 1 }, client);
             Assert.Equal(json.GetProperty("jsonData").GetProperty("patientId").GetString(), obr.GetProperty("jsonData").GetProperty("patientId").GetString());
         }
 
         [Fact]
         public async Task ShareReadByTokenAndHeaderThenRevoke()
         {
-            var client = await _api.SignedIn();
             await Order(_api.CreateClient(), Msh("OMI^O23"), Pid("Chia Sẻ " + _s), "PV1|1|O", "ORC|NW|ORC5" + _s, "OBR|1|OBR5" + _s + "||^Sinh thiết|||20241112");
             string csId = ByObr("OBR5" + _s).Id;
-            var bad = await Post(client, "/api/SharedCasestudy", new { CasestudyId = csId, Time = 5 });
-            Assert.Equal("Tham số không hợp lệ", bad.GetProperty("errors")[0].GetProperty("errorMessage").GetString());
-            await Post(client, "/api/SharedCasestudy", new { CasestudyId = csId, Time = -1 });
-            var shared = await Post(client, "/api/SharedCasestudy", new { CasestudyId = csId, Time = 4, HideInfo = true });
+            var bad = await _api.Post("/api/SharedCasestudy", new { CasestudyId = csId, Time = 5 });
+            Assert.Equal("Tham số không hợp lệ", Error(bad));
+            await _api.Post("/api/SharedCasestudy", new { CasestudyId = csId, Time = -1 });
+            var shared = await _api.Post("/api/SharedCasestudy", new { CasestudyId = csId, Time = 4, HideInfo = true });
             string token = shared.GetProperty("jsonData").GetProperty("link").GetString().Split('/').Last();
-            Assert.Equal(2, (await ApiFixture.Json(await client.GetAsync("/api/SharedCasestudy/CaseStudy/" + csId))).GetProperty("jsonData").GetArrayLength());
+            Assert.Equal(2, (await _api.Get("/api/SharedCasestudy/CaseStudy/" + csId)).GetProperty("jsonData").GetArrayLength());
 
             var anonymous = _api.CreateClient();
-            var read = (await ApiFixture.Json(await anonymous.GetAsync("/api/SharedCasestudy/" + token))).GetProperty("jsonData");
+            var read = (await _api.Get("/api/SharedCasestudy/" + token, anonymous)).GetProperty("jsonData");
             Assert.Equal(("000000000000000000000000", 'C'), (read.GetProperty("patientId").GetString(), read.GetProperty("patientsName").GetString()[0]));
             Assert.DoesNotContain(_s, read.GetProperty("patientsName").GetString());
             Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Report/CaseStudy/" + csId)).StatusCode);
             anonymous.DefaultRequestHeaders.Add("ShareToken", token);
             Assert.Equal(200, (int)(await anonymous.GetAsync("/api/Report/CaseStudy/" + csId)).StatusCode);
 
-            var revoked = await ApiFixture.Json(await client.DeleteAsync("/api/SharedCasestudy/" + token));
+            var revoked = await _api.Delete("/api/SharedCasestudy/" + token);
             Assert.True(revoked.GetProperty("data").GetProperty("isValid").GetBoolean());
-            var check = await ApiFixture.Json(await anonymous.GetAsync("/api/SharedCasestudy/Check/" + token));
+            var check = await _api.Get("/api/SharedCasestudy/Check/" + token, anonymous);
             Assert.False(check.GetProperty("data").GetProperty("isValid").GetBoolean());
             Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Report/CaseStudy/" + csId)).StatusCode);
         }

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
 using Repository.IRepository;
 using Xunit;
+using static DPS.Tests.ApiFixture;
 
 namespace DPS.Tests
 {
@@ -20,44 +19,20 @@ namespace DPS.Tests
     {
         private readonly ApiFixture _api;
         private readonly string _suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
-        private HttpClient _client;
 
         public PapSmearTests(ApiFixture api)
         {
             _api = api;
         }
 
-        private async Task<JsonElement> Send(HttpMethod method, string url, object body = null)
-        {
-            _client ??= await _api.SignedIn();
-            var request = new HttpRequestMessage(method, url);
-            if (body != null)
-            {
-                request.Content = JsonContent.Create(body);
-            }
-            return await ApiFixture.Json(await _client.SendAsync(request));
-        }
-
-        private static string Id(JsonElement result) => result.GetProperty("jsonData").GetProperty("id").GetString();
-
-        private static string Error(JsonElement result) => result.GetProperty("errors")[0].GetProperty("errorMessage").GetString();
-
         private async Task<string> Group(string name) =>
-            Id(await Send(HttpMethod.Post, "/api/OTGroup", new { name = name + " " + _suffix, code = name + _suffix, singleOrMultichoice = true }));
+            Id(await _api.Post("/api/OTGroup", new { name = name + " " + _suffix, code = name + _suffix, singleOrMultichoice = true }));
 
         private async Task<string> Type(string name, string groupId, int dataType = 0, object dataSource = null) =>
-            Id(await Send(HttpMethod.Post, "/api/ObservationType", new { name = name + " " + _suffix, codeOT = name + _suffix, dataType, dataSource, otGroupId = groupId }));
+            Id(await _api.Post("/api/ObservationType", new { name = name + " " + _suffix, codeOT = name + _suffix, dataType, dataSource, otGroupId = groupId }));
 
-        private async Task<string> CaseStudy()
-        {
-            var visit = await Send(HttpMethod.Post, "/api/Visit/Save", new
-            {
-                caseStudy = new { branchId = "665000000000000000000301", isDirty = true },
-                patient = new { patientCode = "PS" + _suffix, patientsName = "Pap " + _suffix, patientsSex = "F", yob = 1985, isDirty = true },
-                report = new { isDirty = false }
-            });
-            return visit.GetProperty("jsonData").GetProperty("casestudy").GetProperty("id").GetString();
-        }
+        private async Task<string> CaseStudy() =>
+            (await _api.NewVisit("PS" + _suffix, "Pap " + _suffix, "F", 1985)).GetProperty("casestudy").GetProperty("id").GetString();
 
         private Dictionary<string, bool?> Stored(string caseStudyId, params string[] otIds)
         {
@@ -75,7 +50,7 @@ namespace DPS.Tests
             var a1 = await Type("PA1", groupA);
             var a2 = await Type("PA2", groupA);
             var b1 = await Type("PB1", groupB);
-            Assert.True((await Send(HttpMethod.Post, "/api/PapSmearConfig", new
+            Assert.True((await _api.Post("/api/PapSmearConfig", new
             {
                 otGroupConfigs = new[] { new { otId = groupA, direction = "left" }, new { otId = groupB, direction = "right" } }
             })).GetProperty("isValid").GetBoolean());
@@ -83,7 +58,7 @@ namespace DPS.Tests
 
             foreach (var (conclusion, valueA2, valueB1) in new[] { ("KL1", true, false), ("KL2", false, true) })
             {
-                var saved = await Send(HttpMethod.Post, "/api/PapSmear", new
+                var saved = await _api.Post("/api/PapSmear", new
                 {
                     casestudyId = caseStudyId,
                     conclusion,
@@ -91,7 +66,7 @@ namespace DPS.Tests
                 });
                 Assert.True(saved.GetProperty("isValid").GetBoolean());
 
-                var report = (await Send(HttpMethod.Get, "/api/PapSmear/" + caseStudyId)).GetProperty("jsonData");
+                var report = (await _api.Get("/api/PapSmear/" + caseStudyId)).GetProperty("jsonData");
                 Assert.Equal(conclusion, report.GetProperty("conclusion").GetString());
                 var items = report.GetProperty("otItems").EnumerateArray().ToDictionary(t => t.GetProperty("id").GetString());
                 Assert.Equal(valueA2, items[a2].GetProperty("valueBoolean").GetBoolean());
@@ -103,7 +78,7 @@ namespace DPS.Tests
                 Assert.Equal(valueB1, stored[groupB]);
             }
 
-            Assert.Equal("Không tìm thấy dữ liệu", Error(await Send(HttpMethod.Post, "/api/PapSmear", new { casestudyId = "6b1ee1269153aaf616f70000", observations = new object[0] })));
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Post("/api/PapSmear", new { casestudyId = "6b1ee1269153aaf616f70000", observations = new object[0] })));
         }
 
         [Fact]
@@ -112,16 +87,16 @@ namespace DPS.Tests
             var group = await Group("TA");
             var other = await Group("TX");
             var type = await Type("TA1", group);
-            await Send(HttpMethod.Post, "/api/PapSmearConfig", new { otGroupConfigs = new[] { new { otId = group, direction = "left" } } });
+            await _api.Post("/api/PapSmearConfig", new { otGroupConfigs = new[] { new { otId = group, direction = "left" } } });
 
             var severity = new { id = "000000000000000000000000", name = "Nang " + _suffix, otIds = new[] { type }, @operator = 0, colorBg = "#f00", colorText = "#fff" };
-            var config = (await Send(HttpMethod.Post, "/api/PapSmearConfig/Severity", severity)).GetProperty("jsonData");
+            var config = (await _api.Post("/api/PapSmearConfig/Severity", severity)).GetProperty("jsonData");
             var severityId = config.GetProperty("severities").EnumerateArray().Last().GetProperty("id").GetString();
-            config = (await Send(HttpMethod.Post, "/api/PapSmearConfig/Severity", severity with { id = severityId, name = "Nhe " + _suffix })).GetProperty("jsonData");
+            config = (await _api.Post("/api/PapSmearConfig/Severity", severity with { id = severityId, name = "Nhe " + _suffix })).GetProperty("jsonData");
             Assert.Equal("Nhe " + _suffix, config.GetProperty("severities").EnumerateArray().Single(t => t.GetProperty("id").GetString() == severityId).GetProperty("name").GetString());
-            Assert.Equal("Không tồn tại mức độ nghiêm trọng", Error(await Send(HttpMethod.Post, "/api/PapSmearConfig/Severity", severity with { id = "6b1ee1439153aaf616f70000" })));
-            Assert.Equal("Không tồn tại OT", Error(await Send(HttpMethod.Post, "/api/PapSmearConfig/Severity", severity with { otIds = new[] { type, "6b1ee1439153aaf616f70000" } })));
-            var info = (await Send(HttpMethod.Get, "/api/PapSmearConfig/Info")).GetProperty("jsonData");
+            Assert.Equal("Không tồn tại mức độ nghiêm trọng", Error(await _api.Post("/api/PapSmearConfig/Severity", severity with { id = "6b1ee1439153aaf616f70000" })));
+            Assert.Equal("Không tồn tại OT", Error(await _api.Post("/api/PapSmearConfig/Severity", severity with { otIds = new[] { type, "6b1ee1439153aaf616f70000" } })));
+            var info = (await _api.Get("/api/PapSmearConfig/Info")).GetProperty("jsonData");
             Assert.Contains(info.GetProperty("severities").EnumerateArray(), t => t.GetProperty("id").GetString() == type);
             Assert.Equal(group, info.GetProperty("otGroupConfigs")[0].GetProperty("id").GetString());
 
@@ -130,44 +105,44 @@ namespace DPS.Tests
                 name = name + _suffix, code = name + _suffix, conclusion = "KL",
                 papSmearOTGroupRequests = new[] { new { otGroupId = groupId, otTemplateRequests = new[] { new { otId = type, valueBoolean = true } } } }
             };
-            Assert.True((await Send(HttpMethod.Post, "/api/PapSmearTemplate", Template("T1", group))).GetProperty("isValid").GetBoolean());
-            Assert.Equal("Tên đã tồn tại", Error(await Send(HttpMethod.Post, "/api/PapSmearTemplate", Template("T1", group))));
-            Assert.Equal("OTGroup bạn chọn chưa được cấu hình", Error(await Send(HttpMethod.Post, "/api/PapSmearTemplate", Template("T2", other))));
+            Assert.True((await _api.Post("/api/PapSmearTemplate", Template("T1", group))).GetProperty("isValid").GetBoolean());
+            Assert.Equal("Tên đã tồn tại", Error(await _api.Post("/api/PapSmearTemplate", Template("T1", group))));
+            Assert.Equal("OTGroup bạn chọn chưa được cấu hình", Error(await _api.Post("/api/PapSmearTemplate", Template("T2", other))));
 
-            var found = (await Send(HttpMethod.Post, "/api/PapSmearTemplate/Search", new { keyword = "t1" + _suffix })).GetProperty("jsonData").GetProperty("data");
+            var found = (await _api.Post("/api/PapSmearTemplate/Search", new { keyword = "t1" + _suffix })).GetProperty("jsonData").GetProperty("data");
             var templateId = found[0].GetProperty("id").GetString();
-            Assert.True((await Send(HttpMethod.Put, "/api/PapSmearTemplate/" + templateId, Template("T1", other))).GetProperty("isValid").GetBoolean());
-            var groups = (await Send(HttpMethod.Get, "/api/PapSmearTemplate/" + templateId)).GetProperty("jsonData").GetProperty("papSmearOTGroups");
+            Assert.True((await _api.Put("/api/PapSmearTemplate/" + templateId, Template("T1", other))).GetProperty("isValid").GetBoolean());
+            var groups = (await _api.Get("/api/PapSmearTemplate/" + templateId)).GetProperty("jsonData").GetProperty("papSmearOTGroups");
             Assert.Equal(other, groups.EnumerateArray().Single().GetProperty("otGroupId").GetString());
 
-            await Send(HttpMethod.Delete, "/api/PapSmearTemplate/" + templateId);
-            Assert.Equal("Không tồn tại mẫu", Error(await Send(HttpMethod.Get, "/api/PapSmearTemplate/" + templateId)));
+            await _api.Delete("/api/PapSmearTemplate/" + templateId);
+            Assert.Equal("Không tồn tại mẫu", Error(await _api.Get("/api/PapSmearTemplate/" + templateId)));
         }
 
         [Fact]
         public async Task FormsAndObservationsOfACase()
         {
             var group = await Group("FA");
-            var groupType = (await Send(HttpMethod.Post, "/api/ObservationType/Search?all=true", new { keyword = "FA" + _suffix })).GetProperty("jsonData");
+            var groupType = (await _api.Post("/api/ObservationType/Search?all=true", new { keyword = "FA" + _suffix })).GetProperty("jsonData");
             Assert.True(groupType.GetProperty("data")[0].GetProperty("isOTGroup").GetBoolean());
-            Assert.Equal(0, (await Send(HttpMethod.Post, "/api/ObservationType/Search", new { keyword = "FA" + _suffix })).GetProperty("jsonData").GetProperty("total").GetInt32());
-            Assert.Equal("Kiểu dữ liệu lựa chọn cần có giá trị", Error(await Send(HttpMethod.Post, "/api/ObservationType", new { name = "F0" + _suffix, codeOT = "F0" + _suffix, dataType = 1 })));
+            Assert.Equal(0, (await _api.Post("/api/ObservationType/Search", new { keyword = "FA" + _suffix })).GetProperty("jsonData").GetProperty("total").GetInt32());
+            Assert.Equal("Kiểu dữ liệu lựa chọn cần có giá trị", Error(await _api.Post("/api/ObservationType", new { name = "F0" + _suffix, codeOT = "F0" + _suffix, dataType = 1 })));
             var choice = await Type("FA1", group, 1, new[] { new { id = "1", text = "Co" } });
             var text = await Type("FA2", null);
 
             var form = new { name = "Phiếu " + _suffix, formType = 0, otIds = new[] { choice, text } };
-            var formId = Id(await Send(HttpMethod.Post, "/api/Form", form));
-            Assert.Equal("Tên mẫu in đã tồn tại", Error(await Send(HttpMethod.Post, "/api/Form", form)));
-            Assert.Equal("Danh sách observation type k hợp lệ", Error(await Send(HttpMethod.Post, "/api/Form", form with { name = "Other " + _suffix, otIds = new[] { choice, "6b1ee1439153aaf616f70000" } })));
-            var detail = (await Send(HttpMethod.Get, "/api/Form/" + formId)).GetProperty("jsonData");
+            var formId = Id(await _api.Post("/api/Form", form));
+            Assert.Equal("Tên mẫu in đã tồn tại", Error(await _api.Post("/api/Form", form)));
+            Assert.Equal("Danh sách observation type k hợp lệ", Error(await _api.Post("/api/Form", form with { name = "Other " + _suffix, otIds = new[] { choice, "6b1ee1439153aaf616f70000" } })));
+            var detail = (await _api.Get("/api/Form/" + formId)).GetProperty("jsonData");
             Assert.Equal(2, detail.GetProperty("observationTypes").GetArrayLength());
-            var list = (await Send(HttpMethod.Post, "/api/Form/Search", new { keyword = "phieu " + _suffix, formType = 0 })).GetProperty("jsonData");
+            var list = (await _api.Post("/api/Form/Search", new { keyword = "phieu " + _suffix, formType = 0 })).GetProperty("jsonData");
             Assert.Equal(formId, list.GetProperty("data")[0].GetProperty("id").GetString());
 
             var caseStudyId = await CaseStudy();
             foreach (var value in new[] { "a", "b" })
             {
-                Assert.True((await Send(HttpMethod.Post, "/api/Observation/Multi", new
+                Assert.True((await _api.Post("/api/Observation/Multi", new
                 {
                     casestudyId = caseStudyId,
                     observations = new object[] { new { otId = choice, valueSelections = new[] { "1" } }, new { otId = text, valueString = value } }
@@ -178,25 +153,25 @@ namespace DPS.Tests
             Assert.Equal(2, stored.Count);
             Assert.Equal("b", stored.Single(t => t.OTId == text).ValueString);
 
-            await Send(HttpMethod.Delete, "/api/Form/" + formId);
-            Assert.Equal("Không tìm thấy dữ liệu", Error(await Send(HttpMethod.Delete, "/api/Form/" + formId)));
+            await _api.Delete("/api/Form/" + formId);
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/Form/" + formId)));
         }
 
         [Fact]
         public async Task GroupUpdateAndMigrationKeepTheirObservationType()
         {
             var groupId = await Group("GA");
-            Assert.Equal("Tên đã bị trùng", Error(await Send(HttpMethod.Post, "/api/OTGroup", new { name = " GA " + _suffix + " ", code = "GZ" + _suffix })));
-            await Send(HttpMethod.Put, "/api/OTGroup/" + groupId, new { name = "GB " + _suffix, code = "GB" + _suffix });
+            Assert.Equal("Tên đã bị trùng", Error(await _api.Post("/api/OTGroup", new { name = " GA " + _suffix + " ", code = "GZ" + _suffix })));
+            await _api.Put("/api/OTGroup/" + groupId, new { name = "GB " + _suffix, code = "GB" + _suffix });
 
             var missing = new OTGroup { Name = "GM " + _suffix, Code = "GM" + _suffix };
             using (var scope = _api.Services.CreateScope())
             {
                 scope.ServiceProvider.GetRequiredService<IOTGroupRepository>().Add(missing);
             }
-            await Send(HttpMethod.Get, "/api/OTGroup/MigrateOTGroup");
+            await _api.Get("/api/OTGroup/MigrateOTGroup");
 
-            var types = (await Send(HttpMethod.Post, "/api/ObservationType/Search?all=true", new { keyword = _suffix })).GetProperty("jsonData").GetProperty("data");
+            var types = (await _api.Post("/api/ObservationType/Search?all=true", new { keyword = _suffix })).GetProperty("jsonData").GetProperty("data");
             var byId = types.EnumerateArray().ToDictionary(t => t.GetProperty("id").GetString(), t => t.GetProperty("codeOT").GetString());
             Assert.Equal("GB" + _suffix, byId[groupId]);
             Assert.Equal("GM" + _suffix, byId[missing.Id]);

@@ -16,6 +16,7 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using Repository;
 using Xunit;
+using static DPS.Tests.ApiFixture;
 
 namespace DPS.Tests
 {
@@ -35,30 +36,10 @@ namespace DPS.Tests
 
         private static string Unique() => ObjectId.GenerateNewId().ToString().Substring(14);
 
-        private static async Task<JsonElement> Data(Task<HttpResponseMessage> call)
-        {
-            var json = await ApiFixture.Json(await call);
-            Assert.True(json.GetProperty("isValid").GetBoolean(), json.ToString());
-            return json.GetProperty("jsonData");
-        }
-
-        private static async Task<string> Error(Task<HttpResponseMessage> call)
-        {
-            var json = await ApiFixture.Json(await call);
-            Assert.False(json.GetProperty("isValid").GetBoolean());
-            return json.GetProperty("errors")[0].GetProperty("errorMessage").GetString();
-        }
-
-        private static async Task<string> NewCaseStudy(HttpClient client)
+        private async Task<string> NewCaseStudy()
         {
             var u = Unique();
-            var data = await Data(client.PostAsJsonAsync("/api/Visit/Save", new
-            {
-                CaseStudy = new { BranchId = "665000000000000000000301", IsDirty = true, VisitCode = "V" + u },
-                Patient = new { PatientCode = "P" + u, PatientsName = "Review " + u, PatientsSex = "1", YOB = 1980, IsDirty = true },
-                Report = new { IsDirty = false }
-            }));
-            return data.GetProperty("casestudy").GetProperty("id").GetString();
+            return (await _api.NewVisit("P" + u, "Review " + u, "1", 1980, visitCode: "V" + u)).GetProperty("casestudy").GetProperty("id").GetString();
         }
 
         private string NewSlide(string caseStudyId, int? width = 2000)
@@ -78,31 +59,30 @@ namespace DPS.Tests
         [Fact]
         public async Task AnnotationsAreSavedSyncedByUuidAndLogged()
         {
-            var client = await _api.SignedIn();
-            var slideId = NewSlide(await NewCaseStudy(client));
+            var slideId = NewSlide(await NewCaseStudy());
 
-            var a = await Data(client.PostAsJsonAsync("/api/Annotation/Save", Polygon(slideId, "a", 2, 5, 7, 1)));
+            var a = Data(await _api.Post("/api/Annotation/Save", Polygon(slideId, "a", 2, 5, 7, 1)));
             Assert.Equal(7, a.GetProperty("maxX").GetDouble());
-            var again = await Data(client.PostAsJsonAsync("/api/Annotation/Save", Polygon(slideId, "a", 20, 50, 70, 10)));
+            var again = Data(await _api.Post("/api/Annotation/Save", Polygon(slideId, "a", 20, 50, 70, 10)));
             Assert.Equal(a.GetProperty("id").GetString(), again.GetProperty("id").GetString());
 
             var list = JsonSerializer.Serialize(new[] { Polygon(slideId, "b", 100, 100, 120, 130) });
-            await Data(client.PostAsJsonAsync("/api/Annotation/UpdateBySlide", new { slideId, listAnnotation = list }));
-            var stored = await Data(client.GetAsync("/api/Annotation/Slide/" + slideId));
+            Data(await _api.Post("/api/Annotation/UpdateBySlide", new { slideId, listAnnotation = list }));
+            var stored = Data(await _api.Get("/api/Annotation/Slide/" + slideId));
             var b = Assert.Single(stored.EnumerateArray());
             Assert.Equal("b", b.GetProperty("uuid").GetString());
             Assert.Equal(130, b.GetProperty("maxY").GetDouble());
 
-            var hits = await Data(client.PostAsJsonAsync("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 0, MinY = 0, MaxX = 99, MaxY = 99 }));
+            var hits = Data(await _api.Post("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 0, MinY = 0, MaxX = 99, MaxY = 99 }));
             Assert.Empty(hits.EnumerateArray());
-            hits = await Data(client.PostAsJsonAsync("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 110, MinY = 0, MaxX = 200, MaxY = 101 }));
+            hits = Data(await _api.Post("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 110, MinY = 0, MaxX = 200, MaxY = 101 }));
             Assert.Single(hits.EnumerateArray());
 
-            await Data(client.DeleteAsync("/api/Annotation/" + b.GetProperty("id").GetString()));
-            Assert.Empty((await Data(client.GetAsync("/api/Annotation/Slide/" + slideId))).EnumerateArray());
-            Assert.Equal("Không tìm thấy dữ liệu", await Error(client.DeleteAsync("/api/Annotation/" + b.GetProperty("id").GetString())));
+            Data(await _api.Delete("/api/Annotation/" + b.GetProperty("id").GetString()));
+            Assert.Empty(Data(await _api.Get("/api/Annotation/Slide/" + slideId)).EnumerateArray());
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/Annotation/" + b.GetProperty("id").GetString())));
 
-            var logs = await Data(client.GetAsync("/api/Log/Annotation/" + slideId));
+            var logs = Data(await _api.Get("/api/Log/Annotation/" + slideId));
             Assert.Equal(new[] { "Xóa annotation", "Cập nhật annotation", "Cập nhật annotation", "Tạo annotation" },
                 logs.EnumerateArray().Select(l => l.GetProperty("info").GetString()));
             Assert.Equal(a.GetProperty("id").GetString(), logs[3].GetProperty("annotationId").GetString());
@@ -112,7 +92,7 @@ namespace DPS.Tests
         public async Task UploadScalesAsapPolygonsToTheSlideAndExportWritesThemBack()
         {
             var client = await _api.SignedIn();
-            var caseStudyId = await NewCaseStudy(client);
+            var caseStudyId = await NewCaseStudy();
             var slideId = NewSlide(caseStudyId);
             const string xml = "<ASAP_Annotations><Annotations><Annotation Name=\"U\" Color=\"#F4FA58\"><Coordinates>"
                 + "<Coordinate Order=\"0\" X=\"200\" Y=\"100\" /><Coordinate Order=\"1\" X=\"400.5\" Y=\"300\" /></Coordinates></Annotation></Annotations></ASAP_Annotations>";
@@ -122,11 +102,11 @@ namespace DPS.Tests
                 { new ByteArrayContent(Encoding.UTF8.GetBytes(xml)), "FormFile", "a.xml" }
             };
 
-            Assert.Equal(1, (await Data(client.PostAsync("/api/Annotation/Upload", Form(slideId)))).GetInt32());
-            var anno = (await Data(client.GetAsync("/api/Annotation/Slide/" + slideId)))[0];
+            Assert.Equal(1, Data(await _api.Post("/api/Annotation/Upload", Form(slideId))).GetInt32());
+            var anno = Data(await _api.Get("/api/Annotation/Slide/" + slideId))[0];
             Assert.Equal(200.25, anno.GetProperty("maxX").GetDouble());
             Assert.Equal(50, anno.GetProperty("minY").GetDouble());
-            Assert.Equal("Slide không hợp lệ", await Error(client.PostAsync("/api/Annotation/Upload", Form(NewSlide(caseStudyId, null)))));
+            Assert.Equal("Slide không hợp lệ", Error(await _api.Post("/api/Annotation/Upload", Form(NewSlide(caseStudyId, null)))));
 
             var file = await client.PostAsJsonAsync("/api/Annotation/Export", new { SlideId = slideId });
             var export = await file.Content.ReadAsStringAsync();
@@ -138,7 +118,7 @@ namespace DPS.Tests
         public async Task KeyImageFilesAreServedFromTheFileDirectory()
         {
             var client = await _api.SignedIn();
-            var caseStudyId = await NewCaseStudy(client);
+            var caseStudyId = await NewCaseStudy();
             var slideId = NewSlide(caseStudyId);
             var key = new KeyImages { Title = "K" + Unique(), SlideId = slideId, CasestudyId = caseStudyId, x = 100, y = 100, w = 50 };
             key.SetNewId();
@@ -159,54 +139,52 @@ namespace DPS.Tests
             Assert.Equal("jpg", await client.GetStringAsync("/api/KeyImage/Image/" + key.Id));
             Assert.Equal("jpg_big", await client.GetStringAsync("/api/KeyImage/BigImage/" + key.Id));
             Assert.Equal("jpg_clean2x", await client.GetStringAsync("/api/KeyImage/CleanImage/" + key.Id));
-            var found = await Data(client.PostAsJsonAsync("/api/KeyImage/ImageTitle", new { title = key.Title }));
+            var found = Data(await _api.Post("/api/KeyImage/ImageTitle", new { title = key.Title }));
             Assert.Equal(key.Id, Assert.Single(found.EnumerateArray()).GetProperty("id").GetString());
 
-            await Data(client.DeleteAsync("/api/KeyImage/" + key.Id));
-            Assert.Empty((await Data(client.GetAsync("/api/KeyImage/Casestudy/" + caseStudyId))).EnumerateArray());
-            Assert.Equal("Xóa Key Image", (await Data(client.GetAsync("/api/Log/Casestudy/" + caseStudyId)))[0].GetProperty("info").GetString());
+            Data(await _api.Delete("/api/KeyImage/" + key.Id));
+            Assert.Empty(Data(await _api.Get("/api/KeyImage/Casestudy/" + caseStudyId)).EnumerateArray());
+            Assert.Equal("Xóa Key Image", Data(await _api.Get("/api/Log/Casestudy/" + caseStudyId))[0].GetProperty("info").GetString());
         }
 
         [Fact]
         public async Task ReportIsLockedWhileReadApprovedIntoTheConclusionAndUnapproved()
         {
-            var client = await _api.SignedIn();
-            var caseStudyId = await NewCaseStudy(client);
-            var id = (await Data(client.PostAsJsonAsync("/api/Report", new { CaseStudyId = caseStudyId, Consultation = "c" }))).GetProperty("id").GetString();
+            var caseStudyId = await NewCaseStudy();
+            var id = Data(await _api.Post("/api/Report", new { CaseStudyId = caseStudyId, Consultation = "c" })).GetProperty("id").GetString();
 
-            var saved = await Data(client.PostAsJsonAsync("/api/Report/Read/" + id, new { Diagnose = "<p>Carcinoma</p>" }));
+            var saved = Data(await _api.Post("/api/Report/Read/" + id, new { Diagnose = "<p>Carcinoma</p>" }));
             Assert.Equal(2, saved.GetProperty("state").GetInt32());
-            Assert.Equal(1, (await Data(client.GetAsync("/api/Report/Check/" + id))).GetInt32());
-            await Data(client.GetAsync("/api/Report/Reading/" + id));
-            Assert.Equal("Báo cáo đang được BS jdoe chỉnh sửa.", await Error(client.GetAsync("/api/Report/Approving/" + id)));
-            Assert.Equal(2, (await Data(client.GetAsync("/api/Report/Discard/" + id))).GetProperty("state").GetInt32());
+            Assert.Equal(1, Data(await _api.Get("/api/Report/Check/" + id)).GetInt32());
+            Data(await _api.Get("/api/Report/Reading/" + id));
+            Assert.Equal("Báo cáo đang được BS jdoe chỉnh sửa.", Error(await _api.Get("/api/Report/Approving/" + id)));
+            Assert.Equal(2, Data(await _api.Get("/api/Report/Discard/" + id)).GetProperty("state").GetInt32());
 
-            await Data(client.GetAsync("/api/Report/Approving/" + id));
-            var approved = await Data(client.PostAsJsonAsync("/api/Report/ApproveReport/" + id, new { Diagnose = "<p>Carcinoma</p>", MicrobodyDescribe = "m" }));
+            Data(await _api.Get("/api/Report/Approving/" + id));
+            var approved = Data(await _api.Post("/api/Report/ApproveReport/" + id, new { Diagnose = "<p>Carcinoma</p>", MicrobodyDescribe = "m" }));
             Assert.Equal(4, approved.GetProperty("state").GetInt32());
-            Assert.Equal("Báo cáo đã duyệt", await Error(client.PostAsJsonAsync("/api/Report/ApproveReport/" + id, new { })));
-            var log = (await Data(client.GetAsync("/api/Log/Report/" + id)))[0];
+            Assert.Equal("Báo cáo đã duyệt", Error(await _api.Post("/api/Report/ApproveReport/" + id, new { })));
+            var log = Data(await _api.Get("/api/Log/Report/" + id))[0];
             Assert.Equal("Duyệt báo cáo", log.GetProperty("info").GetString());
             Assert.Equal("m", log.GetProperty("microbodyDescribe").GetString());
             Assert.Equal("Carcinoma; ", CaseStudy(caseStudyId).Conclusion);
 
-            Assert.Equal(2, (await Data(client.GetAsync("/api/Report/UnApprove/" + id))).GetProperty("state").GetInt32());
+            Assert.Equal(2, Data(await _api.Get("/api/Report/UnApprove/" + id)).GetProperty("state").GetInt32());
             Assert.Equal("", CaseStudy(caseStudyId).Conclusion);
-            Assert.Equal("Không tồn tại báo cáo", await Error(client.GetAsync("/api/Report/UnApprove/" + ObjectId.GenerateNewId())));
+            Assert.Equal("Không tồn tại báo cáo", Error(await _api.Get("/api/Report/UnApprove/" + ObjectId.GenerateNewId())));
         }
 
         [Fact]
         public async Task DraftIsStoredAndANeverSavedReportIsDeletedOnDiscard()
         {
-            var client = await _api.SignedIn();
-            var caseStudyId = await NewCaseStudy(client);
-            var id = (await Data(client.PostAsJsonAsync("/api/Report", new { CaseStudyId = caseStudyId }))).GetProperty("id").GetString();
+            var caseStudyId = await NewCaseStudy();
+            var id = Data(await _api.Post("/api/Report", new { CaseStudyId = caseStudyId })).GetProperty("id").GetString();
 
-            await Data(client.PutAsJsonAsync("/api/DraftReport/Report/" + id, new { Diagnose = "draft" }));
-            Assert.Equal("draft", (await Data(client.GetAsync("/api/DraftReport/" + id))).GetProperty("diagnose").GetString());
+            Data(await _api.Put("/api/DraftReport/Report/" + id, new { Diagnose = "draft" }));
+            Assert.Equal("draft", Data(await _api.Get("/api/DraftReport/" + id)).GetProperty("diagnose").GetString());
 
-            await Data(client.GetAsync("/api/Report/Discard/" + id));
-            Assert.Empty((await Data(client.GetAsync("/api/Report/CaseStudy/" + caseStudyId))).EnumerateArray());
+            Data(await _api.Get("/api/Report/Discard/" + id));
+            Assert.Empty(Data(await _api.Get("/api/Report/CaseStudy/" + caseStudyId)).EnumerateArray());
             Assert.Equal(0, CaseStudy(caseStudyId).State);
         }
 
@@ -215,10 +193,10 @@ namespace DPS.Tests
         {
             var client = await _api.SignedIn();
             var obr = "OBR" + Unique();
-            var caseStudyId = (await Data(client.PostAsJsonAsync("/api/CaseStudyOBRForHis/AddCS", new
+            var caseStudyId = Data(await _api.Post("/api/CaseStudyOBRForHis/AddCS", new
             {
                 Id = obr, PatientCode = "H" + obr, PatientName = "His " + obr, PatientYOB = 1975, PatientSex = 0, SystemCode = "HIS"
-            }))).GetProperty("id").GetString();
+            })).GetProperty("id").GetString();
 
             // The HIS: it hands the message to this API's own receiving side and answers its ACK.
             var tcp = new TcpListener(IPAddress.Loopback, 0);
@@ -248,8 +226,8 @@ namespace DPS.Tests
             })));
             var hisClient = withHis.CreateClient();
             hisClient.DefaultRequestHeaders.Authorization = client.DefaultRequestHeaders.Authorization;
-            var id = (await Data(hisClient.PostAsJsonAsync("/api/Report", new { CaseStudyId = caseStudyId }))).GetProperty("id").GetString();
-            await Data(hisClient.PostAsJsonAsync("/api/Report/ApproveReport/" + id, new { Diagnose = "d", MicrobodyDescribe = "<p>a &amp; b</p>" }));
+            var id = Data(await _api.Post("/api/Report", new { CaseStudyId = caseStudyId }, hisClient)).GetProperty("id").GetString();
+            Data(await _api.Post("/api/Report/ApproveReport/" + id, new { Diagnose = "d", MicrobodyDescribe = "<p>a &amp; b</p>" }, hisClient));
             await answered.WaitAsync(TimeSpan.FromSeconds(10));
 
             Assert.StartsWith("MSH|^~\\&|DPS|", oru);

@@ -19,10 +19,8 @@ namespace DPS.Tests
         {
             Assert.Equal(401, (int)(await _api.CreateClient().GetAsync("/api/Role")).StatusCode);
 
-            var client = await _api.SignedIn();
-            var roles = await ApiFixture.Json(await client.GetAsync("/api/Role"));
-            Assert.True(roles.GetProperty("isValid").GetBoolean());
-            Assert.Contains(roles.GetProperty("jsonData").EnumerateArray(), r => r.GetProperty("name").GetString() == "admin");
+            var roles = ApiFixture.Data(await _api.Get("/api/Role"));
+            Assert.Contains(roles.EnumerateArray(), r => r.GetProperty("name").GetString() == "admin");
         }
     }
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -12,6 +11,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Models;
 using Repository.IRepository;
 using Xunit;
+using static DPS.Tests.ApiFixture;
 
 namespace DPS.Tests
 {
@@ -31,12 +31,6 @@ namespace DPS.Tests
             return items.EnumerateArray().First(t => t.GetProperty(key).GetString() == name);
         }
 
-        private static string Error(JsonElement result)
-        {
-            Assert.False(result.GetProperty("isValid").GetBoolean());
-            return result.GetProperty("errors")[0].GetProperty("errorMessage").GetString();
-        }
-
         private T Service<T>()
         {
             return _api.Services.CreateScope().ServiceProvider.GetRequiredService<T>();
@@ -50,18 +44,18 @@ namespace DPS.Tests
             var started = DateTime.Now.AddSeconds(-1);
             var json = "[{\"TemplateName\":\"BP " + _s + "\",\"Child\":[{\"TemplateName\":\"A " + _s + "\",\"Code\":\"A-" + _s + "\",\"Diagnose\":\"d\",\"Child\":[]}]}]";
             var form = new MultipartFormDataContent { { new StringContent(json), "files", "t" + _s + ".json" } };
-            var tree = (await ApiFixture.Json(await client.PostAsync("/api/Template/Import", form))).GetProperty("jsonData");
+            var tree = (await _api.Post("/api/Template/Import", form)).GetProperty("jsonData");
             var bp = Find(tree, "BP " + _s);
             var a = Find(bp.GetProperty("child"), "A " + _s).GetProperty("templateId").GetString();
             var bpId = bp.GetProperty("templateId").GetString();
 
-            var added = await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", new { TemplateName = "B " + _s, Code = "B-" + _s, ParentId = bpId, IsFirstChild = true }));
+            var added = await _api.Post("/api/Template", new { TemplateName = "B " + _s, Code = "B-" + _s, ParentId = bpId, IsFirstChild = true });
             var b = Find(Find(added.GetProperty("jsonData"), "BP " + _s).GetProperty("child"), "B " + _s).GetProperty("templateId").GetString();
-            Assert.True((await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", new { TemplateName = "C " + _s, Code = "C-" + _s, ParentId = a }))).GetProperty("isValid").GetBoolean());
-            var put = await ApiFixture.Json(await client.PutAsJsonAsync("/api/Template/" + a, new { TemplateName = "A2 " + _s, Code = "A-" + _s, Diagnose = "d2", ParentId = bpId, IsFirstChild = true }));
+            Assert.True((await _api.Post("/api/Template", new { TemplateName = "C " + _s, Code = "C-" + _s, ParentId = a })).GetProperty("isValid").GetBoolean());
+            var put = await _api.Put("/api/Template/" + a, new { TemplateName = "A2 " + _s, Code = "A-" + _s, Diagnose = "d2", ParentId = bpId, IsFirstChild = true });
             Assert.True(put.GetProperty("result").GetProperty("isValid").GetBoolean());
 
-            var names = (await ApiFixture.Json(await client.GetAsync("/api/Template/GetAllName"))).GetProperty("jsonData").EnumerateArray().Select(t => t.GetProperty("templateName").GetString()).ToList();
+            var names = (await _api.Get("/api/Template/GetAllName")).GetProperty("jsonData").EnumerateArray().Select(t => t.GetProperty("templateName").GetString()).ToList();
             Assert.Contains("-- A2 " + _s, names);
             Assert.Contains("-- -- C " + _s, names);
             var export = JsonDocument.Parse(await client.GetStringAsync("/api/Template/Export")).RootElement;
@@ -69,8 +63,8 @@ namespace DPS.Tests
             Assert.Equal("d2", a2.GetProperty("Diagnose").GetString());
             Assert.Equal("C " + _s, a2.GetProperty("Child")[0].GetProperty("TemplateName").GetString());
 
-            await ApiFixture.Json(await client.DeleteAsync("/api/Template/" + b));
-            Assert.Equal(JsonValueKind.Null, (await ApiFixture.Json(await client.GetAsync("/api/Template/" + b))).GetProperty("jsonData").ValueKind);
+            await _api.Delete("/api/Template/" + b);
+            Assert.Equal(JsonValueKind.Null, (await _api.Get("/api/Template/" + b)).GetProperty("jsonData").ValueKind);
 
             var upload = Directory.GetFiles(Path.Combine(root, "App_Data"), "*_t" + _s + ".json").Single();
             await client.PostAsync("/api/Template/Remove", new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("fileNames", Path.GetFileName(upload)) }));
@@ -84,51 +78,46 @@ namespace DPS.Tests
         [Fact]
         public async Task AddChecksCodeNameAndParent()
         {
-            var client = await _api.SignedIn();
             var bp = Service<IBodyPartRepository>().Add(new BodyPart { Name = "BP rules " + _s });
             var first = new { TemplateName = "R " + _s, Code = "R-" + _s, ParentId = bp.Id, IsFirstChild = true };
-            Assert.True((await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", first))).GetProperty("isValid").GetBoolean());
+            Assert.True((await _api.Post("/api/Template", first)).GetProperty("isValid").GetBoolean());
 
-            Assert.Equal("Mã mẫu đã tồn tại", Error(await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", first))));
-            Assert.Equal("Tên báo cáo đã bị trùng ở cấp hiện tại!!!", Error(await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", new { TemplateName = "R " + _s, Code = "R2-" + _s, ParentId = bp.Id, IsFirstChild = true }))));
-            Assert.Equal("Báo cáo không tồn tại!!!", Error(await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", new { TemplateName = "X", Code = "X-" + _s, ParentId = bp.Id }))));
-            Assert.Equal("Id không hợp lệ", Error(await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template", new { TemplateName = "X", Code = "X-" + _s, ParentId = "abc" }))));
+            Assert.Equal("Mã mẫu đã tồn tại", Error(await _api.Post("/api/Template", first)));
+            Assert.Equal("Tên báo cáo đã bị trùng ở cấp hiện tại!!!", Error(await _api.Post("/api/Template", new { TemplateName = "R " + _s, Code = "R2-" + _s, ParentId = bp.Id, IsFirstChild = true })));
+            Assert.Equal("Báo cáo không tồn tại!!!", Error(await _api.Post("/api/Template", new { TemplateName = "X", Code = "X-" + _s, ParentId = bp.Id })));
+            Assert.Equal("Id không hợp lệ", Error(await _api.Post("/api/Template", new { TemplateName = "X", Code = "X-" + _s, ParentId = "abc" })));
         }
 
         [Fact]
         public async Task UpdateAllMovesAndInsertsUnderTheRoot()
         {
-            var client = await _api.SignedIn();
             var bp = Service<IBodyPartRepository>().Add(new BodyPart { Name = "BP all " + _s });
             var p = Service<ITemplateRepository>().Add(new Template { TemplateName = "P " + _s, ParentId = bp.Id });
             var q = Service<ITemplateRepository>().Add(new Template { TemplateName = "Q " + _s, ParentId = bp.Id });
             var request = new { JsonData = new[] { new { TemplateId = bp.Id, Child = new object[] { new { TemplateId = p.Id, Child = new object[] { new { TemplateId = q.Id }, new { TemplateName = "N " + _s, Code = "N-" + _s } } } } } } };
-            var tree = (await ApiFixture.Json(await client.PostAsJsonAsync("/api/Template/UpdateAll", request))).GetProperty("jsonData");
+            var tree = (await _api.Post("/api/Template/UpdateAll", request)).GetProperty("jsonData");
 
             var under = Find(Find(tree, "BP all " + _s).GetProperty("child"), "P " + _s).GetProperty("child").EnumerateArray().Select(t => t.GetProperty("templateName").GetString());
             Assert.Equal(new[] { "Q " + _s, "N " + _s }, under.OrderByDescending(n => n.StartsWith("Q")));
-            Assert.Equal("Tham số không hợp lệ!!!", Error(await ApiFixture.Json(await client.PostAsync("/api/Template/UpdateAll", new StringContent("null", Encoding.UTF8, "application/json")))));
+            Assert.Equal("Tham số không hợp lệ!!!", Error(await _api.Post("/api/Template/UpdateAll", new StringContent("null", Encoding.UTF8, "application/json"))));
         }
 
         [Fact]
         public async Task CustomTemplatesBelongToTheUser()
         {
-            var client = await _api.SignedIn();
-            await ApiFixture.Json(await client.PostAsJsonAsync("/api/CustomTemplate", new { TemplateName = "U1 " + _s, Diagnose = "d1" }));
-            var list = (await ApiFixture.Json(await client.PostAsJsonAsync("/api/CustomTemplate", new { TemplateName = "U2 " + _s }))).GetProperty("jsonData");
+            await _api.Post("/api/CustomTemplate", new { TemplateName = "U1 " + _s, Diagnose = "d1" });
+            var list = (await _api.Post("/api/CustomTemplate", new { TemplateName = "U2 " + _s })).GetProperty("jsonData");
             var id = Find(list, "U1 " + _s).GetProperty("id").GetString();
-            Assert.Equal("d1", (await ApiFixture.Json(await client.GetAsync("/api/CustomTemplate/" + id))).GetProperty("jsonData").GetProperty("diagnose").GetString());
+            Assert.Equal("d1", (await _api.Get("/api/CustomTemplate/" + id)).GetProperty("jsonData").GetProperty("diagnose").GetString());
 
-            var update = new HttpRequestMessage(HttpMethod.Get, "/api/CustomTemplate/Update/" + id) { Content = JsonContent.Create(new { TemplateName = "U1b " + _s, Diagnose = "d2" }) };
-            await ApiFixture.Json(await client.SendAsync(update));
-            var mine = (await ApiFixture.Json(await client.GetAsync("/api/CustomTemplate/Get"))).GetProperty("jsonData");
+            await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new { TemplateName = "U1b " + _s, Diagnose = "d2" });
+            var mine = (await _api.Get("/api/CustomTemplate/Get")).GetProperty("jsonData");
             Assert.Equal("d2", Find(mine, "U1b " + _s).GetProperty("diagnose").GetString());
             Find(mine, "U2 " + _s);
 
-            Assert.Equal("Tham số không hợp lệ", Error(await ApiFixture.Json(await client.PostAsJsonAsync("/api/CustomTemplate", new { TemplateName = "" }))));
-            Assert.Equal("Tham số không hợp lệ !!!", Error(await ApiFixture.Json(await client.GetAsync("/api/CustomTemplate/abc"))));
-            var unknown = new HttpRequestMessage(HttpMethod.Get, "/api/CustomTemplate/Update/6b1ee0f7d1098a7073feffff") { Content = JsonContent.Create(new { TemplateName = "x" }) };
-            Assert.Equal("Không tìm thấy dữ liệu", Error(await ApiFixture.Json(await client.SendAsync(unknown))));
+            Assert.Equal("Tham số không hợp lệ", Error(await _api.Post("/api/CustomTemplate", new { TemplateName = "" })));
+            Assert.Equal("Tham số không hợp lệ !!!", Error(await _api.Get("/api/CustomTemplate/abc")));
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/6b1ee0f7d1098a7073feffff", new { TemplateName = "x" })));
         }
 
         private static byte[] Xlsx(params string[][] rows)
@@ -164,13 +153,13 @@ namespace DPS.Tests
             var sheet = Xlsx(new[] { "Ma", "Ten mau", "Noi dung" }, new[] { "MSCT-001", "E1 " + _s, "n1" }, new[] { "MSCT-001", "E2 " + _s, "n2" });
             var form = new MultipartFormDataContent { { new ByteArrayContent(sheet), "FormFile", "m" + _s + ".xlsx" } };
             Assert.Equal("", await (await client.PostAsync("/api/Template/ImportCsv", form)).Content.ReadAsStringAsync());
-            var general = Find((await ApiFixture.Json(await client.GetAsync("/api/Template"))).GetProperty("jsonData"), "General").GetProperty("child");
+            var general = Find((await _api.Get("/api/Template")).GetProperty("jsonData"), "General").GetProperty("child");
             Assert.Equal("MSCT-001", Find(general, "E2 " + _s).GetProperty("code").GetString());
             var e1 = Find(general, "E1 " + _s).GetProperty("templateId").GetString();
-            Assert.Equal("n1", (await ApiFixture.Json(await client.GetAsync("/api/Template/" + e1))).GetProperty("jsonData").GetProperty("consultation").GetString());
+            Assert.Equal("n1", (await _api.Get("/api/Template/" + e1)).GetProperty("jsonData").GetProperty("consultation").GetString());
 
-            await ApiFixture.Json(await client.GetAsync("/api/Template/MigrageCode"));
-            var list = (await ApiFixture.Json(await client.GetAsync("/api/Template/List"))).GetProperty("jsonData");
+            await _api.Get("/api/Template/MigrageCode");
+            var list = (await _api.Get("/api/Template/List")).GetProperty("jsonData");
             var codes = new[] { "E1 ", "E2 " }.Select(n => Find(list, n + _s).GetProperty("code").GetString()).ToList();
             Assert.NotEqual(codes[0], codes[1]);
             Assert.All(codes, c => Assert.Matches("^MSCT-\\d{3}$", c));
@@ -179,59 +168,52 @@ namespace DPS.Tests
             Assert.Equal("The file format is not supported.", await (await client.PostAsync("/api/Template/ImportCsv", csv)).Content.ReadAsStringAsync());
         }
 
-        private async Task<string> VisitReport(HttpClient client)
+        private async Task<string> VisitReport()
         {
-            var visit = new
-            {
-                CaseStudy = new { IsDirty = true, BranchId = "665000000000000000000301", SpecimensCode = "PT-" + _s },
-                Patient = new { IsDirty = true, PatientCode = "PT" + _s, PatientsName = "Bệnh nhân " + _s, PatientsSex = "M", YOB = 1980 },
-                Report = new { IsDirty = true, State = 1, ReadDoctor = "6650f1a2b3c4d5e6f7a8b9c0", Diagnose = "Viêm dạ dày mạn" },
-            };
-            var saved = await ApiFixture.Json(await client.PostAsJsonAsync("/api/Visit/Save", visit));
-            return saved.GetProperty("jsonData").GetProperty("report").GetProperty("id").GetString();
+            var report = new { IsDirty = true, State = 1, ReadDoctor = "6650f1a2b3c4d5e6f7a8b9c0", Diagnose = "Viêm dạ dày mạn" };
+            var saved = await _api.NewVisit("PT" + _s, "Bệnh nhân " + _s, "M", 1980, specimensCode: "PT-" + _s, report: report);
+            return saved.GetProperty("report").GetProperty("id").GetString();
         }
 
         [Fact]
         public async Task PrintTemplateFilledFromAReportAndSavedAsPdf()
         {
-            var client = await _api.SignedIn();
-            var report = await VisitReport(client);
+            var report = await VisitReport();
             var content = "<p>[TenBenhNhan]: [ChanDoan]</p><img alt=\"Image1\" class=\"fimg\" id=\"fimg1\" onclick=\"editImage(this)\" src=\"{Image1}\" style=\"width:400px;height:auto;\"><i data-cke-saved-src=\"{Image2}\">x</i>";
-            var added = (await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate", new { TemplateName = "In " + _s, Priority = 1, Content = content }))).GetProperty("jsonData");
+            var added = (await _api.Post("/api/PrintTemplate", new { TemplateName = "In " + _s, Priority = 1, Content = content })).GetProperty("jsonData");
             Assert.DoesNotContain("data-cke-saved-src", added.GetProperty("content").GetString());
             var id = added.GetProperty("id").GetString();
-            var other = (await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate", new { TemplateName = "In2 " + _s, Priority = 2, Content = "x" }))).GetProperty("jsonData").GetProperty("id").GetString();
-            Assert.Equal("Tên mẫu in đã tồn tại", Error(await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate", new { TemplateName = "In " + _s, Priority = 1, Content = "x" }))));
-            Assert.Equal("Tên mẫu in đã tồn tại", Error(await ApiFixture.Json(await client.PutAsJsonAsync("/api/PrintTemplate/" + other, new { TemplateName = "In " + _s, Priority = 1, Content = "x" }))));
-            await ApiFixture.Json(await client.PutAsJsonAsync("/api/PrintTemplate/" + other, new { TemplateName = "In2b " + _s, Priority = 3, Content = "y" }));
-            Find((await ApiFixture.Json(await client.GetAsync("/api/PrintTemplate"))).GetProperty("jsonData"), "In2b " + _s);
+            var other = (await _api.Post("/api/PrintTemplate", new { TemplateName = "In2 " + _s, Priority = 2, Content = "x" })).GetProperty("jsonData").GetProperty("id").GetString();
+            Assert.Equal("Tên mẫu in đã tồn tại", Error(await _api.Post("/api/PrintTemplate", new { TemplateName = "In " + _s, Priority = 1, Content = "x" })));
+            Assert.Equal("Tên mẫu in đã tồn tại", Error(await _api.Put("/api/PrintTemplate/" + other, new { TemplateName = "In " + _s, Priority = 1, Content = "x" })));
+            await _api.Put("/api/PrintTemplate/" + other, new { TemplateName = "In2b " + _s, Priority = 3, Content = "y" });
+            Find((await _api.Get("/api/PrintTemplate")).GetProperty("jsonData"), "In2b " + _s);
 
-            var filled = (await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate/Get", new { ReportId = report, TemplateId = id, KeyImages = new string[0] }))).GetProperty("result").GetProperty("jsonData").GetProperty("content").GetString();
+            var filled = (await _api.Post("/api/PrintTemplate/Get", new { ReportId = report, TemplateId = id, KeyImages = new string[0] })).GetProperty("result").GetProperty("jsonData").GetProperty("content").GetString();
             Assert.Equal("<p>Bệnh nhân " + _s + ": Viêm dạ dày mạn</p><i >x</i>", filled);
-            var pdf = await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate/SavePDF", new { ReportId = report, Html = "<meta charset=\"utf-8\">" + filled }));
+            var pdf = await _api.Post("/api/PrintTemplate/SavePDF", new { ReportId = report, Html = "<meta charset=\"utf-8\">" + filled });
             var file = Path.Combine(Service<IWebHostEnvironment>().ContentRootPath, pdf.GetProperty("jsonData").GetString());
             Assert.Equal("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(file), 0, 4));
             File.Delete(file);
             File.Delete(file.Replace(Path.Combine("Reports", "Pdf"), Path.Combine("Reports", "Html")).Replace(".pdf", ".html"));
 
-            await ApiFixture.Json(await client.DeleteAsync("/api/PrintTemplate/" + other));
-            Assert.Equal("Không tìm thấy dữ liệu", Error(await ApiFixture.Json(await client.DeleteAsync("/api/PrintTemplate/" + other))));
+            await _api.Delete("/api/PrintTemplate/" + other);
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/PrintTemplate/" + other)));
         }
 
         [Fact]
         public async Task PrintTemplateEmbedsKeyImagesFromTheirFolder()
         {
-            var client = await _api.SignedIn();
-            var report = await VisitReport(client);
+            var report = await VisitReport();
             var folder = Path.Combine(Path.GetTempPath(), "keyimg" + _s);
             Directory.CreateDirectory(Path.Combine(folder, "Uploads", "KeyImage", "a"));
             File.WriteAllBytes(Path.Combine(folder, "Uploads", "KeyImage", "a", "k_big.jpg"), new byte[] { 1, 2, 3 });
             var key = Service<IKeyImageRepository>().Add(new KeyImages { ImagePath = "a/k.jpg", FileDirectory = folder });
-            var template = (await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate", new { TemplateName = "Anh " + _s, Priority = 1, Content = "<img src=\"{Image1}\">" }))).GetProperty("jsonData").GetProperty("id").GetString();
+            var template = (await _api.Post("/api/PrintTemplate", new { TemplateName = "Anh " + _s, Priority = 1, Content = "<img src=\"{Image1}\">" })).GetProperty("jsonData").GetProperty("id").GetString();
 
-            var filled = await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate/Get", new { ReportId = report, TemplateId = template, KeyImages = new[] { key.Id } }));
+            var filled = await _api.Post("/api/PrintTemplate/Get", new { ReportId = report, TemplateId = template, KeyImages = new[] { key.Id } });
             Assert.Equal("<img src=\"data:image/jpeg;base64,AQID\">", filled.GetProperty("result").GetProperty("jsonData").GetProperty("content").GetString());
-            var wrong = await ApiFixture.Json(await client.PostAsJsonAsync("/api/PrintTemplate/Get", new { ReportId = report, TemplateId = template, KeyImages = new[] { "zz" } }));
+            var wrong = await _api.Post("/api/PrintTemplate/Get", new { ReportId = report, TemplateId = template, KeyImages = new[] { "zz" } });
             Assert.Equal("KeyImage Id Không hợp lệ!!!", Error(wrong.GetProperty("result")));
             Directory.Delete(folder, true);
         }
