@@ -25,7 +25,7 @@ namespace Models
 
         public string GetFullName()
         {
-            return FullName;
+            return FullName ?? Username;
         }
     }
 }

@@ -83,6 +83,14 @@ namespace DPS.Tests
             Assert.Equal(1, (int)((dynamic)await auth.GetByUsername(username + "x")).code);
             // an account of the directory only, with no user here, does not sign in
             Assert.Null(await auth.Login(username, "pw@123"));
+
+            // once added here by its username, it signs in and the API takes its token: it has no
+            // role yet, so a route for roles answers 403, not 401
+            ApiFixture.Data(await _api.Post("/api/User/Username", new { username }));
+            var token = await auth.Login(username, "pw@123");
+            var client = _api.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.Value);
+            Assert.Equal(403, (int)(await client.GetAsync("/api/Role")).StatusCode);
         }
 
         [Fact]
