@@ -100,6 +100,15 @@ namespace DPS.Tests
             var byCode = await _api.Get("/api/Patient/Code/VP" + _s);
             Assert.Equal("Viêm dạ dày", byCode.GetProperty("jsonData")[0].GetProperty("conclusion").GetString());
 
+            // Saved again by its ids while no reading doctor is set.
+            Data(await _api.Post("/api/Visit/Save", new
+            {
+                CaseStudy = new { Id = cs.GetProperty("id").GetString(), IsDirty = true, BranchId = Branch, VisitCode = "V" + _s },
+                Patient = new { Id = saved.GetProperty("patient").GetProperty("id").GetString(), IsDirty = false, PatientCode = "VP" + _s, PatientsName = "Lê Văn " + _s, PatientsSex = "1" },
+                Report = new { Id = saved.GetProperty("report").GetProperty("id").GetString(), IsDirty = true, Consultation = "Viêm mạn", State = 1 }
+            }));
+            Assert.Equal("Viêm mạn", Data(await _api.Get("/api/Report/CaseStudy/" + cs.GetProperty("id").GetString()))[0].GetProperty("consultation").GetString());
+
             // The same patient again without its id is a duplicate by name and year of birth.
             var again = await _api.Post("/api/Visit/Save", Visit(Branch));
             Assert.False(again.GetProperty("isValid").GetBoolean());

@@ -267,7 +267,7 @@ namespace DPSApi.Controllers
                 if (request.Report.IsDirty == true)
                 {
                     report.CaseStudyId = casestudy.Id;
-                    report.ReadDoctor = request.Report.ReadDoctor;
+                    report.ReadDoctor = request.Report.ReadDoctor.IsNullOrEmpty() ? Constants.OBJECT_ID_EMPTY : request.Report.ReadDoctor;
                     report.MicrobodyDescribe = request.Report.MicrobodyDescribe;
 
                     report.Diagnose = request.Report.Diagnose;
