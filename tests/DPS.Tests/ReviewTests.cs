@@ -59,7 +59,8 @@ namespace DPS.Tests
         [Fact]
         public async Task AnnotationsAreSavedSyncedByUuidAndLogged()
         {
-            var slideId = NewSlide(await NewCaseStudy());
+            var caseStudyId = await NewCaseStudy();
+            var slideId = NewSlide(caseStudyId);
 
             var a = Data(await _api.Post("/api/Annotation/Save", Polygon(slideId, "a", 2, 5, 7, 1)));
             Assert.Equal(7, a.GetProperty("maxX").GetDouble());
@@ -80,6 +81,7 @@ namespace DPS.Tests
 
             Data(await _api.Delete("/api/Annotation/" + b.GetProperty("id").GetString()));
             Assert.Empty(Data(await _api.Get("/api/Annotation/Slide/" + slideId)).EnumerateArray());
+            Assert.Empty(Data(await _api.Get("/api/Annotation/Casestudy/" + caseStudyId)).EnumerateArray());
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/Annotation/" + b.GetProperty("id").GetString())));
 
             var logs = Data(await _api.Get("/api/Log/Annotation/" + slideId));
@@ -134,6 +136,7 @@ namespace DPS.Tests
                     File.WriteAllText(Path.Combine(folder, key.Id + part + ".jpg"), "jpg" + part);
                 }
                 scope.ServiceProvider.GetRequiredService<IDatabaseContext>().KeyImages.InsertOne(key);
+                scope.ServiceProvider.GetRequiredService<IDatabaseContext>().PrintKeyImage.InsertOne(new PrintKeyImage { CaseStudyId = caseStudyId, KeyImageId = key.Id });
             }
 
             Assert.Equal("jpg", await client.GetStringAsync("/api/KeyImage/Image/" + key.Id));
@@ -144,6 +147,10 @@ namespace DPS.Tests
 
             Data(await _api.Delete("/api/KeyImage/" + key.Id));
             Assert.Empty(Data(await _api.Get("/api/KeyImage/Casestudy/" + caseStudyId)).EnumerateArray());
+            using (var scope = _api.Services.CreateScope())
+            {
+                Assert.Empty(scope.ServiceProvider.GetRequiredService<IDatabaseContext>().PrintKeyImage.Find(p => p.KeyImageId == key.Id).ToList());
+            }
             Assert.Equal("Xóa Key Image", Data(await _api.Get("/api/Log/Casestudy/" + caseStudyId))[0].GetProperty("info").GetString());
         }
 

@@ -147,7 +147,7 @@ namespace DPSApi.Controllers
 
                 var caseStudy = _caseStudyRepository.GetById(slide.CaseStudyId);
 
-                var printKeyImage = _printKeyImageRepository.GetByCaseStudyIdAndKeyImage(slide.CaseStudyId, slide.Id);
+                var printKeyImage = _printKeyImageRepository.GetByCaseStudyIdAndKeyImage(slide.CaseStudyId, keyImage.Id);
                 if (printKeyImage != null)
                 {
                     _printKeyImageRepository.HardDelete(printKeyImage.Id);

@@ -36,7 +36,7 @@ namespace Repository.Repository
         public List<Annotation> GetByCaseStudy(string caseStudyId)
 		{
 			var listSlideId = _context.Slides.AsQueryable().Where(s => s.CaseStudyId.Equals(caseStudyId)).Select(t => t.Id).ToList();
-			List<Annotation> result = DbSet.AsQueryable<Annotation>().Where(t => listSlideId.Contains(t.SlideId)).ToList();
+			List<Annotation> result = GetQueryable().Where(t => listSlideId.Contains(t.SlideId)).ToList();
 			return result;
 		}
 
