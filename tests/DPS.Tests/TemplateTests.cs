@@ -42,11 +42,13 @@ namespace DPS.Tests
             var client = await _api.SignedIn();
             var root = Service<IWebHostEnvironment>().ContentRootPath;
             var started = DateTime.Now.AddSeconds(-1);
-            var json = "[{\"TemplateName\":\"BP " + _s + "\",\"Child\":[{\"TemplateName\":\"A " + _s + "\",\"Code\":\"A-" + _s + "\",\"Diagnose\":\"d\",\"Child\":[]}]}]";
+            var json = "[{\"TemplateName\":\"BP " + _s + "\",\"Child\":[{\"TemplateName\":\"A " + _s + "\",\"Code\":\"A-" + _s + "\",\"Diagnose\":\"d\",\"Child\":[{\"TemplateName\":\"AC " + _s + "\",\"Diagnose\":\"ac\",\"Child\":[]}]}]}]";
             var form = new MultipartFormDataContent { { new StringContent(json), "files", "t" + _s + ".json" } };
             var tree = (await _api.Post("/api/Template/Import", form)).GetProperty("jsonData");
             var bp = Find(tree, "BP " + _s);
             var a = Find(bp.GetProperty("child"), "A " + _s).GetProperty("templateId").GetString();
+            var ac = Find(Find(bp.GetProperty("child"), "A " + _s).GetProperty("child"), "AC " + _s).GetProperty("templateId").GetString();
+            Assert.Equal("ac", Data(await _api.Get("/api/Template/" + ac)).GetProperty("diagnose").GetString());
             var bpId = bp.GetProperty("templateId").GetString();
 
             var added = await _api.Post("/api/Template", new { TemplateName = "B " + _s, Code = "B-" + _s, ParentId = bpId, IsFirstChild = true });
@@ -61,14 +63,27 @@ namespace DPS.Tests
             var export = JsonDocument.Parse(await client.GetStringAsync("/api/Template/Export")).RootElement;
             var a2 = Find(Find(export, "BP " + _s, "TemplateName").GetProperty("Child"), "A2 " + _s, "TemplateName");
             Assert.Equal("d2", a2.GetProperty("Diagnose").GetString());
-            Assert.Equal("C " + _s, a2.GetProperty("Child")[0].GetProperty("TemplateName").GetString());
+            Find(a2.GetProperty("Child"), "C " + _s, "TemplateName");
+            var count = Service<ITemplateRepository>().GetAll().Count() + Service<IBodyPartRepository>().GetAll().Count();
+            var again = "[" + Find(export, "BP " + _s, "TemplateName").GetRawText() + "]";
+            Data(await _api.Post("/api/Template/Import", new MultipartFormDataContent { { new StringContent(again), "files", "e" + _s + ".json" } }));
+            Assert.Equal(count, Service<ITemplateRepository>().GetAll().Count() + Service<IBodyPartRepository>().GetAll().Count());
+
+            Data(await _api.Post("/api/Template/Drag&Drop/" + ac, new { TemplateName = "AC2 " + _s, Code = "AC-" + _s, ParentId = b, IsFirstChild = false }));
+            var moved = Data(await _api.Get("/api/Template/" + ac));
+            Assert.Equal(b, moved.GetProperty("parentId").GetString());
+            Assert.Equal("AC2 " + _s, moved.GetProperty("templateName").GetString());
 
             await _api.Delete("/api/Template/" + b);
             Assert.Equal(JsonValueKind.Null, (await _api.Get("/api/Template/" + b)).GetProperty("jsonData").ValueKind);
 
-            var upload = Directory.GetFiles(Path.Combine(root, "App_Data"), "*_t" + _s + ".json").Single();
-            await client.PostAsync("/api/Template/Remove", new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("fileNames", Path.GetFileName(upload)) }));
-            Assert.False(File.Exists(upload));
+            var uploads = Directory.GetFiles(Path.Combine(root, "App_Data"), "*_?" + _s + ".json");
+            Assert.Equal(2, uploads.Length);
+            foreach (var upload in uploads)
+            {
+                await client.PostAsync("/api/Template/Remove", new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("fileNames", Path.GetFileName(upload)) }));
+                Assert.False(File.Exists(upload));
+            }
             foreach (var backup in new DirectoryInfo(Path.Combine(root, "BackUpTemplate")).GetFiles().Where(f => f.LastWriteTime >= started))
             {
                 backup.Delete();

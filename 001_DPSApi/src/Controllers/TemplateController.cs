@@ -333,9 +333,12 @@ namespace DPSApi.Controllers
             template.Diagnose = request.Diagnose;
             template.Discuss = request.Discuss;
             template.MicrobodyDescribe = request.MicrobodyDescribe;
-            string parentId = request.ParentId;
+            template.ParentId = request.ParentId;
             template.Recommendation = request.Recommendation;
             template.TemplateName = request.TemplateName;
+            _templateRepository.Update(template.Id, template);
+            IsValid = true;
+            result.JsonData = _templateRepository.GetAllTemPlate();
             result.IsValid = IsValid;
             return Ok(result);
         }

@@ -280,8 +280,8 @@ namespace Repository.Repository
         }
 
         /// <summary>
-        /// Finds a template by name under parentId or inserts it, then recurses through
-        /// CompareTemplate for its children.
+        /// Finds a template by name under parentId or inserts it, then recurses through itself
+        /// for its children.
         /// </summary>
         public int CompareChildTemplate(string parentId, List<TemplateItem> listInput)
         {
@@ -315,9 +315,8 @@ namespace Repository.Repository
                         return 0;
                     }
 
-                    // Children of this template are passed to CompareTemplate, so they are matched
-                    // or created as body parts by name.
-                    if (CompareTemplate(templateId, listInput[j].Child) == 0)
+                    // Children of this template are matched or created under it the same way.
+                    if (CompareChildTemplate(templateId, listInput[j].Child) == 0)
                     {
                         return 0; // if failed insert
                     }
