@@ -92,6 +92,15 @@ namespace DPS.Tests
                 read = Data(await _api.Get("/api/UserSettings"));
                 Assert.Equal(JsonValueKind.Null, read.GetProperty("name").ValueKind);
                 Assert.Equal("Name", read.GetProperty("roleFilter1").GetProperty("field").GetString());
+
+                // A disabled rule no longer applies.
+                Data(await _api.Put("/api/GridFilter/" + ruleId, new
+                {
+                    name = "R" + _suffix, type = (int)Constants.RoleType.NotSpecified, priority = int.MinValue, groupIds = new[] { group }, enable = false,
+                    roleFilter1 = new { field = "Status" }, roleSort1 = new { field = "CreatedDate" }
+                }));
+                await _api.Get("/api/UserSettings/ResetFilterAndSort");
+                Assert.NotEqual("R" + _suffix, Data(await _api.Get("/api/UserSettings")).GetProperty("name").GetString());
             }
             finally
             {

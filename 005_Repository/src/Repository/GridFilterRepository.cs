@@ -30,9 +30,9 @@ namespace Repository.Repository
 
         public List<GridFilter> GetEnableByGroupIds(List<string> groupIds)
         {
-            // && binds tighter than ||, so NotSpecified filters are returned even when disabled or
-            // not in any of the given groups; results come back lowest Priority first.
-            return GetQueryable().Where(t => t.Enable && groupIds.Any(g => t.GroupIds.Contains(g)) || t.Type == Constants.RoleType.NotSpecified).OrderBy(t => t.Priority).ToList();
+            // NotSpecified filters are returned for every group; results come back lowest Priority
+            // first.
+            return GetQueryable().Where(t => t.Enable && (groupIds.Any(g => t.GroupIds.Contains(g)) || t.Type == Constants.RoleType.NotSpecified)).OrderBy(t => t.Priority).ToList();
         }
     }
 }
