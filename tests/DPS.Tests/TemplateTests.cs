@@ -64,10 +64,11 @@ namespace DPS.Tests
             var a2 = Find(Find(export, "BP " + _s, "TemplateName").GetProperty("Child"), "A2 " + _s, "TemplateName");
             Assert.Equal("d2", a2.GetProperty("Diagnose").GetString());
             Find(a2.GetProperty("Child"), "C " + _s, "TemplateName");
-            var count = Service<ITemplateRepository>().GetAll().Count() + Service<IBodyPartRepository>().GetAll().Count();
+            int Stored() => Service<ITemplateRepository>().GetAll().Count() + Service<IBodyPartRepository>().GetAll().Count();
+            var count = Stored();
             var again = "[" + Find(export, "BP " + _s, "TemplateName").GetRawText() + "]";
             Data(await _api.Post("/api/Template/Import", new MultipartFormDataContent { { new StringContent(again), "files", "e" + _s + ".json" } }));
-            Assert.Equal(count, Service<ITemplateRepository>().GetAll().Count() + Service<IBodyPartRepository>().GetAll().Count());
+            Assert.Equal(count, Stored());
 
             Data(await _api.Post("/api/Template/Drag&Drop/" + ac, new { TemplateName = "AC2 " + _s, Code = "AC-" + _s, ParentId = b, IsFirstChild = false }));
             var moved = Data(await _api.Get("/api/Template/" + ac));
