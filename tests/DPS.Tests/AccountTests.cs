@@ -1,9 +1,12 @@
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.ServiceModel;
 using System.Text;
 using System.Threading.Tasks;
+using AccountService;
 using Repository;
+using Repository.IRepository;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Models;
@@ -58,7 +61,7 @@ namespace DPS.Tests
         {
             using var scope = _api.Services.CreateScope();
             var auth = Get<IMSAAuthenService>(scope);
-            Assert.Equal("jdoe", (await auth.TokenLogin(ForSso(scope, JdoeId), ForSso(scope, "any"))).UserName);
+            Assert.Equal("jdoe", (await auth.TokenLogin(ForSso(scope, JdoeId), ForSso(scope, "jdoe@123"))).UserName);
             var sso = await auth.SSOTokenLogin(Convert.ToBase64String(Encoding.UTF8.GetBytes(ForSso(scope, JdoeId))));
             Assert.Equal(JdoeId, sso.UserId);
             Assert.True(await auth.Validate(sso.Value));
@@ -104,7 +107,12 @@ namespace DPS.Tests
             Assert.Null(await auth.TokenLogin("bm90IGEgY2lwaGVy", ForSso(scope, "x")));
             Assert.Null(await auth.SSOTokenLogin("%%%"));
             Assert.Null(await auth.TokenLogin(ForSso(scope, "000000000000000000000abc"), ""));
+            Assert.Null(await auth.TokenLogin(ForSso(scope, JdoeId), ForSso(scope, "wrong")));
             Assert.False(await auth.Validate("a.b.c"));
+
+            var unreachable = new ELRONEXAuthenService(Get<IOptions<AppSettings>>(scope), new AccountServiceSoapClient(new BasicHttpBinding(),
+                new EndpointAddress("http://127.0.0.1:9/AccountService.asmx")), Get<IUsersRepository>(scope), Get<IRoleRepository>(scope));
+            await Assert.ThrowsAnyAsync<Exception>(() => unreachable.RegisterSystemAsync("jdoe"));
         }
     }
 }

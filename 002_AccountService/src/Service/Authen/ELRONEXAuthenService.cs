@@ -223,7 +223,7 @@ namespace Service.Authen
         {
             var elronexSystemId = _settings.Value.SystemId;
 
-            _accountServiceSoapClient.RegisterSystemAsync(elronexSystemId, username);
+            await _accountServiceSoapClient.RegisterSystemAsync(elronexSystemId, username);
             return true;
         }
         public async Task<UserToken> TokenLogin(string info1, string info2)
@@ -235,7 +235,7 @@ namespace Service.Authen
                 Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, info1, ref username);
                 Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, info2, ref password);
                 var user = _usersRepository.GetById(username);
-                if (user == null)
+                if (user == null || await ELRONEXLogin(user.Username, password) == null)
                 {
                     return null;
                 }
