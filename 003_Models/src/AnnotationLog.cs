@@ -15,9 +15,9 @@ namespace Models
         public string UserId { get; set; }
         public string VisitCode { get; set; }
         /// <summary>
-        /// LogType is an enum yet is tagged with an ObjectId representation.
+        /// LogType is stored as its number, as in LogObject.
         /// </summary>
-        [BsonRepresentation(BsonType.ObjectId)]
+        [BsonRepresentation(BsonType.Int32)]
         public LogType LogType { get; set; }
         public string Info { get; set; }
         public string OtherInfo { get; set; }

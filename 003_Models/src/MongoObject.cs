@@ -61,17 +61,18 @@ namespace Models
         public bool IsDeleted { get; set; } = false;
 
         /// <summary>
-        /// Equality and hashing use only the id, so two copies of one record match.
+        /// Equality and hashing use only the id, so two copies of one record match; a record that
+        /// has no id yet matches only itself.
         /// </summary>
         public override bool Equals(object obj)
         {
             MongoObject o = obj as MongoObject;
-            return o != null && Id.Equals(o.Id);
+            return o != null && (Id?.Equals(o.Id) ?? ReferenceEquals(this, o));
         }
 
         public override int GetHashCode()
         {
-            return Id.GetHashCode();
+            return Id?.GetHashCode() ?? base.GetHashCode();
         }
 
         /// <summary>

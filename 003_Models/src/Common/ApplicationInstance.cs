@@ -9,12 +9,11 @@ namespace Models.Common
 
         public object Get(string key, object defaultValue)
         {
-            // ContainsKey followed by Set is two separate steps, so two callers can both miss and
-            // each store its own default; only the first TryAdd wins.
+            // GetOrAdd stores the default only when the key is absent and returns the stored value,
+            // so two callers that both miss get the same object.
             if (!Application.ContainsKey(key))
             {
-                Set(key, defaultValue);
-                return defaultValue;
+                return Application.GetOrAdd(key, defaultValue);
             }
             return Application[key];
         }
