@@ -19,7 +19,7 @@ namespace Utilities.Caching
 
         /// <summary>
         /// A null cacheName makes the key come from the method and its arguments; a null type makes
-        /// a cache hit come back as an untyped JSON object.
+        /// a cache hit come back as the method's return type.
         /// </summary>
         public CacheableAttribute(string cacheName = null, Type type = null, int durationMinutes = 60)
         {
@@ -135,9 +135,8 @@ namespace Utilities.Caching
                 if (cacheValue.HasValue)
                 {
                     Console.WriteLine($"[Cache] Returning cached value for {methodInfo.Name} with key: {key}");
-                    // Without a Type, Newtonsoft returns a JToken rather than the method's return
-                    // type, which a typed caller cannot cast.
-                    return Deserialize(cacheValue, cacheableAttr.Type);
+                    // Without a Type, the method's return type is read back.
+                    return Deserialize(cacheValue, cacheableAttr.Type ?? ((MethodInfo)methodInfo).ReturnType);
                 }
 
                 var result = method(args);
