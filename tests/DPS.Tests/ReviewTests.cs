@@ -165,6 +165,16 @@ namespace DPS.Tests
             Assert.Equal(1, Data(await _api.Get("/api/Report/Check/" + id)).GetInt32());
             Data(await _api.Get("/api/Report/Reading/" + id));
             Assert.Equal("Báo cáo đang được BS jdoe chỉnh sửa.", Error(await _api.Get("/api/Report/Approving/" + id)));
+            // Held by another doctor, the lock is neither overwritten by a save nor dropped by a discard.
+            void LockedBy(string username)
+            {
+                using var scope = _api.Services.CreateScope();
+                scope.ServiceProvider.GetRequiredService<IDatabaseContext>().Reports.UpdateOne(r => r.Id == id, Builders<Report>.Update.Set(r => r.Using, username));
+            }
+            LockedBy("other");
+            Assert.Equal("Báo cáo đang được BS other chỉnh sửa.", Error(await _api.Post("/api/Report/Read/" + id, new { Diagnose = "x" })));
+            Assert.Equal("Báo cáo đang được BS other chỉnh sửa.", Error(await _api.Get("/api/Report/Discard/" + id)));
+            LockedBy("jdoe");
             Assert.Equal(2, Data(await _api.Get("/api/Report/Discard/" + id)).GetProperty("state").GetInt32());
 
             Data(await _api.Get("/api/Report/Approving/" + id));

@@ -165,9 +165,9 @@ namespace DPSApi.Controllers
             }
         }
         /// <summary>
-        /// Saves the edited text. An approved report is refused. Approving keeps its state but
-        /// needs the approve role. Every other state becomes Reported, with the lock released and
-        /// any approver cleared.
+        /// Saves the edited text. An approved report, or one locked by another user, is refused.
+        /// Approving keeps its state but needs the approve role. Every other state becomes
+        /// Reported, with the lock released and any approver cleared.
         /// </summary>
         [Route("Read/{reportId}"), HttpPost, global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc")]
         public ActionResult Update_ReadReport([FromBody]UpdateReportRequest request, string reportId)
@@ -191,6 +191,10 @@ namespace DPSApi.Controllers
                 if (report.State == (int)ReportState.Approved)
                 {
                     return Ok(new Result("Báo cáo đã được duyệt"));
+                }
+                if (!report.Using.IsNullOrEmpty() && !report.Using.Equals(username))
+                {
+                    return Ok(new Result("Báo cáo đang được BS " + report.Using + " chỉnh sửa."));
                 }
                 string caseStudyId = report.CaseStudyId;
                 report.MicrobodyDescribe = request.MicrobodyDescribe;
@@ -500,9 +504,9 @@ namespace DPSApi.Controllers
         }
 
         /// <summary>
-        /// Drops unsaved edits. A report that was once saved (OldState not None) returns to
-        /// OldState and its draft is reset to the stored text. A never-saved report is deleted
-        /// together with its draft.
+        /// Drops unsaved edits; a report locked by another user is refused. A report that was once
+        /// saved (OldState not None) returns to OldState and its draft is reset to the stored text.
+        /// A never-saved report is deleted together with its draft.
         /// </summary>
         [Route("Discard/{reportId}"), HttpGet, global::Helpers.Authorize("Bác sĩ duyệt,Bác sĩ đọc")]
         public ActionResult DiscardReport(string reportId)
@@ -513,6 +517,10 @@ namespace DPSApi.Controllers
                 return Ok(new Result("Không tồn tại báo cáo"));
             }
             string username = _userService.GetUsernameOnline();
+            if (!report.Using.IsNullOrEmpty() && !report.Using.Equals(username))
+            {
+                return Ok(new Result("Báo cáo đang được BS " + report.Using + " chỉnh sửa."));
+            }
             string caseStudyId = report.CaseStudyId;
             var caseStudy = _caseStudyRepository.GetById(caseStudyId);
             if (caseStudy == null)
