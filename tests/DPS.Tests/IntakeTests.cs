@@ -108,6 +108,14 @@ namespace DPS.Tests
                 Report = new { Id = saved.GetProperty("report").GetProperty("id").GetString(), IsDirty = true, Consultation = "Viêm mạn", State = 1 }
             }));
             Assert.Equal("Viêm mạn", Data(await _api.Get("/api/Report/CaseStudy/" + cs.GetProperty("id").GetString()))[0].GetProperty("consultation").GetString());
+            // A report without an id on the saved case study is added beside the first.
+            Data(await _api.Post("/api/Visit/Save", new
+            {
+                CaseStudy = new { Id = cs.GetProperty("id").GetString(), IsDirty = true, BranchId = Branch, VisitCode = "V" + _s },
+                Patient = new { Id = saved.GetProperty("patient").GetProperty("id").GetString(), IsDirty = false, PatientCode = "VP" + _s, PatientsName = "Lê Văn " + _s, PatientsSex = "1" },
+                Report = new { IsDirty = true, Consultation = "Viêm cấp", State = 1 }
+            }));
+            Assert.Equal(2, Data(await _api.Get("/api/Report/CaseStudy/" + cs.GetProperty("id").GetString())).GetArrayLength());
 
             // The same patient again without its id is a duplicate by name and year of birth.
             var again = await _api.Post("/api/Visit/Save", Visit(Branch));

@@ -289,7 +289,7 @@ namespace DPSApi.Controllers
                         report.ApproveTime = null;
                     }
 
-                    if (request.CaseStudy.Id.IsNullOrEmpty())
+                    if (request.Report.Id.IsNullOrEmpty())
                     {
                         report = _reportRepository.Add(report);
                         _logService.Save(casestudy, patient, Constants.LogType.AddReport, "Thêm báo cáo", "", "", Constants.OBJECT_ID_EMPTY);
