@@ -2,11 +2,14 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using Repository;
 using Repository.IRepository;
 using Service.Authen;
+using Utilities;
 using Xunit;
 using static DPS.Tests.ApiFixture;
 
@@ -98,6 +101,15 @@ namespace DPS.Tests
             {
                 await scope.ServiceProvider.GetRequiredService<IMSAAuthenService>().Register("6650aaaaaaaaaaaaaaaa" + _s.Substring(0, 4), new Models.Request.UserRequest { Username = username, Password = "pw@123", Email = username + "@dir.vn" });
             }
+            // Ids the key does not open store no user, neither imported nor registered.
+            using var otherKey = _api.WithWebHostBuilder(b => b.ConfigureServices(s => s.PostConfigure<AppSettings>(o => o.PrivateKeyXML = RSA.Create().ToXmlString(true))));
+            var client = otherKey.CreateClient();
+            client.DefaultRequestHeaders.Authorization = (await _api.SignedIn()).DefaultRequestHeaders.Authorization;
+            Assert.Equal(ErrorConstants.CommonMessage.EXCEPTION, Error(await _api.Post("/api/User/Username", new { username }, client)));
+            Assert.Equal(ErrorConstants.CommonMessage.EXCEPTION, Error(await _api.Post("/api/User/Register", new { username = "rk" + _s, password = "pw@123", fullName = "Key " + _s, email = "rk" + _s + "@x.vn" }, client)));
+            Assert.Null(Repository<IUsersRepository>().GetUserByUserName(username));
+            Assert.Null(Repository<IUsersRepository>().GetUserByUserName("rk" + _s));
+
             var user = Data(await _api.Post("/api/User/Username", new { username }));
             Assert.Equal(("6650aaaaaaaaaaaaaaaa" + _s.Substring(0, 4), username + "@dir.vn"), (user.GetProperty("id").GetString(), user.GetProperty("email").GetString()));
             Assert.Equal(username, Repository<IUsersRepository>().GetById(user.GetProperty("id").GetString()).Username);

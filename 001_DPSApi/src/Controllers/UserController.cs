@@ -193,11 +193,11 @@ namespace DPSApi.Controllers
                     {
                         string id = "";
                         // The returned accountId is RSA-encrypted with the configured private key;
-                        // on failure only a log entry is written and id stays empty, so the user
-                        // is still stored with an empty Id.
+                        // on failure the error is logged and no user is stored.
                         if (!Utilities.Utilities.RSADecrypt(privateKey, rs.accountId.ToString(), ref id))
                         {
                             log.Fatal("Username : " + request.Username + " Id : " + elronexUser.id);
+                            return Ok(new Result(ErrorConstants.CommonMessage.EXCEPTION));
                         }
                         user.Id = id;
                         //get first name
@@ -282,16 +282,18 @@ namespace DPSApi.Controllers
                 }
                 
                 string id = "";
-                // Id and email come back RSA-encrypted; a decrypt failure is logged but the user
-                // is still added with the empty value.
+                // Id and email come back RSA-encrypted; a decrypt failure is logged and no user
+                // is added.
                 if (!Utilities.Utilities.RSADecrypt(privateKey, rs.id.ToString(), ref id))
                 {
                     log.Fatal("Username : " + request.Username + " Id : " + rs.id);
+                    return Ok(new Result(ErrorConstants.CommonMessage.EXCEPTION));
                 }
                 string email = "";
                 if (!Utilities.Utilities.RSADecrypt(privateKey, rs.email.ToString(), ref email))
                 {
                     log.Fatal("Username : " + request.Username + " Email : " + rs.email);
+                    return Ok(new Result(ErrorConstants.CommonMessage.EXCEPTION));
                 }
                 User user = new User();
                 user.Username = request.Username;
