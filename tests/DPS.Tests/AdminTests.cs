@@ -126,6 +126,8 @@ namespace DPS.Tests
             Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Repository<IUsersRepository>().GetById(user).Roles.OrderBy(t => t).ToArray());
             Assert.Equal(user, Data(await _api.Get("/api/Group/User/" + group))[0].GetProperty("id").GetString());
             Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Data(await _api.Post("/api/Group/Search", new { keyword = "G" + _s, skip = 0, take = 10 })).GetProperty("data")[0].GetProperty("roles").EnumerateArray().Select(t => t.GetString()).OrderBy(t => t).ToArray());
+            Data(await _api.Post("/api/Group/Role/" + group, new { roleIds = new string[0] }));
+            Assert.Empty(Repository<IUsersRepository>().GetById(user).Roles);
 
             Data(await _api.Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { other } }));
             Assert.Equal(other, Data(await _api.Get("/api/Group/UserGroup/" + user))[0].GetProperty("id").GetString());
@@ -150,6 +152,13 @@ namespace DPS.Tests
             Assert.Equal("Thành viên không ở trong nhóm", Error(await _api.Post("/api/Group/RemoveUser", new { userId = user, groupId = group })));
             Assert.Equal(NotFound, Error(await _api.Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { "000000000000000000000abc" } })));
             Assert.Equal("Không tồn tại nhóm", Error(await _api.Post("/api/Group/Role/000000000000000000000abc", new { roleIds = new string[0] })));
+            Assert.Equal(NotFound, Error(await _api.Post("/api/Group/AddUser", new { userId = "000000000000000000000abc", groupId = group })));
+            Data(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000102" } }));
+            Assert.Equal(NotFound, Error(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000103", "000000000000000000000abc" } })));
+            Assert.Equal(new[] { "Bác sĩ duyệt" }, Data(await _api.Post("/api/Group/Search", new { keyword = "K" + _s, skip = 0, take = 10 })).GetProperty("data")[0].GetProperty("roles").EnumerateArray().Select(t => t.GetString()));
+            // A member whose user is gone makes the roles of its users fail to follow, and the answer says so.
+            Repository<IUserGroupMappingRepository>().Add(new Models.UserGroupMapping(group, "000000000000000000000abc"));
+            Assert.Equal(ErrorConstants.CommonMessage.EXCEPTION, Error(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000103" } })));
             Assert.Equal(NotFound, Error(await _api.Delete("/api/Group/000000000000000000000abc")));
         }
 

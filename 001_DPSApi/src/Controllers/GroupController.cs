@@ -242,7 +242,7 @@ namespace DPSApi.Controllers
                     _userGroupMappingRepository.Add(userGroup);
                 }
                 
-                UpdateUserRole(user, request.GroupIds);
+                await UpdateUserRole(user, request.GroupIds);
                 return Ok(new Result(true));
             }
             catch (Exception e)
@@ -262,6 +262,10 @@ namespace DPSApi.Controllers
 
             try
             {
+                if (_usersRepository.GetById(request.UserId) == null)
+                {
+                    return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
+                }
                 var exitedMapping = _userGroupMappingRepository.GetByUserIdAndGroupId(request.UserId, request.GroupId);
                 if (exitedMapping != null)
                 {
@@ -270,7 +274,7 @@ namespace DPSApi.Controllers
                 var mapping = new UserGroupMapping(request.GroupId, request.UserId);
                 _userGroupMappingRepository.Add(mapping);
 
-                UpdateUserRole(new List<string>() {request.UserId});
+                await UpdateUserRole(new List<string>() {request.UserId});
                 return Ok(new Result(true));
             }
             catch (Exception e)
@@ -298,7 +302,7 @@ namespace DPSApi.Controllers
                 
                 _userGroupMappingRepository.HardDelete(exitedMapping.Id);
 
-                UpdateUserRole(new List<string>() {request.UserId});
+                await UpdateUserRole(new List<string>() {request.UserId});
                 return Ok(new Result(true));
             }
             catch (Exception e)
@@ -324,6 +328,10 @@ namespace DPSApi.Controllers
                 {
                     return Ok(new Result("Không tồn tại nhóm"));
                 }
+                if (request.roleIds.Any(roleId => roles.All(t => t.Id != roleId)))
+                {
+                    return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
+                }
                 await _groupRoleRepository.HardDeleteByGroupId(groupId);
                 var returnObject = new List<GroupRole>();
                 foreach (var roleId in request.roleIds)
@@ -332,12 +340,15 @@ namespace DPSApi.Controllers
                     var groupRole = new GroupRole(groupId, roleId, role.Name, role.Code);
                     returnObject.Add(groupRole);
                 }
-                returnObject = await _groupRoleRepository.AddManyAsync(returnObject);
+                if (returnObject.Count > 0)
+                {
+                    returnObject = await _groupRoleRepository.AddManyAsync(returnObject);
+                }
                 
                 
                 
                 var userIds = _userGroupMappingRepository.GetUsersByGroupId(groupId);
-                UpdateUserRole(userIds);
+                await UpdateUserRole(userIds);
                 
                 return Ok(new Result(true));
             }
