@@ -175,13 +175,17 @@ namespace DPS.Tests
 
             Assert.False(Data(await _api.Put("/api/Branch/Toggle/" + id, null)).GetProperty("isEnabled").GetBoolean());
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
+            var late = await Register("bw", "Branch W");
+            Data(await _api.Post("/api/Branch/AddUser", new { userId = late, branchId = id }));
             Data(await _api.Put("/api/Branch/Toggle/" + id, null));
             Assert.Equal(new[] { id }, Repository<IUsersRepository>().GetById(user).Branchs);
+            Assert.Equal(new[] { id }, Repository<IUsersRepository>().GetById(late).Branchs);
 
             Assert.Equal("C" + _s, Data(await _api.Put("/api/Branch/" + id, new { name = "C" + _s })).GetProperty("name").GetString());
             Assert.Equal(new[] { "C" + _s }, Names(await _api.Post("/api/Branch/Search", new { keyword = _s, skip = 0, take = 10 }), "name"));
             Data(await _api.Delete("/api/Branch/" + id));
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
+            Assert.Empty(Repository<IUsersRepository>().GetById(late).Branchs);
             Assert.Equal(NotFound, Error(await _api.Get("/api/Branch/User/" + id)));
         }
 

@@ -162,9 +162,9 @@ namespace DPSApi.Controllers
                 }
                 else
 				{
-					// Branchs.Add does not check for an id that is already present, so each enable
-					// adds one entry per user.
-					foreach (var user in deletableUsers)
+					// A user who already has the id (added while the branch was disabled) keeps a
+					// single entry.
+					foreach (var user in deletableUsers.Where(t => !t.Branchs.Contains(branchId)))
 					{
                         user.Branchs.Add(branchId);
                         _userRepository.Update(user.Id, user);
