@@ -160,6 +160,10 @@ namespace DPS.Tests
             string[] order = { Msh("OMI^O23"), Pid("Vũ " + _s), "PV1|1|O", "ORC|NW|ORC3" + _s, "OBR|1|OBR3" + _s + "||^Sinh thiết|||20241112" };
             Assert.Contains("MSA|AA", await Order(client, order));
             Assert.Contains("Chỉ định với mã đầu vào đã có trong cơ sở dữ liệu", await Order(client, order));
+            // A birth date that is no date (31 February) is stored as none, not as today.
+            Assert.Contains("MSA|AA", await Order(client, Msh("OMI^O23"), "PID|1||BD" + _s + "^^^BVA^PI||Ngày Sai||19800231|M", "PV1|1|O", "ORC|NW|ORC6" + _s, "OBR|1|OBR6" + _s + "||^Sinh thiết|||20241112"));
+            var badDob = (await _api.Get("/api/Patient/Code/BD" + _s)).GetProperty("jsonData")[0];
+            Assert.Equal((1900, JsonValueKind.Null), (badDob.GetProperty("yob").GetInt32(), badDob.GetProperty("dob").ValueKind));
             Assert.Contains("ERR|||^101||^1||Thiếu parameter: OBRCode", await Order(client, Msh("OMI^O23"), Pid("Vũ " + _s), "PV1|1|O", "ORC|NW|ORC4" + _s, "OBR|1|||^Thiếu mã"));
             Assert.Contains("Không tồn tại chỉ định có mã: NONE" + _s, await Order(client, Msh("OMI^O23"), "ORC|CA", "OBR|1|NONE" + _s));
 

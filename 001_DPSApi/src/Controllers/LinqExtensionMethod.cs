@@ -147,7 +147,7 @@ namespace DPSApi.Controllers
 
         public static DateTime? GetDatetime(string studyDate)
         {
-            DateTime date;
+            DateTime? date;
             // Fewer than eight characters cannot hold yyyyMMdd, so the result is null rather than
             // a date.
             if (string.IsNullOrWhiteSpace(studyDate) || studyDate.Length < 8)
@@ -156,17 +156,15 @@ namespace DPSApi.Controllers
             }
             else
             {
-                // From here on, any string that fails to parse yields the current time, not null;
-                // callers cannot tell a real date from this fallback.
-                date = DateTime.Now;
+                // From here on, any string that fails to parse yields null as well.
+                date = null;
                 try
                 {
                     var year = studyDate.Substring(0, 4);
                     var month = studyDate.Substring(4, 2);
-                    // The day takes everything after position 6, so "20240305" gives day 5, but
-                    // "20240305143000" gives day "05143000", which parses as a number and then
-                    // fails in the constructor.
-                    var day = studyDate.Substring(6, studyDate.Length - 6);
+                    // The day takes the two digits after position 6, so "20240305" and
+                    // "20240305143000" both give day 5.
+                    var day = studyDate.Substring(6, 2);
 
                     var yearInt = 0;
                     var monthInt = 0;
