@@ -7,6 +7,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
+using Repository;
 using Repository.IRepository;
 using Xunit;
 using static DPS.Tests.ApiFixture;
@@ -151,6 +152,14 @@ namespace DPS.Tests
             Assert.Contains("MSA|AA\rERR|||^0||^0||Cập nhật thành công", Ack(result.GetProperty("data")));
             var report = (await _api.Get("/api/Report/CaseStudy/" + first.Id)).GetProperty("jsonData")[0];
             Assert.Equal(("Niêm mạc viêm & phù nề", "Viêm mạn"), (report.GetProperty("microbodyDescribe").GetString(), report.GetProperty("consultation").GetString()));
+
+            // Without participants the HIS's default doctor reads and its default technician approves.
+            using var scope = _api.Services.CreateScope();
+            var technician = scope.ServiceProvider.GetRequiredService<IUsersRepository>().Add(new User { Username = "kt" + _s }).Id;
+            using var his = _api.WithWebHostBuilder(b => b.ConfigureServices(s => s.PostConfigure<AppSettings>(o => o.DefaultHISTechnicianId = technician)));
+            await _api.Post("/api/UpdateResult", Hl7(Msh("ORU^R01^ORU_R01"), "OBR|1|OBR1" + _s + "|" + reportId, "OBX|1|CWE|34574-4^Hội chẩn^LN||Viêm mạn"), his.CreateClient());
+            var stored = scope.ServiceProvider.GetRequiredService<IReportRepository>().GetById(reportId);
+            Assert.Equal(("6650f1a2b3c4d5e6f7a8b9c0", technician), (stored.ReadDoctor, stored.ApproveDoctor));
         }
 
         [Fact]

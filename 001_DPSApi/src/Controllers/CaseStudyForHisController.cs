@@ -656,7 +656,7 @@ namespace DPSApi.Controllers
                     //PRT.4.1 R Person Identifier PL AD
                     //PRT.4.2 O Person Time PL BD
                     report.ReadDoctor = resultReadDoctor;
-                    report.ApproveDoctor = resultReadDoctor;
+                    report.ApproveDoctor = resultApproveDoctor;
 
                     for (int c = 0; c < obr.PRTRepetitionsUsed; c++)
                     {
