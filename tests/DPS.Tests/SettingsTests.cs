@@ -38,14 +38,16 @@ namespace DPS.Tests
         [Fact]
         public async Task UserSettingsAreAddedFilteredResetAndSized()
         {
-            using (var scope = _api.Services.CreateScope())
+            void NoSettings()
             {
+                using var scope = _api.Services.CreateScope();
                 var settings = scope.ServiceProvider.GetRequiredService<IUserSettingsRepository>().SelectByUserId(JdoeId);
                 if (settings != null)
                 {
                     scope.ServiceProvider.GetRequiredService<IUserSettingsRepository>().HardDelete(settings.Id);
                 }
             }
+            NoSettings();
             Assert.True((await _api.Put("/api/UserSettings", new { layout = 2, themeType = 1 })).GetProperty("isValid").GetBoolean());
             Assert.Equal(2, Data(await _api.Get("/api/UserSettings")).GetProperty("layout").GetInt32());
 
@@ -71,6 +73,11 @@ namespace DPS.Tests
             var columns = Data(await _api.Get("/api/UserSettings/CustomColumn")).EnumerateArray().ToList();
             Assert.Equal(new[] { "b" + _suffix, "a" + _suffix }, columns.Select(c => c.GetProperty("name").GetString()));
             Assert.Equal(new[] { true, false }, columns.Select(c => c.GetProperty("isValid").GetBoolean()));
+
+            // Key image sizes saved first add the row as well.
+            NoSettings();
+            Data(await _api.Put("/api/UserSettings/KeyImage", new { useConstraint = true, constraintWidth = 640, constraintHeight = 480 }));
+            Assert.Equal(640, Data(await _api.Get("/api/UserSettings")).GetProperty("keyImageConstraintWidth").GetInt32());
         }
 
         [Fact]

@@ -163,7 +163,7 @@ namespace DPSApi.Controllers
         public IActionResult UpdateKeyImageSettings([FromBody] RequestKeyImageSettings request)
         {
             // Not wrapped in try/catch and does not check ModelState. A user with no settings row
-            // makes SelectByUserId return null and the next line throws.
+            // gets one added.
             string userId = _userService.GetUserIdOnline();
             Result result = new Result();
             ErrorObject error = new ErrorObject();
@@ -171,10 +171,15 @@ namespace DPSApi.Controllers
             bool isValid = false;
 
             var settings = userSettingsRepository.SelectByUserId(userId);
+            bool isAdd = settings == null;
+            if (isAdd)
+            {
+                settings = new UserSettings(userId);
+            }
             settings.UseKeyImageConstraint = request.useConstraint;
             settings.KeyImageConstraintWidth = request.constraintWidth;
             settings.KeyImageConstraintHeight = request.constraintHeight;
-            var data = userSettingsRepository.Update(settings.Id, settings);
+            var data = isAdd ? userSettingsRepository.Add(settings) : userSettingsRepository.Update(settings.Id, settings);
             // IsValid is set to true whatever Update returned.
             isValid = true;
 
