@@ -19,13 +19,13 @@ namespace DPSApi.Migrations
         public void Up(IMongoDatabase database)
         {
             var coll = database.GetCollection<GridColumn>("GridColumn");
-            var filter = Builders<GridColumn>.Filter.Eq(en => en.Type, Constants.GridType.MainHistoPathology);
+            var filter = Builders<GridColumn>.Filter.Eq(en => en.Type, Constants.GridType.MainHistoPathology) & Builders<GridColumn>.Filter.Eq(en => en.IsDeleted, false);
             var gridColumn = coll.Find(filter).FirstOrDefault();
 
             if (gridColumn != null)
             {
                 var update = Builders<GridColumn>.Update.Set(en => en.IsDeleted, true);
-                coll.UpdateOne(filter, update);
+                coll.UpdateMany(filter, update);
             }
 
             gridColumn = new GridColumn
