@@ -23,7 +23,7 @@ namespace DPSApi.Controllers
         private readonly IUsersRepository _userRepository;
         private readonly IUserBranchRepository _userBranchRepository;
         private readonly ICaseStudyRepository _caseStudyRepository;
-        private static readonly ILog log = LogManager.GetLogger(typeof(FormController));
+        private static readonly ILog log = LogManager.GetLogger(typeof(BranchController));
 
         public BranchController(IBranchRepository branchRepository, IUserBranchRepository userBranchRepository, IUsersRepository userRepository, ICaseStudyRepository caseStudyRepository)
         {
