@@ -2,11 +2,14 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using Repository;
 using Repository.IRepository;
 using Service.Authen;
+using Utilities;
 using Xunit;
 using static DPS.Tests.ApiFixture;
 
@@ -98,6 +101,15 @@ namespace DPS.Tests
             {
                 await scope.ServiceProvider.GetRequiredService<IMSAAuthenService>().Register("6650aaaaaaaaaaaaaaaa" + _s.Substring(0, 4), new Models.Request.UserRequest { Username = username, Password = "pw@123", Email = username + "@dir.vn" });
             }
+            // Ids the key does not open store no user, neither imported nor registered.
+            using var otherKey = _api.WithWebHostBuilder(b => b.ConfigureServices(s => s.PostConfigure<AppSettings>(o => o.PrivateKeyXML = RSA.Create().ToXmlString(true))));
+            var client = otherKey.CreateClient();
+            client.DefaultRequestHeaders.Authorization = (await _api.SignedIn()).DefaultRequestHeaders.Authorization;
+            Assert.Equal(ErrorConstants.CommonMessage.EXCEPTION, Error(await _api.Post("/api/User/Username", new { username }, client)));
+            Assert.Equal(ErrorConstants.CommonMessage.EXCEPTION, Error(await _api.Post("/api/User/Register", new { username = "rk" + _s, password = "pw@123", fullName = "Key " + _s, email = "rk" + _s + "@x.vn" }, client)));
+            Assert.Null(Repository<IUsersRepository>().GetUserByUserName(username));
+            Assert.Null(Repository<IUsersRepository>().GetUserByUserName("rk" + _s));
+
             var user = Data(await _api.Post("/api/User/Username", new { username }));
             Assert.Equal(("6650aaaaaaaaaaaaaaaa" + _s.Substring(0, 4), username + "@dir.vn"), (user.GetProperty("id").GetString(), user.GetProperty("email").GetString()));
             Assert.Equal(username, Repository<IUsersRepository>().GetById(user.GetProperty("id").GetString()).Username);
@@ -114,6 +126,8 @@ namespace DPS.Tests
             Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Repository<IUsersRepository>().GetById(user).Roles.OrderBy(t => t).ToArray());
             Assert.Equal(user, Data(await _api.Get("/api/Group/User/" + group))[0].GetProperty("id").GetString());
             Assert.Equal(new[] { "Bác sĩ duyệt", "Kỹ thuật viên" }, Data(await _api.Post("/api/Group/Search", new { keyword = "G" + _s, skip = 0, take = 10 })).GetProperty("data")[0].GetProperty("roles").EnumerateArray().Select(t => t.GetString()).OrderBy(t => t).ToArray());
+            Data(await _api.Post("/api/Group/Role/" + group, new { roleIds = new string[0] }));
+            Assert.Empty(Repository<IUsersRepository>().GetById(user).Roles);
 
             Data(await _api.Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { other } }));
             Assert.Equal(other, Data(await _api.Get("/api/Group/UserGroup/" + user))[0].GetProperty("id").GetString());
@@ -138,6 +152,13 @@ namespace DPS.Tests
             Assert.Equal("Thành viên không ở trong nhóm", Error(await _api.Post("/api/Group/RemoveUser", new { userId = user, groupId = group })));
             Assert.Equal(NotFound, Error(await _api.Put("/api/Group/UserGroup/" + user, new { groupIds = new[] { "000000000000000000000abc" } })));
             Assert.Equal("Không tồn tại nhóm", Error(await _api.Post("/api/Group/Role/000000000000000000000abc", new { roleIds = new string[0] })));
+            Assert.Equal(NotFound, Error(await _api.Post("/api/Group/AddUser", new { userId = "000000000000000000000abc", groupId = group })));
+            Data(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000102" } }));
+            Assert.Equal(NotFound, Error(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000103", "000000000000000000000abc" } })));
+            Assert.Equal(new[] { "Bác sĩ duyệt" }, Data(await _api.Post("/api/Group/Search", new { keyword = "K" + _s, skip = 0, take = 10 })).GetProperty("data")[0].GetProperty("roles").EnumerateArray().Select(t => t.GetString()));
+            // A member whose user is gone makes the roles of its users fail to follow, and the answer says so.
+            Repository<IUserGroupMappingRepository>().Add(new Models.UserGroupMapping(group, "000000000000000000000abc"));
+            Assert.Equal(ErrorConstants.CommonMessage.EXCEPTION, Error(await _api.Post("/api/Group/Role/" + group, new { roleIds = new[] { "665000000000000000000103" } })));
             Assert.Equal(NotFound, Error(await _api.Delete("/api/Group/000000000000000000000abc")));
         }
 
@@ -154,13 +175,17 @@ namespace DPS.Tests
 
             Assert.False(Data(await _api.Put("/api/Branch/Toggle/" + id, null)).GetProperty("isEnabled").GetBoolean());
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
+            var late = await Register("bw", "Branch W");
+            Data(await _api.Post("/api/Branch/AddUser", new { userId = late, branchId = id }));
             Data(await _api.Put("/api/Branch/Toggle/" + id, null));
             Assert.Equal(new[] { id }, Repository<IUsersRepository>().GetById(user).Branchs);
+            Assert.Equal(new[] { id }, Repository<IUsersRepository>().GetById(late).Branchs);
 
             Assert.Equal("C" + _s, Data(await _api.Put("/api/Branch/" + id, new { name = "C" + _s })).GetProperty("name").GetString());
             Assert.Equal(new[] { "C" + _s }, Names(await _api.Post("/api/Branch/Search", new { keyword = _s, skip = 0, take = 10 }), "name"));
             Data(await _api.Delete("/api/Branch/" + id));
             Assert.Empty(Repository<IUsersRepository>().GetById(user).Branchs);
+            Assert.Empty(Repository<IUsersRepository>().GetById(late).Branchs);
             Assert.Equal(NotFound, Error(await _api.Get("/api/Branch/User/" + id)));
         }
 

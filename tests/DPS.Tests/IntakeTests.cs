@@ -7,6 +7,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
+using Repository;
 using Repository.IRepository;
 using Xunit;
 using static DPS.Tests.ApiFixture;
@@ -108,6 +109,14 @@ namespace DPS.Tests
                 Report = new { Id = saved.GetProperty("report").GetProperty("id").GetString(), IsDirty = true, Consultation = "Viêm mạn", State = 1 }
             }));
             Assert.Equal("Viêm mạn", Data(await _api.Get("/api/Report/CaseStudy/" + cs.GetProperty("id").GetString()))[0].GetProperty("consultation").GetString());
+            // A report without an id on the saved case study is added beside the first.
+            Data(await _api.Post("/api/Visit/Save", new
+            {
+                CaseStudy = new { Id = cs.GetProperty("id").GetString(), IsDirty = true, BranchId = Branch, VisitCode = "V" + _s },
+                Patient = new { Id = saved.GetProperty("patient").GetProperty("id").GetString(), IsDirty = false, PatientCode = "VP" + _s, PatientsName = "Lê Văn " + _s, PatientsSex = "1" },
+                Report = new { IsDirty = true, Consultation = "Viêm cấp", State = 1 }
+            }));
+            Assert.Equal(2, Data(await _api.Get("/api/Report/CaseStudy/" + cs.GetProperty("id").GetString())).GetArrayLength());
 
             // The same patient again without its id is a duplicate by name and year of birth.
             var again = await _api.Post("/api/Visit/Save", Visit(Branch));
@@ -143,6 +152,14 @@ namespace DPS.Tests
             Assert.Contains("MSA|AA\rERR|||^0||^0||Cập nhật thành công", Ack(result.GetProperty("data")));
             var report = (await _api.Get("/api/Report/CaseStudy/" + first.Id)).GetProperty("jsonData")[0];
             Assert.Equal(("Niêm mạc viêm & phù nề", "Viêm mạn"), (report.GetProperty("microbodyDescribe").GetString(), report.GetProperty("consultation").GetString()));
+
+            // Without participants the HIS's default doctor reads and its default technician approves.
+            using var scope = _api.Services.CreateScope();
+            var technician = scope.ServiceProvider.GetRequiredService<IUsersRepository>().Add(new User { Username = "kt" + _s }).Id;
+            using var his = _api.WithWebHostBuilder(b => b.ConfigureServices(s => s.PostConfigure<AppSettings>(o => o.DefaultHISTechnicianId = technician)));
+            await _api.Post("/api/UpdateResult", Hl7(Msh("ORU^R01^ORU_R01"), "OBR|1|OBR1" + _s + "|" + reportId, "OBX|1|CWE|34574-4^Hội chẩn^LN||Viêm mạn"), his.CreateClient());
+            var stored = scope.ServiceProvider.GetRequiredService<IReportRepository>().GetById(reportId);
+            Assert.Equal(("6650f1a2b3c4d5e6f7a8b9c0", technician), (stored.ReadDoctor, stored.ApproveDoctor));
         }
 
         [Fact]
@@ -152,6 +169,10 @@ namespace DPS.Tests
             string[] order = { Msh("OMI^O23"), Pid("Vũ " + _s), "PV1|1|O", "ORC|NW|ORC3" + _s, "OBR|1|OBR3" + _s + "||^Sinh thiết|||20241112" };
             Assert.Contains("MSA|AA", await Order(client, order));
             Assert.Contains("Chỉ định với mã đầu vào đã có trong cơ sở dữ liệu", await Order(client, order));
+            // A birth date that is no date (31 February) is stored as none, not as today.
+            Assert.Contains("MSA|AA", await Order(client, Msh("OMI^O23"), "PID|1||BD" + _s + "^^^BVA^PI||Ngày Sai||19800231|M", "PV1|1|O", "ORC|NW|ORC6" + _s, "OBR|1|OBR6" + _s + "||^Sinh thiết|||20241112"));
+            var badDob = (await _api.Get("/api/Patient/Code/BD" + _s)).GetProperty("jsonData")[0];
+            Assert.Equal((1900, JsonValueKind.Null), (badDob.GetProperty("yob").GetInt32(), badDob.GetProperty("dob").ValueKind));
             Assert.Contains("ERR|||^101||^1||Thiếu parameter: OBRCode", await Order(client, Msh("OMI^O23"), Pid("Vũ " + _s), "PV1|1|O", "ORC|NW|ORC4" + _s, "OBR|1|||^Thiếu mã"));
             Assert.Contains("Không tồn tại chỉ định có mã: NONE" + _s, await Order(client, Msh("OMI^O23"), "ORC|CA", "OBR|1|NONE" + _s));
 

@@ -23,7 +23,7 @@ namespace DPSApi.Controllers
         private readonly IUsersRepository _userRepository;
         private readonly IUserBranchRepository _userBranchRepository;
         private readonly ICaseStudyRepository _caseStudyRepository;
-        private static readonly ILog log = LogManager.GetLogger(typeof(FormController));
+        private static readonly ILog log = LogManager.GetLogger(typeof(BranchController));
 
         public BranchController(IBranchRepository branchRepository, IUserBranchRepository userBranchRepository, IUsersRepository userRepository, ICaseStudyRepository caseStudyRepository)
         {
@@ -162,9 +162,9 @@ namespace DPSApi.Controllers
                 }
                 else
 				{
-					// Branchs.Add does not check for an id that is already present, so each enable
-					// adds one entry per user.
-					foreach (var user in deletableUsers)
+					// A user who already has the id (added while the branch was disabled) keeps a
+					// single entry.
+					foreach (var user in deletableUsers.Where(t => !t.Branchs.Contains(branchId)))
 					{
                         user.Branchs.Add(branchId);
                         _userRepository.Update(user.Id, user);
