@@ -229,10 +229,9 @@ namespace DPSApi.Controllers
                     }
                     try
                     {
-                        // The call is not awaited, so only exceptions thrown synchronously reach
-                        // this catch; by then the local user is already stored, so an error result
-                        // here does not undo the registration.
-                        _ELRONEXAuthenService.RegisterSystemAsync(request.Username);
+                        // By now the local user is already stored, so an error result here does not
+                        // undo the registration.
+                        await _ELRONEXAuthenService.RegisterSystemAsync(request.Username);
                     }
                     catch (Exception ex)
                     {
