@@ -73,6 +73,7 @@ namespace DPS.Tests
             var b = Assert.Single(stored.EnumerateArray());
             Assert.Equal("b", b.GetProperty("uuid").GetString());
             Assert.Equal(130, b.GetProperty("maxY").GetDouble());
+            Assert.Single(Data(await _api.Get("/api/Annotation/Slide/" + slideId + "?keyword=b")).EnumerateArray());
 
             var hits = Data(await _api.Post("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 0, MinY = 0, MaxX = 99, MaxY = 99 }));
             Assert.Empty(hits.EnumerateArray());

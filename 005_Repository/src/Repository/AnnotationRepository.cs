@@ -51,9 +51,8 @@ namespace Repository.Repository
 			var filterBySlide = Builders<Annotation>.Filter.Eq(t => t.SlideId, slideId);
 			if (!string.IsNullOrEmpty(keyword))
 			{
-				// The label is upper-cased but the keyword is not, so only an upper-case keyword
-				// matches regardless of the label's case.
-				var filterByKeyword = Builders<Annotation>.Filter.Where(t => t.Label.ToUpper().Contains(keyword));
+				// Label and keyword are both upper-cased, so the match ignores case.
+				var filterByKeyword = Builders<Annotation>.Filter.Where(t => t.Label.ToUpper().Contains(keyword.ToUpper()));
 				filterBySlide = Builders<Annotation>.Filter.And(filterByKeyword, filterBySlide);
 			}
 			return Filter(filterBySlide);
