@@ -170,6 +170,11 @@ namespace DPS.Tests
             Assert.Equal(CASESTUDY_STATUS.CASSETTE_COMPLETE, cassettes[ids[2]].Status);
             Assert.Null(cassettes[ids[2]].CurrentUserId);
             Assert.Equal($"Trạng thái của cassette {code}.2 không hợp lệ", Error(await _api.Post("/api/TissueProcessing/StartSession", new { CassettesIds = new[] { ids[1] }, Offset = 420 })));
+
+            // A second batch the same day takes the next number.
+            Data(await _api.Post("/api/TissueProcessing/StartSession", new { CassettesIds = new[] { ids[2] }, Offset = 420 }));
+            var batches = Service<ICassetteBatchRepository>().GetByIds(new[] { batchId, (await Session(ids[2])).BatchId }.ToList());
+            Assert.Equal(2, batches.Select(b => b.Code).Distinct().Count());
         }
 
         [Fact]

@@ -28,10 +28,10 @@ namespace Repository.Repository
 
         public CassetteBatch CreateCassetteBatch(int offset, PathologyTechnique pathologyTechnique, List<string> cassettesIds = null)
         {
-            // The offset is in minutes and is divided by 60 to give hours; an offset of 420 shifts
-            // the window start 7 hours ahead of UTC now, and the window then spans the next 24
+            // The offset is in minutes and is divided by 60 to give hours; with an offset of 420
+            // the window is the current local day (UTC+7), from its midnight, in UTC, for 24
             // hours.
-            DateTime startTime = DateTime.UtcNow.AddHours(offset / 60d);
+            DateTime startTime = DateTime.UtcNow.AddHours(offset / 60d).Date.AddHours(-offset / 60d);
             DateTime endTime = startTime.AddDays(1);
 
             // NumOrder counts per technique inside this window only, so each technique restarts
