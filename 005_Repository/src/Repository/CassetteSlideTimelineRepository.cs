@@ -9,8 +9,8 @@ using static Utilities.Constants;
 namespace Repository.Repository
 {
     /// <summary>
-    /// Timeline entries are kept in an in-memory list and only saved by ExcuteDB, so the queue
-    /// lasts as long as this instance.
+    /// Timeline entries are kept in an in-memory list until ExcuteDB saves them and empties the
+    /// list.
     /// </summary>
     public class CassetteSlideTimelineRepository : GenericRepository<CassetteSlideTimeline>, ICassetteSlideTimelineRepository
     {
@@ -62,11 +62,12 @@ namespace Repository.Repository
 
         public void ExcuteDB()
         {
-            // An empty queue writes nothing. The list is not cleared after writing, so calling
-            // this twice on the same instance inserts the same entries again.
+            // An empty queue writes nothing. The list is cleared after writing, so calling this
+            // twice on the same instance inserts each entry once.
             if (slideTimelines.Any())
             {
                 this.AddMany(slideTimelines.ToList());
+                slideTimelines.Clear();
             }
         }
 

@@ -16,8 +16,8 @@ namespace Repository.Repository
     {
         private readonly IDatabaseContext _context;
         /// <summary>
-        /// Per-instance buffer filled by the InitLog methods; it is never cleared here, so calling
-        /// ExcuteDB twice on the same instance writes the same nodes again.
+        /// Per-instance buffer filled by the InitLog methods; ExcuteDB clears it after writing, so
+        /// each node is written once.
         /// </summary>
         private List<CassetteTimeline> cassetteTimelines = new List<CassetteTimeline>();
         public CassetteTimelineRepository(IDatabaseContext context) : base (context)
@@ -80,6 +80,7 @@ namespace Repository.Repository
             if (cassetteTimelines.Any())
             {
                 AddMany(cassetteTimelines.ToList());
+                cassetteTimelines.Clear();
             }
         }
 

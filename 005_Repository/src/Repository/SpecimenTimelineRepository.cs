@@ -17,8 +17,8 @@ namespace Repository.Repository
     {
         private readonly IDatabaseContext _context;
         /// <summary>
-        /// Entries pile up for the life of this instance. They are never cleared after a write, so
-        /// a second ExcuteDB call inserts them again.
+        /// Entries pile up until ExcuteDB writes them; it then clears them, so a second ExcuteDB
+        /// call does not insert them again.
         /// </summary>
         private List<SpecimenTimeline> specimenTimelines = new List<SpecimenTimeline>();
 
@@ -83,6 +83,7 @@ namespace Repository.Repository
             if(specimenTimelines.Count > 0)
             {
                 AddMany(specimenTimelines.ToList());
+                specimenTimelines.Clear();
             }
         }
 
