@@ -251,6 +251,30 @@ namespace DPS.Tests
         }
 
         [Fact]
+        public async Task AnElectronMicroscopyCaseLeavesAWaitingHistologyCaseQueued()
+        {
+            var (em, emCode) = await NewCase();
+            Service<IDatabaseContext>().CaseStudys.UpdateOne(c => c.Id == em, Builders<CaseStudy>.Update
+                .Set(c => c.PathologyTechnique, PathologyTechnique.ELECTRON_MICROSCOPY).Set(c => c.OBRCode, "0A" + emCode));
+            var emIds = await Grossed(em, emCode, 1);
+            await Sectioned(em, emCode, emIds);
+            var (caseId, code) = await NewCase();
+            var ids = await Grossed(caseId, code, 2);
+            await Sectioned(caseId, code, ids);
+
+            foreach (var slide in new[] { code + ".1.1", code + ".1.2", emCode + ".1.1", emCode + ".1.2" })
+            {
+                Data(await _api.Post("/api/CassetteSlideTray/ActivateSlideByCode", new { Data = slide }));
+            }
+            var queue = Service<ICassetteSlideWaitTrayRepository>().GetQueryable().First(t => t.pathologyTechnique == PathologyTechnique.HISTOLOGY);
+            Assert.Contains(queue.caseStudiesOnWaitTray, c => c.Id == caseId);
+
+            Data(await _api.Post("/api/CassetteSlideTray/ActivateSlideByCode", new { Data = code + ".2.1" }));
+            Data(await _api.Post("/api/CassetteSlideTray/ActivateSlideByCode", new { Data = code + ".2.2" }));
+            Assert.All(Service<ICassetteSlideRepository>().GetQueryable().Where(s => s.StudyId == caseId).ToList(), s => Assert.Equal(CASESTUDY_STATUS.ON_TRAY, s.Status));
+        }
+
+        [Fact]
         public async Task OrderTypeNamesAreReadFromRedisUntilEvicted()
         {
             var orderType = new OrderType { Id = MongoDB.Bson.ObjectId.GenerateNewId().ToString(), Name = "Lab " + DateTime.Now.Ticks, Code = "LAB" + DateTime.Now.Ticks };

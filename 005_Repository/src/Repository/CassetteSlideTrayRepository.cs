@@ -78,7 +78,7 @@ namespace Repository.Repository
                 {
                     // HIC_HE shares the IHC_FOR_HER2 queue and trays, and ELECTRON_MICROSCOPY
                     // shares HISTOLOGY's; the original technique is still used below to choose
-                    // cassettes and filter slides.
+                    // cassettes and filter slides, and each next queued case uses its own.
                     var trayType = cassetteSlidePathology;
                     if (trayType == Constants.PathologyTechnique.HIC_HE)
                     {
@@ -215,6 +215,7 @@ namespace Repository.Repository
                             caseStudyOnTray = tray.caseStudiesOnWaitTray.FirstOrDefault();
 
                             caseStudy = _caseStudyRepository.GetById(caseStudyOnTray.Id);
+                            cassetteSlidePathology = caseStudy.PathologyTechnique;
                             logContent += "ca tiếp trên khay" + caseStudyOnTray.Id + " " + caseStudyOnTray.OBRCode + "\n";
                         }
                         else
@@ -293,6 +294,10 @@ namespace Repository.Repository
                 orderedSlides.AddRange(tmpSlides);
             }
             // Nhóm các slide cùng type vào 1 khay
+            if (!orderedSlides.Any())
+            {
+                return;
+            }
             do
             {
                 // The full remaining count is requested each time, so a batch larger than the free
