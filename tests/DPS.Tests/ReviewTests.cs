@@ -128,7 +128,8 @@ namespace DPS.Tests
             key.ImagePath = "review/" + key.Id + ".jpg";
             using (var scope = _api.Services.CreateScope())
             {
-                var directory = scope.ServiceProvider.GetRequiredService<IOptions<AppSettings>>().Value.FileDirectory;
+                // Saved under another directory than the one configured now.
+                var directory = Path.Combine(scope.ServiceProvider.GetRequiredService<IOptions<AppSettings>>().Value.FileDirectory, "saved");
                 key.FileDirectory = directory;
                 var folder = Path.Combine(directory, "Uploads", "KeyImage", "review");
                 Directory.CreateDirectory(folder);

@@ -116,10 +116,10 @@ namespace Repository.Repository
             var key = GetById(keyId);
             if (key == null) { throw new MDataException(ErrorConstants.CommonMessage.NOT_FOUND); }
 
-            // Any stored directory only selects the current configured FileDirectory; the stored
-            // path itself is not used.
+            // The directory stored when the image was saved is used; WebRootPath is the fallback
+            // when none was stored.
             var directory = !string.IsNullOrEmpty(key.FileDirectory)
-                ? _setting.Value.FileDirectory
+                ? key.FileDirectory
                 : _setting.Value.WebRootPath;
             // Forward slashes become backslashes, so the resulting path is Windows-style.
             var strPath = Regex.Replace(key.ImagePath, @"/", @"\");
