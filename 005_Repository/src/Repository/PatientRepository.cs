@@ -174,8 +174,9 @@ namespace Repository.Repository
                     .Set(t => t.PatientUnsignedName, patient.PatientsUnsignedName);
                 // The patient and its case studies are written inside one transaction, so a
                 // failure aborts both writes.
-                await base.UpdateAsync(id, patient);
-                await _context.CaseStudys.UpdateManyAsync(t => t.PatientId == id, caseStudyBuilder);
+                patient.ModifiedDate = DateTime.Now;
+                await DbSet.ReplaceOneAsync(session, Builders<Patient>.Filter.Eq(t => t.Id, id), patient);
+                await _context.CaseStudys.UpdateManyAsync(session, t => t.PatientId == id, caseStudyBuilder);
                 
 
                 // Commit when all success
