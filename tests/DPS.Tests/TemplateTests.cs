@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
+using MongoDB.Driver;
 using Repository.IRepository;
 using Xunit;
 using static DPS.Tests.ApiFixture;
@@ -221,6 +222,8 @@ namespace DPS.Tests
         public async Task PrintTemplateEmbedsKeyImagesFromTheirFolder()
         {
             var report = await VisitReport();
+            // A report not read yet, with no reading doctor stored.
+            Service<IReportRepository>().GetCollection().UpdateOne(r => r.Id == report, Builders<Report>.Update.Unset(r => r.ReadDoctor));
             var folder = Path.Combine(Path.GetTempPath(), "keyimg" + _s);
             Directory.CreateDirectory(Path.Combine(folder, "Uploads", "KeyImage", "a"));
             File.WriteAllBytes(Path.Combine(folder, "Uploads", "KeyImage", "a", "k_big.jpg"), new byte[] { 1, 2, 3 });

@@ -168,13 +168,12 @@ namespace Repository.Repository
         }
 
         /// <summary>
-        /// Unlike GetItemByCaseStudyId, a null or empty doctor id still passes these checks and
-        /// triggers a user lookup whose result is then read.
+        /// As in GetItemByCaseStudyId, a null or empty doctor id is skipped like OBJECT_ID_EMPTY.
         /// </summary>
         public ReportItem GetReportItemByReport(Report report)
         {
             var reportItem = new ReportItem();
-            if (report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && report.State >= 3)
+            if (!string.IsNullOrEmpty(report.ApproveDoctor) && report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && report.State >= 3)
             {
                 //duyet
                 var user = _context.Users.AsQueryable().FirstOrDefault(u => u.Id.Equals(report.ApproveDoctor));
@@ -185,7 +184,7 @@ namespace Repository.Repository
                     reportItem.ApproveTime = string.Format(DateFormat.FORMAT_ddMMYYY_HHmmss, report.ApproveTime);
                 }
             }
-            if (report.ReadDoctor != Constants.OBJECT_ID_EMPTY)
+            if (!string.IsNullOrEmpty(report.ReadDoctor) && report.ReadDoctor != Constants.OBJECT_ID_EMPTY)
             {
                 //sua
                 var user = _context.Users.AsQueryable().FirstOrDefault(u => u.Id.Equals(report.ReadDoctor));
@@ -229,12 +228,13 @@ namespace Repository.Repository
 
         /// <summary>
         /// A doctor id other than OBJECT_ID_EMPTY must belong to an existing user; any other id
-        /// fails the update with INVALID_INFO.
+        /// fails the update with INVALID_INFO. An empty id passes, and Update fills it from the
+        /// stored copy.
         /// </summary>
         private bool IsValidReport(Report report)
         {
-            if (report.ReadDoctor != Constants.OBJECT_ID_EMPTY && _usersRepository.GetById(report.ReadDoctor) == null) return false;
-            if (report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && _usersRepository.GetById(report.ApproveDoctor) == null) return false;
+            if (report.ReadDoctor != string.Empty && report.ReadDoctor != Constants.OBJECT_ID_EMPTY && _usersRepository.GetById(report.ReadDoctor) == null) return false;
+            if (report.ApproveDoctor != string.Empty && report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && _usersRepository.GetById(report.ApproveDoctor) == null) return false;
             return true;
         }
 
