@@ -112,7 +112,7 @@ namespace Repository.Repository
         }
 
         /// <summary>
-        /// Store sets the status to Exported and marks the record deleted, not Stored.
+        /// Store sets the status to Stored, with the storage period and the approver.
         /// </summary>
         public RequestStorageCollection Store(RequestStorageCollection data, StoreStorageCollection request, string userIdApproval, string userNameApproval)
         {
@@ -120,8 +120,7 @@ namespace Repository.Repository
             data.TimeUnit = request.TimeUnit;
             data.ApprovalPersonId = userIdApproval;
             data.ApprovalPersonName = userNameApproval;
-            data.RequestStorageStatus = REQUEST_STORAGE_STATUS.Exported;
-            data.IsDeleted = true;
+            data.RequestStorageStatus = REQUEST_STORAGE_STATUS.Stored;
             return data;
         }
 
