@@ -36,6 +36,10 @@ namespace Repository.Repository
             {
                 return;
             }
+            if (arr.Contains(pathology))
+            {
+                pathology = Constants.PathologyTechnique.Histoplasmosis;
+            }
 
             // Uses the same static lock as issuing, so a cancel can't interleave with a request
             // computing the next increment.
@@ -116,6 +120,10 @@ namespace Repository.Repository
             {
                 return;
             }
+            if (arr.Contains(pathology))
+            {
+                pathology = Constants.PathologyTechnique.Histoplasmosis;
+            }
             lock (_locker)
             {
                 _context.SpecimentCodeRequests.UpdateOne(
@@ -135,6 +143,17 @@ namespace Repository.Repository
         private static object _locker = new object();
 
         /// <summary>
+        /// Techniques whose codes are issued, processed and cancelled under Histoplasmosis.
+        /// </summary>
+        private static readonly List<Constants.PathologyTechnique> arr = new List<Constants.PathologyTechnique>() {
+            Constants.PathologyTechnique.Histoplasmosis,
+            Constants.PathologyTechnique.ImmunohistochemistryMorphologyDecalcification,
+            Constants.PathologyTechnique.MorphologyDecalcification,
+            Constants.PathologyTechnique.ImmunohistochemistryMorphology,
+            Constants.PathologyTechnique.Morphology
+        };
+
+        /// <summary>
         /// RequestSpecimentCode
         /// </summary>
         public string RequestSpecimentCode(Constants.PathologyTechnique pathology)
@@ -148,24 +167,13 @@ namespace Repository.Repository
                 var queryable = GetQueryable();
 
 
-                // These techniques share one sequence stored under Histoplasmosis, restarting each
-                // year.
-                List<Constants.PathologyTechnique> arr = new List<Constants.PathologyTechnique>() {
-                    Constants.PathologyTechnique.Histoplasmosis,
-                    Constants.PathologyTechnique.ImmunohistochemistryMorphologyDecalcification,
-                    Constants.PathologyTechnique.MorphologyDecalcification,
-                    Constants.PathologyTechnique.ImmunohistochemistryMorphology,
-                    Constants.PathologyTechnique.Morphology
-                };
-
-                // Other techniques keep their own value but take the next number after the highest
-                // stored increment.
+                // These techniques share one sequence stored under Histoplasmosis; other
+                // techniques keep their own. Each sequence restarts each year.
                 if (arr.Contains(pathology))
                 {
                     pathology = Constants.PathologyTechnique.Histoplasmosis;
-
-                    queryable = queryable.Where(en => (int)en.PathologyTechnique == (int)pathology && en.Year == year);
                 }
+                queryable = queryable.Where(en => (int)en.PathologyTechnique == (int)pathology && en.Year == year);
 
                 var lastCode = queryable.OrderByDescending(en => en.Increment)
                                         .FirstOrDefault();
