@@ -110,12 +110,13 @@ namespace DPS.Tests
         {
             var bp = Service<IBodyPartRepository>().Add(new BodyPart { Name = "BP all " + _s });
             var p = Service<ITemplateRepository>().Add(new Template { TemplateName = "P " + _s, ParentId = bp.Id });
-            var q = Service<ITemplateRepository>().Add(new Template { TemplateName = "Q " + _s, ParentId = bp.Id });
+            var q = Service<ITemplateRepository>().Add(new Template { TemplateName = "Q " + _s, ParentId = bp.Id, Diagnose = "a &lt;b&gt;" });
             var request = new { JsonData = new[] { new { TemplateId = bp.Id, Child = new object[] { new { TemplateId = p.Id, Child = new object[] { new { TemplateId = q.Id }, new { TemplateName = "N " + _s, Code = "N-" + _s } } } } } } };
             var tree = (await _api.Post("/api/Template/UpdateAll", request)).GetProperty("jsonData");
 
             var under = Find(Find(tree, "BP all " + _s).GetProperty("child"), "P " + _s).GetProperty("child").EnumerateArray().Select(t => t.GetProperty("templateName").GetString());
             Assert.Equal(new[] { "Q " + _s, "N " + _s }, under.OrderByDescending(n => n.StartsWith("Q")));
+            Assert.Equal("a &lt;b&gt;", Service<ITemplateRepository>().GetById(q.Id).Diagnose);
             Assert.Equal("Tham số không hợp lệ!!!", Error(await _api.Post("/api/Template/UpdateAll", new StringContent("null", Encoding.UTF8, "application/json"))));
         }
 

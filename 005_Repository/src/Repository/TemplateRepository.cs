@@ -360,9 +360,10 @@ namespace Repository.Repository
                     }
                     else
                     {// Update
-                        // GetTemplate returns null for a missing or deleted Id, and the assignment
-                        // below would then throw.
-                        Template updateTemplate = GetTemplate(templates[i].TemplateId);
+                        // GetById returns null for a missing or deleted Id, and the assignment
+                        // below would then throw. It keeps the stored text as is, unlike
+                        // GetTemplate, which HTML-decodes it.
+                        Template updateTemplate = GetById(templates[i].TemplateId);
                         updateTemplate.ParentId = PID;
                         UpdateChild(templates[i].Child, templates[i].TemplateId);
                         Update(updateTemplate.Id, updateTemplate);
