@@ -122,7 +122,7 @@ namespace Repository.Repository
             {
                 _userStorageNotificationRepository.AddMany(userStorageNotifications);
             }
-            log.Fatal($"Notifi success for NotificationId: {storageNotification.Id}");
+            log.Info($"Notifi success for NotificationId: {storageNotification.Id}");
         }
         private static readonly ILog log = LogManager.GetLogger(typeof(StorageNotificationRepository));
     }
