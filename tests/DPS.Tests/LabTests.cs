@@ -170,6 +170,11 @@ namespace DPS.Tests
             Assert.Equal(CASESTUDY_STATUS.CASSETTE_COMPLETE, cassettes[ids[2]].Status);
             Assert.Null(cassettes[ids[2]].CurrentUserId);
             Assert.Equal($"Trạng thái của cassette {code}.2 không hợp lệ", Error(await _api.Post("/api/TissueProcessing/StartSession", new { CassettesIds = new[] { ids[1] }, Offset = 420 })));
+
+            // A second batch the same day takes the next number.
+            Data(await _api.Post("/api/TissueProcessing/StartSession", new { CassettesIds = new[] { ids[2] }, Offset = 420 }));
+            var batches = Service<ICassetteBatchRepository>().GetByIds(new[] { batchId, (await Session(ids[2])).BatchId }.ToList());
+            Assert.Equal(2, batches.Select(b => b.Code).Distinct().Count());
         }
 
         [Fact]
@@ -243,6 +248,30 @@ namespace DPS.Tests
             Assert.Equal(4, sent.Count);
             Assert.All(sent, s => Assert.Equal(CASESTUDY_STATUS.READY_STORAGED, s.Status));
             Assert.Equal("Không tìm thấy khay", Error(await _api.Post("/api/CassetteSlideTray/SendOutByTrayId", new { Data = "6b1ee1fa2840577203d10000" })));
+        }
+
+        [Fact]
+        public async Task AnElectronMicroscopyCaseLeavesAWaitingHistologyCaseQueued()
+        {
+            var (em, emCode) = await NewCase();
+            Service<IDatabaseContext>().CaseStudys.UpdateOne(c => c.Id == em, Builders<CaseStudy>.Update
+                .Set(c => c.PathologyTechnique, PathologyTechnique.ELECTRON_MICROSCOPY).Set(c => c.OBRCode, "0A" + emCode));
+            var emIds = await Grossed(em, emCode, 1);
+            await Sectioned(em, emCode, emIds);
+            var (caseId, code) = await NewCase();
+            var ids = await Grossed(caseId, code, 2);
+            await Sectioned(caseId, code, ids);
+
+            foreach (var slide in new[] { code + ".1.1", code + ".1.2", emCode + ".1.1", emCode + ".1.2" })
+            {
+                Data(await _api.Post("/api/CassetteSlideTray/ActivateSlideByCode", new { Data = slide }));
+            }
+            var queue = Service<ICassetteSlideWaitTrayRepository>().GetQueryable().First(t => t.pathologyTechnique == PathologyTechnique.HISTOLOGY);
+            Assert.Contains(queue.caseStudiesOnWaitTray, c => c.Id == caseId);
+
+            Data(await _api.Post("/api/CassetteSlideTray/ActivateSlideByCode", new { Data = code + ".2.1" }));
+            Data(await _api.Post("/api/CassetteSlideTray/ActivateSlideByCode", new { Data = code + ".2.2" }));
+            Assert.All(Service<ICassetteSlideRepository>().GetQueryable().Where(s => s.StudyId == caseId).ToList(), s => Assert.Equal(CASESTUDY_STATUS.ON_TRAY, s.Status));
         }
 
         [Fact]

@@ -73,6 +73,7 @@ namespace DPS.Tests
             var b = Assert.Single(stored.EnumerateArray());
             Assert.Equal("b", b.GetProperty("uuid").GetString());
             Assert.Equal(130, b.GetProperty("maxY").GetDouble());
+            Assert.Single(Data(await _api.Get("/api/Annotation/Slide/" + slideId + "?keyword=b")).EnumerateArray());
 
             var hits = Data(await _api.Post("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 0, MinY = 0, MaxX = 99, MaxY = 99 }));
             Assert.Empty(hits.EnumerateArray());
@@ -127,7 +128,8 @@ namespace DPS.Tests
             key.ImagePath = "review/" + key.Id + ".jpg";
             using (var scope = _api.Services.CreateScope())
             {
-                var directory = scope.ServiceProvider.GetRequiredService<IOptions<AppSettings>>().Value.FileDirectory;
+                // Saved under another directory than the one configured now.
+                var directory = Path.Combine(scope.ServiceProvider.GetRequiredService<IOptions<AppSettings>>().Value.FileDirectory, "saved");
                 key.FileDirectory = directory;
                 var folder = Path.Combine(directory, "Uploads", "KeyImage", "review");
                 Directory.CreateDirectory(folder);

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
+using MongoDB.Driver;
 using Repository.IRepository;
 using Xunit;
 using static DPS.Tests.ApiFixture;
@@ -109,12 +110,13 @@ namespace DPS.Tests
         {
             var bp = Service<IBodyPartRepository>().Add(new BodyPart { Name = "BP all " + _s });
             var p = Service<ITemplateRepository>().Add(new Template { TemplateName = "P " + _s, ParentId = bp.Id });
-            var q = Service<ITemplateRepository>().Add(new Template { TemplateName = "Q " + _s, ParentId = bp.Id });
+            var q = Service<ITemplateRepository>().Add(new Template { TemplateName = "Q " + _s, ParentId = bp.Id, Diagnose = "a &lt;b&gt;" });
             var request = new { JsonData = new[] { new { TemplateId = bp.Id, Child = new object[] { new { TemplateId = p.Id, Child = new object[] { new { TemplateId = q.Id }, new { TemplateName = "N " + _s, Code = "N-" + _s } } } } } } };
             var tree = (await _api.Post("/api/Template/UpdateAll", request)).GetProperty("jsonData");
 
             var under = Find(Find(tree, "BP all " + _s).GetProperty("child"), "P " + _s).GetProperty("child").EnumerateArray().Select(t => t.GetProperty("templateName").GetString());
             Assert.Equal(new[] { "Q " + _s, "N " + _s }, under.OrderByDescending(n => n.StartsWith("Q")));
+            Assert.Equal("a &lt;b&gt;", Service<ITemplateRepository>().GetById(q.Id).Diagnose);
             Assert.Equal("Tham số không hợp lệ!!!", Error(await _api.Post("/api/Template/UpdateAll", new StringContent("null", Encoding.UTF8, "application/json"))));
         }
 
@@ -221,6 +223,8 @@ namespace DPS.Tests
         public async Task PrintTemplateEmbedsKeyImagesFromTheirFolder()
         {
             var report = await VisitReport();
+            // A report not read yet, with no reading doctor stored.
+            Service<IReportRepository>().GetCollection().UpdateOne(r => r.Id == report, Builders<Report>.Update.Unset(r => r.ReadDoctor));
             var folder = Path.Combine(Path.GetTempPath(), "keyimg" + _s);
             Directory.CreateDirectory(Path.Combine(folder, "Uploads", "KeyImage", "a"));
             File.WriteAllBytes(Path.Combine(folder, "Uploads", "KeyImage", "a", "k_big.jpg"), new byte[] { 1, 2, 3 });
