@@ -56,6 +56,9 @@ namespace DPS.Tests
             Points = Enumerable.Range(0, xy.Length / 2).Select(i => new { X = xy[2 * i], Y = xy[2 * i + 1] })
         };
 
+        private async Task<string> Share(string caseStudyId) =>
+            Data(await _api.Post("/api/SharedCasestudy", new { CasestudyId = caseStudyId, Time = 4 })).GetProperty("link").GetString().Split('/').Last();
+
         [Fact]
         public async Task AnnotationsAreSavedSyncedByUuidAndLogged()
         {
@@ -79,6 +82,17 @@ namespace DPS.Tests
             hits = Data(await _api.Post("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 110, MinY = 0, MaxX = 200, MaxY = 101 }));
             Assert.Single(hits.EnumerateArray());
 
+            // a share link reads the annotations of its own case study's slides only
+            var anonymous = _api.CreateClient();
+            var token = await Share(caseStudyId);
+            var other = NewSlide(await NewCaseStudy());
+            Assert.Single(Data(await _api.Get($"/api/Annotation/GetByToken?Token={token}&Id={slideId}", anonymous)).EnumerateArray());
+            Assert.Equal("Không tồn tại ca khám", Error(await _api.Get($"/api/Annotation/GetByToken?Token={token}&Id={other}", anonymous)));
+            var all = new { MinX = 0, MinY = 0, MaxX = 200, MaxY = 200 };
+            Assert.Single(Data(await _api.Post($"/api/Annotation/SlideAndBoundaryByToken/{token}/{slideId}", all, anonymous)).EnumerateArray());
+            Assert.Equal("Không tồn tại ca khám", Error(await _api.Post($"/api/Annotation/SlideAndBoundaryByToken/{token}/{other}", all, anonymous)));
+
+            Assert.Equal(401, (int)(await anonymous.DeleteAsync("/api/Annotation/" + b.GetProperty("id").GetString())).StatusCode);
             Data(await _api.Delete("/api/Annotation/" + b.GetProperty("id").GetString()));
             Assert.Empty(Data(await _api.Get("/api/Annotation/Slide/" + slideId)).EnumerateArray());
             Assert.Empty(Data(await _api.Get("/api/Annotation/Casestudy/" + caseStudyId)).EnumerateArray());
@@ -88,6 +102,8 @@ namespace DPS.Tests
             Assert.Equal(new[] { "Xóa annotation", "Cập nhật annotation", "Cập nhật annotation", "Tạo annotation" },
                 logs.EnumerateArray().Select(l => l.GetProperty("info").GetString()));
             Assert.Equal(a.GetProperty("id").GetString(), logs[3].GetProperty("annotationId").GetString());
+            Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Log/Annotation/" + slideId)).StatusCode);
+            Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Log/Casestudy/" + caseStudyId)).StatusCode);
         }
 
         [Fact]
@@ -144,6 +160,16 @@ namespace DPS.Tests
             Assert.Equal("jpg_clean2x", await client.GetStringAsync("/api/KeyImage/CleanImage/" + key.Id));
             var found = Data(await _api.Post("/api/KeyImage/ImageTitle", new { title = key.Title }));
             Assert.Equal(key.Id, Assert.Single(found.EnumerateArray()).GetProperty("id").GetString());
+
+            // a share link reads the key images of its own case study only
+            var anonymous = _api.CreateClient();
+            var token = await Share(caseStudyId);
+            var otherCase = await NewCaseStudy();
+            Assert.Single(Data(await _api.Get($"/api/KeyImage/Slide/Share/{token}/{slideId}", anonymous)).EnumerateArray());
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Get($"/api/KeyImage/Slide/Share/{token}/{NewSlide(otherCase)}", anonymous)));
+            anonymous.DefaultRequestHeaders.Add("ShareToken", token);
+            Assert.Single(Data(await _api.Get("/api/KeyImage/Casestudy/" + caseStudyId, anonymous)).EnumerateArray());
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Get("/api/KeyImage/Casestudy/" + otherCase, anonymous)));
 
             Data(await _api.Delete("/api/KeyImage/" + key.Id));
             Assert.Empty(Data(await _api.Get("/api/KeyImage/Casestudy/" + caseStudyId)).EnumerateArray());

@@ -100,7 +100,7 @@ namespace DPSApi.Controllers
         public ActionResult SlideAndBoundaryByToken(string token, string slideId, [FromBody] AnnotationBoundaryRequest request)
         {
             SharedCasestudy sharedCasestudy = sharedCasestudyRepository.GetByToken(token);
-            if (sharedCasestudy != null)
+            if (sharedCasestudy != null && _slideRepository.GetById(slideId)?.CaseStudyId == sharedCasestudy.CasestudyId)
             {
                 bool isValid = sharedCasestudyRepository.CheckValidSharedLink(sharedCasestudy.Id);
 
@@ -132,7 +132,7 @@ namespace DPSApi.Controllers
 
             var shareCaseStudy = sharedCasestudyRepository.GetByToken(Token);
 
-            if (shareCaseStudy != null && ValidationObject.ValidObjectId(id))
+            if (shareCaseStudy != null && ValidationObject.ValidObjectId(id) && _slideRepository.GetById(id)?.CaseStudyId == shareCaseStudy.CasestudyId)
             {
                 bool isValid = sharedCasestudyRepository.CheckValidSharedLink(shareCaseStudy.Id);
                 if (isValid)
@@ -673,6 +673,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpDelete("{id}")]
+        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         public ActionResult Delete(string id)
         {
             try

@@ -71,6 +71,11 @@ namespace DPSApi.Controllers
         {
             try
             {
+                // a share link without a signed-in user reads its own case study only
+                if (_userService.GetUserIdOnline() == null && _userService.GetShareCasestudyIdToken() != casestudyId)
+                {
+                    return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
+                }
                 var lisSlide = _slideRepository.GetByCaseStudyID(casestudyId);
                 var slideIds = lisSlide.Select(t => t.Id).ToList();
                 var list = _keyImageRepository.GetBySlideIds(slideIds);
@@ -88,7 +93,7 @@ namespace DPSApi.Controllers
         public ActionResult GetListImageByToken(string token,string slideId)
         {
             var shared = sharedCasestudyRepository.GetByToken(token);
-            if(shared!=null)
+            if(shared!=null && _slideRepository.GetById(slideId)?.CaseStudyId == shared.CasestudyId)
             {
                 bool isValid = sharedCasestudyRepository.CheckValidSharedLink(shared.Id);
                 if (isValid)

@@ -34,6 +34,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpGet("Casestudy/{casestudyId}")]
+        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên,admin")]
         public ActionResult GetAllCasestudyLog(string casestudyId)
         {
             var casestudys = _logRepository.GetCasestudyLogByCasestudyId(casestudyId);
@@ -41,6 +42,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpGet("Annotation/{slideId}")]
+        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên,admin")]
         public ActionResult GetAllAnnotationLog(string slideId)
         {
             var annotations = _logRepository.GetAnnotationLogBySlideId(slideId);
