@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -104,6 +105,46 @@ namespace DPS.Tests
             Assert.Equal(a.GetProperty("id").GetString(), logs[3].GetProperty("annotationId").GetString());
             Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Log/Annotation/" + slideId)).StatusCode);
             Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Log/Casestudy/" + caseStudyId)).StatusCode);
+        }
+
+        [Fact]
+        public async Task LabelsApprovedOnEverySlideApproveTheSlidesAndTheCaseStudy()
+        {
+            var config = Data(await _api.Get("/api/SystemConfig"));
+            var changed = JsonSerializer.Deserialize<Dictionary<string, object>>(config.GetRawText());
+            changed["supportLabelingModule"] = true;
+            changed["labelingMode"] = 2;
+            try
+            {
+                Data(await _api.Post("/api/SystemConfig", changed));
+                var caseStudyId = await NewCaseStudy();
+                var first = NewSlide(caseStudyId);
+                var second = NewSlide(caseStudyId);
+                Data(await _api.Get("/api/Annotation/Labeled/" + caseStudyId));
+                var userId = Assert.Single(CaseStudy(caseStudyId).LabeledUsers);
+                Assert.Equal(401, (int)(await _api.CreateClient().GetAsync($"/api/Annotation/UnApprove/{second}/{userId}")).StatusCode);
+
+                // approved again after an unapprove, the user counts once of the two users needed
+                foreach (var step in new[] { "Approve/" + first, "Approve/" + second, "UnApprove/" + second, "Approve/" + second })
+                {
+                    Data(await _api.Get($"/api/Annotation/{step}/{userId}"));
+                }
+                Assert.Equal(new[] { userId }, CaseStudy(caseStudyId).LabeledApproveUsers);
+                Assert.NotEqual(Utilities.Constants.LabelStatus.Approved, CaseStudy(caseStudyId).LabelStatus);
+
+                changed["labelingMode"] = 1;
+                Data(await _api.Post("/api/SystemConfig", changed));
+                Data(await _api.Get($"/api/Annotation/UnApprove/{first}/{userId}"));
+                Data(await _api.Get($"/api/Annotation/Approve/{first}/{userId}"));
+                Assert.Equal(Utilities.Constants.LabelStatus.Approved, CaseStudy(caseStudyId).LabelStatus);
+                using var scope = _api.Services.CreateScope();
+                var slides = scope.ServiceProvider.GetRequiredService<IDatabaseContext>().Slides.Find(s => s.CaseStudyId == caseStudyId).ToList();
+                Assert.All(slides, s => Assert.Equal(Utilities.Constants.LabelStatus.Approved, s.LabelStatus));
+            }
+            finally
+            {
+                Data(await _api.Post("/api/SystemConfig", config));
+            }
         }
 
         [Fact]

@@ -602,11 +602,14 @@ namespace DPSApi.Controllers
                 var lstStatus = lstSlideLabels.Where(t => t.Approved == LabelSlideStatus.Approved).ToList();
                 if (lstStatus.Count() >= lstSlideIds.Count())
                 {
-                    var lstLabeledSlideLabels = _slideLabelRepository.GetBySlideId(slideId);
-                    if (lstLabeledSlideLabels.Count() >= (int)labelingMode)
+                    foreach (var labeledSlide in lstSlides)
                     {
-                        slide.LabelStatus = LabelStatus.Approved;
-                        _slideRepository.Update(slideId, slide);
+                        var lstLabeledSlideLabels = _slideLabelRepository.GetBySlideId(labeledSlide.Id).Where(t => t.Approved == LabelSlideStatus.Approved);
+                        if (lstLabeledSlideLabels.Count() >= (int)labelingMode)
+                        {
+                            labeledSlide.LabelStatus = LabelStatus.Approved;
+                            _slideRepository.Update(labeledSlide.Id, labeledSlide);
+                        }
                     }
 
                     var cs = _caseStudyRepository.GetById(slide.CaseStudyId);
@@ -615,7 +618,10 @@ namespace DPSApi.Controllers
                         cs.LabeledApproveUsers = new List<string>();
                     }
                     
-                    cs.LabeledApproveUsers.Add(userId);
+                    if (!cs.LabeledApproveUsers.Contains(userId))
+                    {
+                        cs.LabeledApproveUsers.Add(userId);
+                    }
                     if (cs.LabeledApproveUsers.Count() >= (int)labelingMode) {
                         cs.LabelStatus = LabelStatus.Approved;
                     }
@@ -634,6 +640,7 @@ namespace DPSApi.Controllers
 
         [HttpGet]
         [Route("UnApprove/{slideId}/{userId}")]
+        [Authorize("Review gán nhãn")]
         public ActionResult UnApprove(string slideId, string userId)
         {
             try
