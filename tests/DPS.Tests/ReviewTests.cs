@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -161,7 +162,17 @@ namespace DPS.Tests
                 { new ByteArrayContent(Encoding.UTF8.GetBytes(xml)), "FormFile", "a.xml" }
             };
 
-            Assert.Equal(1, Data(await _api.Post("/api/Annotation/Upload", Form(slideId))).GetInt32());
+            // the file's dot-decimal coordinates read the same whatever the server's culture
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("vi-VN");
+            try
+            {
+                Assert.Equal(1, Data(await _api.Post("/api/Annotation/Upload", Form(slideId))).GetInt32());
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
             var anno = Data(await _api.Get("/api/Annotation/Slide/" + slideId))[0];
             Assert.Equal(200.25, anno.GetProperty("maxX").GetDouble());
             Assert.Equal(50, anno.GetProperty("minY").GetDouble());

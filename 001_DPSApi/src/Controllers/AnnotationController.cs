@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Xml;
@@ -328,8 +329,8 @@ namespace DPSApi.Controllers
                     XmlNodeList coordinateslst = coordinates.SelectNodes("Coordinate");
                     foreach (var pointObj in coordinateslst)
                     {
-                        double x = double.Parse((pointObj as XmlNode).Attributes["X"].Value) * scale;
-                        double y = double.Parse((pointObj as XmlNode).Attributes["Y"].Value) * scale;
+                        double x = double.Parse((pointObj as XmlNode).Attributes["X"].Value, CultureInfo.InvariantCulture) * scale;
+                        double y = double.Parse((pointObj as XmlNode).Attributes["Y"].Value, CultureInfo.InvariantCulture) * scale;
 
                         if (x > maxX)
                         {
