@@ -751,7 +751,7 @@ namespace DPSApi.Controllers
                     new XElement("ASAP_Annotations",
                     new XElement("Annotations", lstAnnotation)));
 
-            string fileName = request.SlideId + Utilities.Utilities.UnixTimeNow().ToString() + ".xml";
+            string fileName = Path.GetFileName(request.SlideId + Utilities.Utilities.UnixTimeNow().ToString() + ".xml");
 
             string pathBase = Path.Combine(_webHostEnvironment.ContentRootPath, "Xml");
             if (Directory.Exists(pathBase) == false)
