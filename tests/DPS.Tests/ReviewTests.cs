@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -56,6 +58,9 @@ namespace DPS.Tests
             Points = Enumerable.Range(0, xy.Length / 2).Select(i => new { X = xy[2 * i], Y = xy[2 * i + 1] })
         };
 
+        private async Task<string> Share(string caseStudyId) =>
+            Data(await _api.Post("/api/SharedCasestudy", new { CasestudyId = caseStudyId, Time = 4 })).GetProperty("link").GetString().Split('/').Last();
+
         [Fact]
         public async Task AnnotationsAreSavedSyncedByUuidAndLogged()
         {
@@ -80,6 +85,17 @@ namespace DPS.Tests
             hits = Data(await _api.Post("/api/Annotation/SlideAndBoundary/" + slideId, new { MinX = 110, MinY = 0, MaxX = 200, MaxY = 101 }));
             Assert.Single(hits.EnumerateArray());
 
+            // a share link reads the annotations of its own case study's slides only
+            var anonymous = _api.CreateClient();
+            var token = await Share(caseStudyId);
+            var other = NewSlide(await NewCaseStudy());
+            Assert.Single(Data(await _api.Get($"/api/Annotation/GetByToken?Token={token}&Id={slideId}", anonymous)).EnumerateArray());
+            Assert.Equal("Không tồn tại ca khám", Error(await _api.Get($"/api/Annotation/GetByToken?Token={token}&Id={other}", anonymous)));
+            var all = new { MinX = 0, MinY = 0, MaxX = 200, MaxY = 200 };
+            Assert.Single(Data(await _api.Post($"/api/Annotation/SlideAndBoundaryByToken/{token}/{slideId}", all, anonymous)).EnumerateArray());
+            Assert.Equal("Không tồn tại ca khám", Error(await _api.Post($"/api/Annotation/SlideAndBoundaryByToken/{token}/{other}", all, anonymous)));
+
+            Assert.Equal(401, (int)(await anonymous.DeleteAsync("/api/Annotation/" + b.GetProperty("id").GetString())).StatusCode);
             Data(await _api.Delete("/api/Annotation/" + b.GetProperty("id").GetString()));
             Assert.Empty(Data(await _api.Get("/api/Annotation/Slide/" + slideId)).EnumerateArray());
             Assert.Empty(Data(await _api.Get("/api/Annotation/Casestudy/" + caseStudyId)).EnumerateArray());
@@ -89,6 +105,48 @@ namespace DPS.Tests
             Assert.Equal(new[] { "Xóa annotation", "Cập nhật annotation", "Cập nhật annotation", "Tạo annotation" },
                 logs.EnumerateArray().Select(l => l.GetProperty("info").GetString()));
             Assert.Equal(a.GetProperty("id").GetString(), logs[3].GetProperty("annotationId").GetString());
+            Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Log/Annotation/" + slideId)).StatusCode);
+            Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Log/Casestudy/" + caseStudyId)).StatusCode);
+        }
+
+        [Fact]
+        public async Task LabelsApprovedOnEverySlideApproveTheSlidesAndTheCaseStudy()
+        {
+            var config = Data(await _api.Get("/api/SystemConfig"));
+            var changed = JsonSerializer.Deserialize<Dictionary<string, object>>(config.GetRawText());
+            changed["supportLabelingModule"] = true;
+            changed["labelingMode"] = 2;
+            try
+            {
+                Data(await _api.Post("/api/SystemConfig", changed));
+                var caseStudyId = await NewCaseStudy();
+                var first = NewSlide(caseStudyId);
+                var second = NewSlide(caseStudyId);
+                Data(await _api.Get("/api/Annotation/Labeled/" + caseStudyId));
+                var userId = Assert.Single(CaseStudy(caseStudyId).LabeledUsers);
+                Assert.Equal(401, (int)(await _api.CreateClient().GetAsync($"/api/Annotation/UnApprove/{second}/{userId}")).StatusCode);
+
+                // approved again after an unapprove, the user counts once of the two users needed
+                foreach (var step in new[] { "Approve/" + first, "Approve/" + second, "UnApprove/" + second, "Approve/" + second })
+                {
+                    Data(await _api.Get($"/api/Annotation/{step}/{userId}"));
+                }
+                Assert.Equal(new[] { userId }, CaseStudy(caseStudyId).LabeledApproveUsers);
+                Assert.NotEqual(Utilities.Constants.LabelStatus.Approved, CaseStudy(caseStudyId).LabelStatus);
+
+                changed["labelingMode"] = 1;
+                Data(await _api.Post("/api/SystemConfig", changed));
+                Data(await _api.Get($"/api/Annotation/UnApprove/{first}/{userId}"));
+                Data(await _api.Get($"/api/Annotation/Approve/{first}/{userId}"));
+                Assert.Equal(Utilities.Constants.LabelStatus.Approved, CaseStudy(caseStudyId).LabelStatus);
+                using var scope = _api.Services.CreateScope();
+                var slides = scope.ServiceProvider.GetRequiredService<IDatabaseContext>().Slides.Find(s => s.CaseStudyId == caseStudyId).ToList();
+                Assert.All(slides, s => Assert.Equal(Utilities.Constants.LabelStatus.Approved, s.LabelStatus));
+            }
+            finally
+            {
+                Data(await _api.Post("/api/SystemConfig", config));
+            }
         }
 
         [Fact]
@@ -105,7 +163,17 @@ namespace DPS.Tests
                 { new ByteArrayContent(Encoding.UTF8.GetBytes(xml)), "FormFile", "a.xml" }
             };
 
-            Assert.Equal(1, Data(await _api.Post("/api/Annotation/Upload", Form(slideId))).GetInt32());
+            // the file's dot-decimal coordinates read the same whatever the server's culture
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("vi-VN");
+            try
+            {
+                Assert.Equal(1, Data(await _api.Post("/api/Annotation/Upload", Form(slideId))).GetInt32());
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
             var anno = Data(await _api.Get("/api/Annotation/Slide/" + slideId))[0];
             Assert.Equal(200.25, anno.GetProperty("maxX").GetDouble());
             Assert.Equal(50, anno.GetProperty("minY").GetDouble());
@@ -146,6 +214,16 @@ namespace DPS.Tests
             Assert.Equal("jpg_clean2x", await client.GetStringAsync("/api/KeyImage/CleanImage/" + key.Id));
             var found = Data(await _api.Post("/api/KeyImage/ImageTitle", new { title = key.Title }));
             Assert.Equal(key.Id, Assert.Single(found.EnumerateArray()).GetProperty("id").GetString());
+
+            // a share link reads the key images of its own case study only
+            var anonymous = _api.CreateClient();
+            var token = await Share(caseStudyId);
+            var otherCase = await NewCaseStudy();
+            Assert.Single(Data(await _api.Get($"/api/KeyImage/Slide/Share/{token}/{slideId}", anonymous)).EnumerateArray());
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Get($"/api/KeyImage/Slide/Share/{token}/{NewSlide(otherCase)}", anonymous)));
+            anonymous.DefaultRequestHeaders.Add("ShareToken", token);
+            Assert.Single(Data(await _api.Get("/api/KeyImage/Casestudy/" + caseStudyId, anonymous)).EnumerateArray());
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Get("/api/KeyImage/Casestudy/" + otherCase, anonymous)));
 
             Data(await _api.Delete("/api/KeyImage/" + key.Id));
             Assert.Empty(Data(await _api.Get("/api/KeyImage/Casestudy/" + caseStudyId)).EnumerateArray());

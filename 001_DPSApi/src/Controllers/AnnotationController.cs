@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Xml;
@@ -100,7 +101,7 @@ namespace DPSApi.Controllers
         public ActionResult SlideAndBoundaryByToken(string token, string slideId, [FromBody] AnnotationBoundaryRequest request)
         {
             SharedCasestudy sharedCasestudy = sharedCasestudyRepository.GetByToken(token);
-            if (sharedCasestudy != null)
+            if (sharedCasestudy != null && _slideRepository.GetById(slideId)?.CaseStudyId == sharedCasestudy.CasestudyId)
             {
                 bool isValid = sharedCasestudyRepository.CheckValidSharedLink(sharedCasestudy.Id);
 
@@ -132,7 +133,7 @@ namespace DPSApi.Controllers
 
             var shareCaseStudy = sharedCasestudyRepository.GetByToken(Token);
 
-            if (shareCaseStudy != null && ValidationObject.ValidObjectId(id))
+            if (shareCaseStudy != null && ValidationObject.ValidObjectId(id) && _slideRepository.GetById(id)?.CaseStudyId == shareCaseStudy.CasestudyId)
             {
                 bool isValid = sharedCasestudyRepository.CheckValidSharedLink(shareCaseStudy.Id);
                 if (isValid)
@@ -328,8 +329,8 @@ namespace DPSApi.Controllers
                     XmlNodeList coordinateslst = coordinates.SelectNodes("Coordinate");
                     foreach (var pointObj in coordinateslst)
                     {
-                        double x = double.Parse((pointObj as XmlNode).Attributes["X"].Value) * scale;
-                        double y = double.Parse((pointObj as XmlNode).Attributes["Y"].Value) * scale;
+                        double x = double.Parse((pointObj as XmlNode).Attributes["X"].Value, CultureInfo.InvariantCulture) * scale;
+                        double y = double.Parse((pointObj as XmlNode).Attributes["Y"].Value, CultureInfo.InvariantCulture) * scale;
 
                         if (x > maxX)
                         {
@@ -602,11 +603,14 @@ namespace DPSApi.Controllers
                 var lstStatus = lstSlideLabels.Where(t => t.Approved == LabelSlideStatus.Approved).ToList();
                 if (lstStatus.Count() >= lstSlideIds.Count())
                 {
-                    var lstLabeledSlideLabels = _slideLabelRepository.GetBySlideId(slideId);
-                    if (lstLabeledSlideLabels.Count() >= (int)labelingMode)
+                    foreach (var labeledSlide in lstSlides)
                     {
-                        slide.LabelStatus = LabelStatus.Approved;
-                        _slideRepository.Update(slideId, slide);
+                        var lstLabeledSlideLabels = _slideLabelRepository.GetBySlideId(labeledSlide.Id).Where(t => t.Approved == LabelSlideStatus.Approved);
+                        if (lstLabeledSlideLabels.Count() >= (int)labelingMode)
+                        {
+                            labeledSlide.LabelStatus = LabelStatus.Approved;
+                            _slideRepository.Update(labeledSlide.Id, labeledSlide);
+                        }
                     }
 
                     var cs = _caseStudyRepository.GetById(slide.CaseStudyId);
@@ -615,7 +619,10 @@ namespace DPSApi.Controllers
                         cs.LabeledApproveUsers = new List<string>();
                     }
                     
-                    cs.LabeledApproveUsers.Add(userId);
+                    if (!cs.LabeledApproveUsers.Contains(userId))
+                    {
+                        cs.LabeledApproveUsers.Add(userId);
+                    }
                     if (cs.LabeledApproveUsers.Count() >= (int)labelingMode) {
                         cs.LabelStatus = LabelStatus.Approved;
                     }
@@ -634,6 +641,7 @@ namespace DPSApi.Controllers
 
         [HttpGet]
         [Route("UnApprove/{slideId}/{userId}")]
+        [Authorize("Review gán nhãn")]
         public ActionResult UnApprove(string slideId, string userId)
         {
             try
@@ -673,6 +681,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpDelete("{id}")]
+        [Authorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         public ActionResult Delete(string id)
         {
             try
@@ -742,7 +751,7 @@ namespace DPSApi.Controllers
                     new XElement("ASAP_Annotations",
                     new XElement("Annotations", lstAnnotation)));
 
-            string fileName = request.SlideId + Utilities.Utilities.UnixTimeNow().ToString() + ".xml";
+            string fileName = Path.GetFileName(request.SlideId + Utilities.Utilities.UnixTimeNow().ToString() + ".xml");
 
             string pathBase = Path.Combine(_webHostEnvironment.ContentRootPath, "Xml");
             if (Directory.Exists(pathBase) == false)
