@@ -211,6 +211,7 @@ namespace DPS.Tests
             Assert.Equal(401, (int)(await anonymous.GetAsync("/api/Report/CaseStudy/" + csId)).StatusCode);
             anonymous.DefaultRequestHeaders.Add("ShareToken", token);
             Assert.Equal(200, (int)(await anonymous.GetAsync("/api/Report/CaseStudy/" + csId)).StatusCode);
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Get("/api/Report/CaseStudy/" + MongoDB.Bson.ObjectId.GenerateNewId(), anonymous)));
 
             var revoked = await _api.Delete("/api/SharedCasestudy/" + token);
             Assert.True(revoked.GetProperty("data").GetProperty("isValid").GetBoolean());
