@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -10,6 +11,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Models;
 using Repository.IRepository;
+using Service.Authen;
 using Xunit;
 using static DPS.Tests.ApiFixture;
 
@@ -34,6 +36,18 @@ namespace DPS.Tests
         private T Service<T>()
         {
             return _api.Services.CreateScope().ServiceProvider.GetRequiredService<T>();
+        }
+
+        /// <summary>A client signed in as a user registered here with the given roles only.</summary>
+        private async Task<HttpClient> SignedInWith(string name, params string[] roles)
+        {
+            Data(await _api.Post("/api/User/Register", new { username = name + _s, password = "pw@123", fullName = name + _s, email = name + _s + "@x.vn", phoneNo = "0912345678" }));
+            var user = Service<IUsersRepository>().GetUserByUserName(name + _s);
+            user.Roles = roles.ToList();
+            Service<IUsersRepository>().Update(user.Id, user);
+            var client = _api.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await Service<IMSAAuthenService>().Login(name + _s, "pw@123")).Value);
+            return client;
         }
 
         [Fact]
@@ -75,8 +89,12 @@ namespace DPS.Tests
             Assert.Equal(b, moved.GetProperty("parentId").GetString());
             Assert.Equal("AC2 " + _s, moved.GetProperty("templateName").GetString());
 
+            var reader = await SignedInWith("rd", "Bác sĩ đọc");
+            Assert.Equal(403, (int)(await reader.DeleteAsync("/api/Template/" + b)).StatusCode);
+            Assert.Equal(403, (int)(await reader.GetAsync("/api/Template/MigrageCode")).StatusCode);
             await _api.Delete("/api/Template/" + b);
             Assert.Equal(JsonValueKind.Null, (await _api.Get("/api/Template/" + b)).GetProperty("jsonData").ValueKind);
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/Template/" + b)));
 
             var uploads = Directory.GetFiles(Path.Combine(root, "App_Data"), "*_?" + _s + ".json");
             Assert.Equal(2, uploads.Length);

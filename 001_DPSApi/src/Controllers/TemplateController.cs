@@ -57,6 +57,7 @@ namespace DPSApi.Controllers
             return Ok(new Result(true, data));
         }
 
+        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
         [HttpDelete("{templateId}")]
         public ActionResult DeleteTemplate(string templateId)
         {
@@ -66,6 +67,8 @@ namespace DPSApi.Controllers
             if (ValidationObject.ValidObjectId(templateId))
             {
                 var template = _templateRepository.GetById(templateId);
+                if (template == null)
+                    return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
                 _templateRepository.Delete(template);
                 result.JsonData = _templateRepository.GetAllTemPlate();
                 IsValid = true;
@@ -561,6 +564,7 @@ namespace DPSApi.Controllers
             return Content("");
         }
 
+        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
         [HttpGet("MigrageCode")]
         public ActionResult MigrageCode()
         {
