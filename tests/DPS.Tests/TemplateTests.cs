@@ -145,6 +145,10 @@ namespace DPS.Tests
             Assert.Equal("d1", (await _api.Get("/api/CustomTemplate/" + id)).GetProperty("jsonData").GetProperty("diagnose").GetString());
 
             await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new { TemplateName = "U1b " + _s, Diagnose = "d2" });
+            var other = await SignedInWith("ct", "Bác sĩ đọc");
+            Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new { TemplateName = "X " + _s }, other)));
+            Assert.Equal(JsonValueKind.Null, (await _api.Get("/api/CustomTemplate/" + id, other)).GetProperty("jsonData").ValueKind);
+            Assert.Equal("Tham số không hợp lệ", Error(await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new StringContent("", Encoding.UTF8, "application/json"))));
             var mine = (await _api.Get("/api/CustomTemplate/Get")).GetProperty("jsonData");
             Assert.Equal("d2", Find(mine, "U1b " + _s).GetProperty("diagnose").GetString());
             Find(mine, "U2 " + _s);

@@ -234,7 +234,8 @@ namespace DPSApi.Controllers
             bool IsValid = false;
             if (ValidationObject.ValidObjectId(templateId))
             {
-                result.JsonData = _templateRepository.GetCustomTemplate(templateId);
+                var template = _templateRepository.GetCustomTemplate(templateId);
+                result.JsonData = template != null && template.UserId == _userService.GetUserIdOnline() ? template : null;
                 IsValid = true;
             }
             else
@@ -291,8 +292,10 @@ namespace DPSApi.Controllers
             ErrorObject error = new ErrorObject();
             bool IsValid = false;
             string userId = _userService.GetUserIdOnline();
+            if (request == null)
+                return Ok(new Result("Tham số không hợp lệ"));
             var templateExist = _templateRepository.GetCustomTemplate(templateId);
-            if (templateExist == null) {
+            if (templateExist == null || templateExist.UserId != userId) {
                 return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
             }
             templateExist.Code = request.Code;
