@@ -235,6 +235,7 @@ namespace DPS.Tests
             File.Delete(file);
             File.Delete(file.Replace(Path.Combine("Reports", "Pdf"), Path.Combine("Reports", "Html")).Replace(".pdf", ".html"));
 
+            Assert.Equal(403, (int)(await (await SignedInWith("pd", "Bác sĩ đọc")).DeleteAsync("/api/PrintTemplate/" + other)).StatusCode);
             await _api.Delete("/api/PrintTemplate/" + other);
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/PrintTemplate/" + other)));
         }

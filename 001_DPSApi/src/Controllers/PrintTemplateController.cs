@@ -237,6 +237,7 @@ namespace DPSApi.Controllers
             return Ok(new Result(true, templates));
         }
 
+        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
         [HttpDelete("{templateId}")]
         public ActionResult DeletePrintTempalte(string templateId)
         {
