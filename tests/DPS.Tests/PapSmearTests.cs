@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
@@ -96,6 +97,9 @@ namespace DPS.Tests
             Assert.Equal("Nhe " + _suffix, config.GetProperty("severities").EnumerateArray().Single(t => t.GetProperty("id").GetString() == severityId).GetProperty("name").GetString());
             Assert.Equal("Không tồn tại mức độ nghiêm trọng", Error(await _api.Post("/api/PapSmearConfig/Severity", severity with { id = "6b1ee1439153aaf616f70000" })));
             Assert.Equal("Không tồn tại OT", Error(await _api.Post("/api/PapSmearConfig/Severity", severity with { otIds = new[] { type, "6b1ee1439153aaf616f70000" } })));
+            var anonymous = _api.CreateClient();
+            Assert.Equal(401, (int)(await anonymous.PostAsJsonAsync("/api/PapSmearConfig", new { bodyPartIds = new[] { "6b1ee1439153aaf616f70000" } })).StatusCode);
+            Assert.Equal(401, (int)(await anonymous.PostAsJsonAsync("/api/PapSmearConfig/Severity", severity with { otIds = new[] { "6b1ee1439153aaf616f70000" } })).StatusCode);
             var info = (await _api.Get("/api/PapSmearConfig/Info")).GetProperty("jsonData");
             Assert.Contains(info.GetProperty("severities").EnumerateArray(), t => t.GetProperty("id").GetString() == type);
             Assert.Equal(group, info.GetProperty("otGroupConfigs")[0].GetProperty("id").GetString());

@@ -105,6 +105,7 @@ namespace DPSApi.Controllers
         #region Create
 
         [HttpPost]
+        [Authorize("Quản lý danh mục")]
         public ActionResult Post([FromBody] PapSmearConfigRequest request)
         {
             var add = false;
@@ -177,6 +178,7 @@ namespace DPSApi.Controllers
         }
 
         [HttpPost("Severity")]
+        [Authorize("Quản lý danh mục")]
         public ActionResult PostSeverity([FromBody] SeverityRequest request)
         {
             var add = false;
