@@ -179,6 +179,10 @@ namespace DPS.Tests
             var byId = types.EnumerateArray().ToDictionary(t => t.GetProperty("id").GetString(), t => t.GetProperty("codeOT").GetString());
             Assert.Equal("GB" + _suffix, byId[groupId]);
             Assert.Equal("GM" + _suffix, byId[missing.Id]);
+
+            Data(await _api.Delete("/api/OTGroup/" + groupId));
+            types = (await _api.Post("/api/ObservationType/Search?all=true", new { keyword = _suffix })).GetProperty("jsonData").GetProperty("data");
+            Assert.DoesNotContain(types.EnumerateArray(), t => t.GetProperty("id").GetString() == groupId);
         }
     }
 }

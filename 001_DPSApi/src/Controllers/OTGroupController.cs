@@ -184,6 +184,12 @@ namespace DPSApi.Controllers
                     return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
                 }
                 _oTGroupRepository.Delete(data);
+                // xóa OT tương ứng
+                var obv = _observationTypeRepository.GetById(OTGroupId);
+                if (obv != null)
+                {
+                    _observationTypeRepository.Delete(obv);
+                }
                 return Ok(new Result(true));
             }
             catch (Exception ex)
