@@ -87,9 +87,8 @@ namespace DPSApi.Controllers
                 else
                 {
                     var groups = _groupRepository.GetByIds(request.GroupIds);
-                    // Only a null group list is rejected. A list that resolves only some of the
-                    // requested ids passes.
-                    if (groups == null)
+                    // Rejected unless every requested id resolves to a stored group.
+                    if (groups == null || groups.Count != request.GroupIds.Distinct().Count())
                     {
                         return Ok(new Result("Không tồn tại nhóm"));
                     }
@@ -148,7 +147,7 @@ namespace DPSApi.Controllers
                 else
                 {
                     var groups = _groupRepository.GetByIds(request.GroupIds);
-                    if (groups == null)
+                    if (groups == null || groups.Count != request.GroupIds.Distinct().Count())
                     {
                         return Ok(new Result("Không tồn tại nhóm"));
                     }
