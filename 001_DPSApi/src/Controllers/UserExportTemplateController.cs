@@ -154,9 +154,8 @@ namespace DPSApi.Controllers
 
                 var userId = this._userService.GetUserIdOnline();
                 var template = this._userExportTemplateRepository.GetById(id);
-                // Only a template owned by another user is rejected here; a null template from an
-                // unknown id goes on to Delete.
-                if (template != null && template.UserId != userId)
+                // An unknown id and a template owned by another user are both rejected here.
+                if (template == null || template.UserId != userId)
                 {
                     return Ok(new Result("Mẫu xuất excel không tồn tại"));
                 }
