@@ -62,6 +62,10 @@ namespace DPSApi.Controllers
             if (request != null && Utilities.ValidationObject.ValidObjectId(request.ReportId) && Utilities.ValidationObject.ValidObjectId(request.TemplateId))
             {
                 PrintTemplate obj = templateRepository.GetById(request.TemplateId);
+                if (obj == null)
+                {
+                    return Ok(new { result = new Result(Utilities.ErrorConstants.CommonMessage.NOT_FOUND) });
+                }
                 PrintReportItem report = reportRepository.GetPrintReportItemById(request.ReportId);
                 IEnumerable<AutoCompleteField> lstFields = autoCompleteFieldRepository.GetAll();
                 for (int i = 0; i < 10; i++)
