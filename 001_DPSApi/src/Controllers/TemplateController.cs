@@ -57,6 +57,7 @@ namespace DPSApi.Controllers
             return Ok(new Result(true, data));
         }
 
+        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
         [HttpDelete("{templateId}")]
         public ActionResult DeleteTemplate(string templateId)
         {
@@ -66,6 +67,8 @@ namespace DPSApi.Controllers
             if (ValidationObject.ValidObjectId(templateId))
             {
                 var template = _templateRepository.GetById(templateId);
+                if (template == null)
+                    return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
                 _templateRepository.Delete(template);
                 result.JsonData = _templateRepository.GetAllTemPlate();
                 IsValid = true;
@@ -231,7 +234,8 @@ namespace DPSApi.Controllers
             bool IsValid = false;
             if (ValidationObject.ValidObjectId(templateId))
             {
-                result.JsonData = _templateRepository.GetCustomTemplate(templateId);
+                var template = _templateRepository.GetCustomTemplate(templateId);
+                result.JsonData = template != null && template.UserId == _userService.GetUserIdOnline() ? template : null;
                 IsValid = true;
             }
             else
@@ -288,8 +292,10 @@ namespace DPSApi.Controllers
             ErrorObject error = new ErrorObject();
             bool IsValid = false;
             string userId = _userService.GetUserIdOnline();
+            if (request == null)
+                return Ok(new Result("Tham số không hợp lệ"));
             var templateExist = _templateRepository.GetCustomTemplate(templateId);
-            if (templateExist == null) {
+            if (templateExist == null || templateExist.UserId != userId) {
                 return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
             }
             templateExist.Code = request.Code;
@@ -561,6 +567,7 @@ namespace DPSApi.Controllers
             return Content("");
         }
 
+        [Authorize("Quản lý mẫu báo cáo / mẫu in")]
         [HttpGet("MigrageCode")]
         public ActionResult MigrageCode()
         {
