@@ -145,6 +145,8 @@ namespace DPSApi.Controllers
                     model.OTGroupId = Constants.OBJECT_ID_EMPTY;
                 }
 
+                model.CreatorId = _userService.GetUserIdOnline();
+                model.CreatorName = _userService.GetUsernameOnline();
                 model.SetValue(request);
 
                 _observationTypeRepository.Update(id, model);
