@@ -106,7 +106,7 @@ namespace DPS.Tests
             var (caseId, code) = await NewCase();
             var study = new { StudyId = caseId };
             Data(await _api.Post("/api/Gross/StartGrossing", study));
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 4; i++)
             {
                 Data(await _api.Post("/api/Gross/AddCassette", study));
             }
@@ -118,13 +118,16 @@ namespace DPS.Tests
             Data(await _api.Post("/api/Gross/AddDecalcificationCassette", new { StudyId = caseId, CassetteCode = code + ".3" }));
             Assert.Equal("Cassette đang chờ khử calci.", Error(await _api.Post("/api/Gross/ActivateCassette", new { StudyId = caseId, CassetteCode = code + ".3" })));
             Data(await _api.Post("/api/Gross/DisclaimDecalcification", study));
-            Data(await _api.Post("/api/Gross/ConfirmGrossing", study));
+            Data(await _api.Post("/api/Gross/ChooseDecalcification", study));
+            Data(await _api.Post("/api/Gross/AddDecalcificationCassette", new { StudyId = caseId, CassetteCode = code + ".4" }));
+            Data(await _api.Post("/api/Gross/ConfirmDecalcification", study));
             Data(await _api.Post("/api/Gross/ActivateCassette", new { StudyId = caseId, CassetteCode = code + ".1" }));
             Data(await _api.Post("/api/Gross/ActivateCassette", new { StudyId = caseId, CassetteCode = code + ".2" }));
             Data(await _api.Post("/api/Gross/FinishGrossing", new { StudyId = caseId }));
 
             var cassettes = Data(await _api.Get("/api/Gross/Cassettes?studyId=" + caseId));
-            Assert.Equal(new[] { code + ".1", code + ".2" }, cassettes.EnumerateArray().Select(c => c.GetProperty("code").GetString()).OrderBy(c => c));
+            Assert.Equal(new[] { code + ".1", code + ".2", code + ".4" }, cassettes.EnumerateArray().Select(c => c.GetProperty("code").GetString()).OrderBy(c => c));
+            Assert.Equal(CASESTUDY_STATUS.DANG_KHU_CALCI, Service<ICassetteRepository>().GetByCode(code + ".4").Status);
             Assert.Equal((int)CASESTUDY_STATUS.CASSETTE_COMPLETE, Service<ICaseStudyRepository>().GetById(caseId).CsStatus);
             Assert.Equal(JsonValueKind.Null, Data(await _api.Get("/api/Gross/CurrentStorageBoxNumber")).GetProperty("number").ValueKind);
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Post("/api/Gross/StartGrossing", new { StudyId = "6b1ee1fa2840577203d10000" })));

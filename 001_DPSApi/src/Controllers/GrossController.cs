@@ -872,15 +872,16 @@ namespace DPSApi.Controllers
                 }
 
                 //// Lưu cassette đang sử dụng
-                List<Cassette> activeCassettes = _cassetteRepository.GetByCodes(caseStudy.GrossingData.ActiveCassetteCodes);
+                List<Cassette> activeCassettes = _cassetteRepository.GetByCodes((caseStudy.GrossingData.ActiveCassetteCodes ?? new List<string>())
+                    .Union(caseStudy.GrossingData.ConfirmedDecalcificationCassetteCodes ?? new List<string>()).ToList());
                 // CassetteIds may be null on a case that never had cassettes recorded.
                 if (caseStudy.CassetteIds == null)
                 {
                     caseStudy.CassetteIds = new List<string>();
                 }
-                // Only cassettes found by their codes in ActiveCassetteCodes get their ids kept.
-                // Cassettes listed only in ConfirmedDecalcificationCassetteCodes are not added, so
-                // the delete step below matches them too.
+                // Cassettes found by their codes in ActiveCassetteCodes or in
+                // ConfirmedDecalcificationCassetteCodes get their ids kept, so the delete step below
+                // spares both.
                 caseStudy.CassetteIds.AddRange(activeCassettes.Select(en => en.Id));
 
                 caseStudy.GrossingData.FinishedDate = DateTime.Now;
@@ -896,9 +897,10 @@ namespace DPSApi.Controllers
                 caseStudy.CurrentUserId = userId;
                 caseStudy.CurrentUserFullname = userFullname;
 
-                // Once CassetteIds holds the active cassettes' ids, this deletes every cassette of
-                // the study whose id is not in that list. Cassettes that were added but never
-                // scanned in are removed here, so CassetteIds must be filled before this call.
+                // Once CassetteIds holds the kept cassettes' ids, this deletes every cassette of
+                // the study whose id is not in that list. Cassettes that were added but neither
+                // scanned in nor confirmed for decalcification are removed here, so CassetteIds must
+                // be filled before this call.
                 _context.Cassettes.DeleteMany(Builders<Cassette>.Filter
                     .Where(en => en.StudyId == caseStudy.Id && !caseStudy.CassetteIds.Contains(en.Id)));
 
