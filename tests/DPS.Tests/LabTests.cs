@@ -106,9 +106,9 @@ namespace DPS.Tests
             var (caseId, code) = await NewCase();
             var study = new { StudyId = caseId };
             Data(await _api.Post("/api/Gross/StartGrossing", study));
-            for (int i = 0; i < 4; i++)
+            foreach (var added in await Task.WhenAll(Enumerable.Range(0, 4).Select(i => _api.Post("/api/Gross/AddCassette", study))))
             {
-                Data(await _api.Post("/api/Gross/AddCassette", study));
+                Data(added);
             }
             Assert.Equal("Chưa thể xác nhận do thiếu file ghi âm, file ảnh hoặc chưa thêm cassette", Error(await _api.Post("/api/Gross/ConfirmGrossing", study)));
             Assert.Equal("Chỉ có thể xóa cassette cuối cùng", Error(await _api.Delete($"/api/Gross/DeleteCassette/{code}.2")));
@@ -120,9 +120,11 @@ namespace DPS.Tests
             Data(await _api.Post("/api/Gross/DisclaimDecalcification", study));
             Data(await _api.Post("/api/Gross/ChooseDecalcification", study));
             Data(await _api.Post("/api/Gross/AddDecalcificationCassette", new { StudyId = caseId, CassetteCode = code + ".4" }));
-            Data(await _api.Post("/api/Gross/ConfirmDecalcification", study));
-            Data(await _api.Post("/api/Gross/ActivateCassette", new { StudyId = caseId, CassetteCode = code + ".1" }));
-            Data(await _api.Post("/api/Gross/ActivateCassette", new { StudyId = caseId, CassetteCode = code + ".2" }));
+            Assert.Equal(4, Data(await _api.Post("/api/Gross/ConfirmDecalcification", study)).GetProperty("cassetteCodes").GetArrayLength());
+            foreach (var scanned in await Task.WhenAll(new[] { ".1", ".2" }.Select(c => _api.Post("/api/Gross/ActivateCassette", new { StudyId = caseId, CassetteCode = code + c }))))
+            {
+                Data(scanned);
+            }
             Data(await _api.Post("/api/Gross/FinishGrossing", new { StudyId = caseId }));
 
             var cassettes = Data(await _api.Get("/api/Gross/Cassettes?studyId=" + caseId));

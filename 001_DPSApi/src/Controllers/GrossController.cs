@@ -397,6 +397,9 @@ namespace DPSApi.Controllers
                 // same index for a study.
                 lock (_locker)
                 {
+                    // The case is read again under the lock, so a code or an active code that
+                    // another request just saved is kept when the case is written back.
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     // The last cassette is taken in the order the repository returns the study's
                     // cassettes, and its numeric suffix plus one becomes the new index. For
                     // example, if the last code is "S123.4", the new code is "S123.5". With no
@@ -484,6 +487,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.ActiveCassetteCodes == null)
                     {
                         caseStudy.GrossingData.ActiveCassetteCodes = new List<string>();
@@ -535,6 +539,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.ActiveCassetteCodes == null)
                     {
                         caseStudy.GrossingData.ActiveCassetteCodes = new List<string>();
@@ -592,6 +597,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.DecalcificationCassetteCodes == null)
                     {
                         caseStudy.GrossingData.DecalcificationCassetteCodes = new List<string>();
@@ -644,6 +650,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.DecalcificationCassetteCodes == null)
                     {
                         caseStudy.GrossingData.DecalcificationCassetteCodes = new List<string>();
