@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
@@ -7,6 +9,7 @@ using Models;
 using MongoDB.Driver;
 using Repository;
 using Repository.IRepository;
+using Service.Authen;
 using StackExchange.Redis;
 using Xunit;
 using static DPS.Tests.ApiFixture;
@@ -201,18 +204,31 @@ namespace DPS.Tests
             var otherIds = await Grossed(other, otherCode, 1);
             Service<IDatabaseContext>().Cassettes.UpdateMany(c => c.StudyId == other, Builders<Cassette>.Update.Set(c => c.Status, CASESTUDY_STATUS.CASSETTE_BEING_SCANNED));
             Data(await _api.Post($"/api/Sectioning/StartSectioning/{other}/{otherIds[0]}", new { }));
-            for (int s = 1; s <= 3; s++)
+            foreach (var created in await Task.WhenAll(Enumerable.Range(1, 3).Select(s => _api.Post("/api/Sectioning/CreateSlide/" + otherIds[0], new { }))))
             {
-                Data(await _api.Post("/api/Sectioning/CreateSlide/" + otherIds[0], new { }));
+                Data(created);
             }
-            Data(await _api.Post("/api/Sectioning/ActivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.1" }));
-            Data(await _api.Post("/api/Sectioning/ActivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.3" }));
-            Data(await _api.Post("/api/Sectioning/DeactivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.3" }));
+            Assert.Equal("Chưa thể hoàn thành do chưa thêm lam kính", Error(await _api.Post("/api/Sectioning/FinishSectioning/" + otherIds[0], new { })));
+            foreach (var scanned in await Task.WhenAll(new[] { ".1.1", ".1.2", ".1.3" }.Select(s => _api.Post("/api/Sectioning/ActivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + s }))))
+            {
+                Data(scanned);
+            }
+            Data(await _api.Post($"/api/Sectioning/StartSectioning/{other}/{otherIds[0]}", new { }));
+            var active = Data(await _api.Post("/api/Sectioning/DeactivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.3" }));
+            Assert.Equal(new[] { otherCode + ".1.1", otherCode + ".1.2" }, active.GetProperty("activeCassetteSlideCodes").EnumerateArray().Select(c => c.GetString()).OrderBy(c => c));
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Post("/api/Sectioning/ActivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = code + ".1.1" })));
+            string name = "labnr" + DateTime.Now.Ticks;
+            Data(await _api.Post("/api/User/Register", new { username = name, password = "pw@123", fullName = "Lab " + name, email = name + "@x.vn", phoneNo = "0912345678" }));
+            var noRole = _api.CreateClient();
+            noRole.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await _api.Services.CreateScope().ServiceProvider.GetRequiredService<IMSAAuthenService>().Login(name, "pw@123")).Value);
+            foreach (var route in new[] { "ActivateSlide", "DeactivateSlide", "FinishSectioning/" + otherIds[0] })
+            {
+                Assert.Equal(403, (int)(await noRole.PostAsJsonAsync("/api/Sectioning/" + route, new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.1" })).StatusCode);
+            }
             Data(await _api.Post("/api/Sectioning/FinishSectioning/" + otherIds[0], new { }));
 
             var slides = Data(await _api.Get("/api/Sectioning/GetCassetteSlides/" + otherIds[0])).GetProperty("cassetteSlides");
-            Assert.Equal(otherCode + ".1.1", Assert.Single(slides.EnumerateArray()).GetProperty("code").GetString());
+            Assert.Equal(new[] { otherCode + ".1.1", otherCode + ".1.2" }, slides.EnumerateArray().Select(s => s.GetProperty("code").GetString()).OrderBy(c => c));
             var found = Data(await _api.Post("/api/CassetteSlide/Search", new { CaseStudyId = caseId, page = 1, pageSize = 10 }));
             Assert.Equal(2, found.GetProperty("total").GetInt32());
             Assert.All(found.GetProperty("data").EnumerateArray(), s => Assert.Equal("Mô bệnh học thường quy", s.GetProperty("orderTypeName").GetString()));

@@ -93,15 +93,20 @@ namespace DPSApi.Controllers
                     return Ok(new Result("Cassette đang được thực hiện bởi người dùng khác"));
                 }
 
+                // Starting again on a cassette already being sectioned (a resume) keeps the slides it
+                // created and scanned.
+                if (cassetteItem.Status != Constants.CASESTUDY_STATUS.CASSETTE_BEING_SECTIONED || cassetteItem.SectioningData == null)
+                {
+                    cassetteItem.SectioningData = new SectioningData
+                    {
+                        CassetteSlideCodes = new List<string>(),
+                        ActiveCassetteSlideCodes = new List<string>(),
+                        UserId = userId
+                    };
+                }
                 cassetteItem.Status = Constants.CASESTUDY_STATUS.CASSETTE_BEING_SECTIONED;
                 cassetteItem.CurrentUserId = userId;
                 cassetteItem.CurrentUserFullname = userFullname;
-                cassetteItem.SectioningData = new SectioningData
-                {
-                    CassetteSlideCodes = new List<string>(),
-                    ActiveCassetteSlideCodes = new List<string>(),
-                    UserId = userId
-                };
 
                 var patient = _patientRepository.GetById(csItem.PatientId);
                 if (patient == null)
@@ -171,42 +176,50 @@ namespace DPSApi.Controllers
         {
             try
             {
-
-                var cassette = _cassetteRepository.GetById(cassetteId);
-                if (cassette == null)
+                // Reading, numbering and saving a slide share the lock, so two requests cannot give
+                // the same code or write back each other's stale cassette.
+                lock (_locker)
                 {
-                    return Ok(new Result(CommonMessage.NOT_FOUND));
+                    var cassette = _cassetteRepository.GetById(cassetteId);
+                    if (cassette == null)
+                    {
+                        return Ok(new Result(CommonMessage.NOT_FOUND));
+                    }
+
+                    if (cassette.CassetteSlideIds == null)
+                    {
+                        cassette.CassetteSlideIds = new List<string>();
+                    }
+
+                    // The next number follows the highest of the cassette's slides, as slides deleted
+                    // at finish leave gaps.
+                    int totalCassetteSlide = _cassetteSlideRepository.GetQueryable().Where(en => en.CassetteId == cassette.Id).ToList()
+                        .Select(en => int.TryParse(en.Code.Substring(en.Code.LastIndexOf('.') + 1), out int index) ? index : 0)
+                        .DefaultIfEmpty().Max() + 1;
+                    var cassetteSlideItem = new CassetteSlide
+                    {
+                        Id = ObjectId.GenerateNewId().ToString(),
+                        CreatedDate = DateTime.Now,
+                        ModifiedDate = DateTime.Now,
+                        CassetteId = cassette.Id,
+                        StudyId = cassette.StudyId,
+                        PatientId = cassette.PatientId,
+                        PathologyTechnique = cassette.PathologyTechnique,
+                        IsDeleted = false,
+                        Status = Constants.CASESTUDY_STATUS.CASSETTE_BEING_SECTIONED,
+
+                        //cassetteCode.MANG_KINH_X => 1 cassette có nhiều lam kính
+                        Code = string.Format("{0}.{1}", cassette.Code, totalCassetteSlide),
+                    };
+                    cassette.SectioningData.CassetteSlideCodes.Add(cassetteSlideItem.Code);
+
+                    _cassetteSlideRepository.Add(cassetteSlideItem);
+
+                    cassette.CassetteSlideIds.Add(cassetteSlideItem.Id);
+                    _cassetteRepository.Update(cassette.Id, cassette);
+
+                    return Ok(new Result(true, cassetteSlideItem.Id));
                 }
-
-                if (cassette.CassetteSlideIds == null)
-                {
-                    cassette.CassetteSlideIds = new List<string>();
-                }
-
-                int totalCassetteSlide = cassette.CassetteSlideIds.Count + 1;
-                var cassetteSlideItem = new CassetteSlide
-                {
-                    Id = ObjectId.GenerateNewId().ToString(),
-                    CreatedDate = DateTime.Now,
-                    ModifiedDate = DateTime.Now,
-                    CassetteId = cassette.Id,
-                    StudyId = cassette.StudyId,
-                    PatientId = cassette.PatientId,
-                    PathologyTechnique = cassette.PathologyTechnique,
-                    IsDeleted = false,
-                    Status = Constants.CASESTUDY_STATUS.CASSETTE_BEING_SECTIONED,
-
-                    //cassetteCode.MANG_KINH_X => 1 cassette có nhiều lam kính
-                    Code = string.Format("{0}.{1}", cassette.Code, totalCassetteSlide),
-                };
-                cassette.SectioningData.CassetteSlideCodes.Add(cassetteSlideItem.Code);
-
-                _cassetteSlideRepository.Add(cassetteSlideItem);
-
-                cassette.CassetteSlideIds.Add(cassetteSlideItem.Id);
-                _cassetteRepository.Update(cassette.Id, cassette);
-
-                return Ok(new Result(true, cassetteSlideItem.Id));
             }
             catch (Exception ex)
             {
@@ -309,6 +322,7 @@ namespace DPSApi.Controllers
         }
 
 
+        [Authorize("Cắt mảnh lam")]
         [HttpPost("ActivateSlide")]
         public ActionResult ActivateSlide(ActivateSlideRequest request)
         {
@@ -339,6 +353,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    cassette = _cassetteRepository.GetDeletableById(request.CassetteId);
                     if (cassette.SectioningData.ActiveCassetteSlideCodes == null)
                     {
                         cassette.SectioningData.ActiveCassetteSlideCodes = new List<string>();
@@ -370,6 +385,7 @@ namespace DPSApi.Controllers
         }
 
 
+        [Authorize("Cắt mảnh lam")]
         [HttpPost("DeactivateSlide")]
         public ActionResult DeactivateSlide(ActivateSlideRequest request)
         {
@@ -400,6 +416,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    cassette = _cassetteRepository.GetDeletableById(request.CassetteId);
                     if (cassette.SectioningData.ActiveCassetteSlideCodes == null)
                     {
                         cassette.SectioningData.ActiveCassetteSlideCodes = new List<string>();
@@ -430,6 +447,7 @@ namespace DPSApi.Controllers
             }
         }
 
+        [Authorize("Cắt mảnh lam")]
         [HttpPost("FinishSectioning/{cassetteId}")]
         public ActionResult FinishSectioning(string cassetteId)
         {
@@ -455,7 +473,9 @@ namespace DPSApi.Controllers
                 }
 
                 if (cassette.SectioningData.CassetteSlideCodes == null
-                    || cassette.SectioningData.CassetteSlideCodes.Count == 0)
+                    || cassette.SectioningData.CassetteSlideCodes.Count == 0
+                    || cassette.SectioningData.ActiveCassetteSlideCodes == null
+                    || cassette.SectioningData.ActiveCassetteSlideCodes.Count == 0)
                 {
                     return Ok(new Result("Chưa thể hoàn thành do chưa thêm lam kính"));
                 }
