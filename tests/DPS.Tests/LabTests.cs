@@ -263,6 +263,7 @@ namespace DPS.Tests
             var sent = Service<ICassetteSlideRepository>().GetQueryable().Where(s => s.StudyId == caseId).ToList();
             Assert.Equal(4, sent.Count);
             Assert.All(sent, s => Assert.Equal(CASESTUDY_STATUS.READY_STORAGED, s.Status));
+            Assert.Equal("Lỗi dữ liệu. Trạng thái của các lam kính không hợp lệ", Error(await _api.Get("/api/CassetteSlideTray?cassetteSlideCode=" + code + ".1.1")));
             Assert.Equal("Không tìm thấy khay", Error(await _api.Post("/api/CassetteSlideTray/SendOutByTrayId", new { Data = "6b1ee1fa2840577203d10000" })));
         }
 

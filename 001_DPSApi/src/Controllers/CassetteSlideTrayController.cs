@@ -74,7 +74,7 @@ namespace DPSApi.Controllers
                 var cassetteIDs = cassettes.Select(en => en.Id).ToList();
                 var filterSlide = Builders<CassetteSlide>.Filter.In(c => c.CassetteId, cassetteIDs);
                 var slides = _cassetteSlideRepository.Filter(filterSlide);
-                if (cassettes.Any(en => en.Status > CassetteStatus.ARRANGED))
+                if (slides.Any(en => en.Status > CassetteStatus.ARRANGED))
                 {
                     return Ok(new Result("Lỗi dữ liệu. Trạng thái của các lam kính không hợp lệ"));
                 }
