@@ -140,6 +140,10 @@ namespace DPSApi.Controllers
                 string fullName = _userService.GetFullNameOnline();
 
                 var session = _tissueProcessingRepository.GetById(request.SessionId);
+                if (session == null)
+                {
+                    throw new MDataException("Không tìm thấy phiên");
+                }
 
                 var batch = _cassetteBatchRepository.GetById(session.CassetteBatchId);
                 if (batch == null)
@@ -172,9 +176,17 @@ namespace DPSApi.Controllers
             try
             {
                 var session = _tissueProcessingRepository.GetById(request.SessionId);
+                if (session == null)
+                {
+                    throw new MDataException("Không tìm thấy phiên");
+                }
                 var batch = _cassetteBatchRepository.GetById(session.CassetteBatchId);
 
                 var cassette = _cassetteRepository.GetById(request.CassetteId);
+                if (cassette == null)
+                {
+                    throw new MDataException("Mã của cassette không hợp lệ");
+                }
                 var study = _caseStudyRepository.GetById(cassette.StudyId);
 
 
@@ -240,6 +252,10 @@ namespace DPSApi.Controllers
             try
             {
                 var session = _tissueProcessingRepository.GetById(request.SessionId);
+                if (session == null)
+                {
+                    throw new MDataException("Không tìm thấy phiên");
+                }
                 var batch = _cassetteBatchRepository.GetById(session.CassetteBatchId);
                 if (batch == null)
                 {
@@ -267,6 +283,10 @@ namespace DPSApi.Controllers
             try
             {
                 var session = _tissueProcessingRepository.GetById(request.SessionId);
+                if (session == null)
+                {
+                    throw new MDataException("Không tìm thấy phiên");
+                }
                 session.Status = Constants.SESSION_STATUS.OVER;
                 _tissueProcessingRepository.Update(session.Id, session);
 
