@@ -397,6 +397,9 @@ namespace DPSApi.Controllers
                 // same index for a study.
                 lock (_locker)
                 {
+                    // The case is read again under the lock, so a code or an active code that
+                    // another request just saved is kept when the case is written back.
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     // The last cassette is taken in the order the repository returns the study's
                     // cassettes, and its numeric suffix plus one becomes the new index. For
                     // example, if the last code is "S123.4", the new code is "S123.5". With no
@@ -484,6 +487,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.ActiveCassetteCodes == null)
                     {
                         caseStudy.GrossingData.ActiveCassetteCodes = new List<string>();
@@ -535,6 +539,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.ActiveCassetteCodes == null)
                     {
                         caseStudy.GrossingData.ActiveCassetteCodes = new List<string>();
@@ -592,6 +597,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.DecalcificationCassetteCodes == null)
                     {
                         caseStudy.GrossingData.DecalcificationCassetteCodes = new List<string>();
@@ -644,6 +650,7 @@ namespace DPSApi.Controllers
 
                 lock (_locker)
                 {
+                    caseStudy = _casestudyRepository.GetDeletableById(request.StudyId);
                     if (caseStudy.GrossingData.DecalcificationCassetteCodes == null)
                     {
                         caseStudy.GrossingData.DecalcificationCassetteCodes = new List<string>();
@@ -872,15 +879,16 @@ namespace DPSApi.Controllers
                 }
 
                 //// Lưu cassette đang sử dụng
-                List<Cassette> activeCassettes = _cassetteRepository.GetByCodes(caseStudy.GrossingData.ActiveCassetteCodes);
+                List<Cassette> activeCassettes = _cassetteRepository.GetByCodes((caseStudy.GrossingData.ActiveCassetteCodes ?? new List<string>())
+                    .Union(caseStudy.GrossingData.ConfirmedDecalcificationCassetteCodes ?? new List<string>()).ToList());
                 // CassetteIds may be null on a case that never had cassettes recorded.
                 if (caseStudy.CassetteIds == null)
                 {
                     caseStudy.CassetteIds = new List<string>();
                 }
-                // Only cassettes found by their codes in ActiveCassetteCodes get their ids kept.
-                // Cassettes listed only in ConfirmedDecalcificationCassetteCodes are not added, so
-                // the delete step below matches them too.
+                // Cassettes found by their codes in ActiveCassetteCodes or in
+                // ConfirmedDecalcificationCassetteCodes get their ids kept, so the delete step below
+                // spares both.
                 caseStudy.CassetteIds.AddRange(activeCassettes.Select(en => en.Id));
 
                 caseStudy.GrossingData.FinishedDate = DateTime.Now;
@@ -896,9 +904,10 @@ namespace DPSApi.Controllers
                 caseStudy.CurrentUserId = userId;
                 caseStudy.CurrentUserFullname = userFullname;
 
-                // Once CassetteIds holds the active cassettes' ids, this deletes every cassette of
-                // the study whose id is not in that list. Cassettes that were added but never
-                // scanned in are removed here, so CassetteIds must be filled before this call.
+                // Once CassetteIds holds the kept cassettes' ids, this deletes every cassette of
+                // the study whose id is not in that list. Cassettes that were added but neither
+                // scanned in nor confirmed for decalcification are removed here, so CassetteIds must
+                // be filled before this call.
                 _context.Cassettes.DeleteMany(Builders<Cassette>.Filter
                     .Where(en => en.StudyId == caseStudy.Id && !caseStudy.CassetteIds.Contains(en.Id)));
 
