@@ -160,7 +160,7 @@ namespace Repository.Repository
 
 			while (start2 < end2)
 			{ 
-				var list = GetQueryable().Skip(start2).Take(size).ToList();
+				var list = GetQueryable().Skip(start2).Take(Math.Min(size, end2 - start2)).ToList();
 				foreach (var annotation in list)
 				{
 					if (annotation.Points != null && annotation.Points.Count > 0)
