@@ -71,11 +71,6 @@ namespace DPSApi.Controllers
         {
             try
             {
-                // a share link without a signed-in user reads its own case study only
-                if (_userService.GetUserIdOnline() == null && _userService.GetShareCasestudyIdToken() != casestudyId)
-                {
-                    return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
-                }
                 var lisSlide = _slideRepository.GetByCaseStudyID(casestudyId);
                 var slideIds = lisSlide.Select(t => t.Id).ToList();
                 var list = _keyImageRepository.GetBySlideIds(slideIds);

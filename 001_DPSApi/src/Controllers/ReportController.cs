@@ -84,11 +84,6 @@ namespace DPSApi.Controllers
         [ShareAuthorize("Bác sĩ duyệt,Bác sĩ đọc,Kỹ thuật viên")]
         public ActionResult GetReportByCaseStudyId(string caseStudyId)
         {
-            // a share link without a signed-in user reads its own case study only
-            if (_userService.GetUserIdOnline() == null && _userService.GetShareCasestudyIdToken() != caseStudyId)
-            {
-                return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
-            }
             var reports = _reportRepository.GetItemByCaseStudyId(caseStudyId);
             return Ok(new Result(true, reports));
         }

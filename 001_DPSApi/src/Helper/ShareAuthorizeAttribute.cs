@@ -42,6 +42,11 @@ namespace DPSApi.Helper
                 {
                     context.Result = new JsonResult(new ApiResponse<string>("Unauthorized")) { StatusCode = StatusCodes.Status401Unauthorized };
                 }
+                // a share link reads its own case study only
+                else if (context.RouteData.Values.TryGetValue("casestudyId", out var casestudyId) && !isValid.Equals(casestudyId))
+                {
+                    context.Result = new OkObjectResult(new Result(Utilities.ErrorConstants.CommonMessage.NOT_FOUND));
+                }
                 return;
             }
 
