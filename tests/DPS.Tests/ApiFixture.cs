@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
@@ -6,6 +7,7 @@ using System.Threading.Tasks;
 using DPSApi;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using Repository.IRepository;
 using Service.Authen;
 using Xunit;
 
@@ -29,6 +31,20 @@ namespace DPS.Tests
             }
             var client = CreateClient();
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _token);
+            return client;
+        }
+
+        /// <summary>A client signed in as a user registered here with the given roles only.</summary>
+        public async Task<HttpClient> SignedInWith(string name, params string[] roles)
+        {
+            Data(await Post("/api/User/Register", new { username = name, password = "pw@123", fullName = name, email = name + "@x.vn", phoneNo = "0912345678" }));
+            using var scope = Services.CreateScope();
+            var users = scope.ServiceProvider.GetRequiredService<IUsersRepository>();
+            var user = users.GetUserByUserName(name);
+            user.Roles = roles.ToList();
+            users.Update(user.Id, user);
+            var client = CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await scope.ServiceProvider.GetRequiredService<IMSAAuthenService>().Login(name, "pw@123")).Value);
             return client;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -9,7 +8,6 @@ using Models;
 using MongoDB.Driver;
 using Repository;
 using Repository.IRepository;
-using Service.Authen;
 using StackExchange.Redis;
 using Xunit;
 using static DPS.Tests.ApiFixture;
@@ -222,10 +220,7 @@ namespace DPS.Tests
             var active = Data(await _api.Post("/api/Sectioning/DeactivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.3" }));
             Assert.Equal(new[] { otherCode + ".1.1", otherCode + ".1.2" }, active.GetProperty("activeCassetteSlideCodes").EnumerateArray().Select(c => c.GetString()).OrderBy(c => c));
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Post("/api/Sectioning/ActivateSlide", new { CassetteId = otherIds[0], CassetteSlideCode = code + ".1.1" })));
-            string name = "labnr" + DateTime.Now.Ticks;
-            Data(await _api.Post("/api/User/Register", new { username = name, password = "pw@123", fullName = "Lab " + name, email = name + "@x.vn", phoneNo = "0912345678" }));
-            var noRole = _api.CreateClient();
-            noRole.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await _api.Services.CreateScope().ServiceProvider.GetRequiredService<IMSAAuthenService>().Login(name, "pw@123")).Value);
+            var noRole = await _api.SignedInWith("labnr" + DateTime.Now.Ticks);
             foreach (var route in new[] { "ActivateSlide", "DeactivateSlide", "FinishSectioning/" + otherIds[0] })
             {
                 Assert.Equal(403, (int)(await noRole.PostAsJsonAsync("/api/Sectioning/" + route, new { CassetteId = otherIds[0], CassetteSlideCode = otherCode + ".1.1" })).StatusCode);

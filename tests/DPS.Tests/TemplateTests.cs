@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -12,7 +11,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Models;
 using MongoDB.Driver;
 using Repository.IRepository;
-using Service.Authen;
 using Xunit;
 using static DPS.Tests.ApiFixture;
 
@@ -37,18 +35,6 @@ namespace DPS.Tests
         private T Service<T>()
         {
             return _api.Services.CreateScope().ServiceProvider.GetRequiredService<T>();
-        }
-
-        /// <summary>A client signed in as a user registered here with the given roles only.</summary>
-        private async Task<HttpClient> SignedInWith(string name, params string[] roles)
-        {
-            Data(await _api.Post("/api/User/Register", new { username = name + _s, password = "pw@123", fullName = name + _s, email = name + _s + "@x.vn", phoneNo = "0912345678" }));
-            var user = Service<IUsersRepository>().GetUserByUserName(name + _s);
-            user.Roles = roles.ToList();
-            Service<IUsersRepository>().Update(user.Id, user);
-            var client = _api.CreateClient();
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await Service<IMSAAuthenService>().Login(name + _s, "pw@123")).Value);
-            return client;
         }
 
         [Fact]
@@ -90,7 +76,7 @@ namespace DPS.Tests
             Assert.Equal(b, moved.GetProperty("parentId").GetString());
             Assert.Equal("AC2 " + _s, moved.GetProperty("templateName").GetString());
 
-            var reader = await SignedInWith("rd", "Bác sĩ đọc");
+            var reader = await _api.SignedInWith("rd" + _s, "Bác sĩ đọc");
             Assert.Equal(403, (int)(await reader.DeleteAsync("/api/Template/" + b)).StatusCode);
             Assert.Equal(403, (int)(await reader.GetAsync("/api/Template/MigrageCode")).StatusCode);
             await _api.Delete("/api/Template/" + b);
@@ -147,7 +133,7 @@ namespace DPS.Tests
             Assert.Equal("d1", (await _api.Get("/api/CustomTemplate/" + id)).GetProperty("jsonData").GetProperty("diagnose").GetString());
 
             await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new { TemplateName = "U1b " + _s, Diagnose = "d2" });
-            var other = await SignedInWith("ct", "Bác sĩ đọc");
+            var other = await _api.SignedInWith("ct" + _s, "Bác sĩ đọc");
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new { TemplateName = "X " + _s }, other)));
             Assert.Equal(JsonValueKind.Null, (await _api.Get("/api/CustomTemplate/" + id, other)).GetProperty("jsonData").ValueKind);
             Assert.Equal("Tham số không hợp lệ", Error(await _api.Send(HttpMethod.Get, "/api/CustomTemplate/Update/" + id, new StringContent("", Encoding.UTF8, "application/json"))));
@@ -237,7 +223,7 @@ namespace DPS.Tests
             File.Delete(file);
             File.Delete(file.Replace(Path.Combine("Reports", "Pdf"), Path.Combine("Reports", "Html")).Replace(".pdf", ".html"));
 
-            Assert.Equal(403, (int)(await (await SignedInWith("pd", "Bác sĩ đọc")).DeleteAsync("/api/PrintTemplate/" + other)).StatusCode);
+            Assert.Equal(403, (int)(await (await _api.SignedInWith("pd" + _s, "Bác sĩ đọc")).DeleteAsync("/api/PrintTemplate/" + other)).StatusCode);
             await _api.Delete("/api/PrintTemplate/" + other);
             Assert.Equal("Không tìm thấy dữ liệu", Error(await _api.Delete("/api/PrintTemplate/" + other)));
         }
