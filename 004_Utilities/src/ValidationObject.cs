@@ -30,11 +30,11 @@ namespace Utilities
 
             // Together with the length check this accepts exactly ten digits starting with 0, for
             // example 0912345678.
-            Regex r = new Regex(@"^(0[0-9]{9})$");
+            Regex phonePattern = new Regex(@"^(0[0-9]{9})$");
 
-            Match m = r.Match(number);
+            Match phoneMatch = phonePattern.Match(number);
 
-            if (m.Success)
+            if (phoneMatch.Success)
             {
                 return true;
             }
