@@ -158,21 +158,19 @@ namespace Utilities.Caching
             // Arguments are keyed by ToString, so for example Get(5, null) gives
             // "Ns.Svc.Get(5,<null>)". Types without an override all collapse to their type name.
             var arguments = string.Join(",", args.Select(arg => arg?.ToString() ?? "<null>"));
-            var key = $"{methodInfo.DeclaringType.FullName}.{methodInfo.Name}({arguments})";
-
-            return key;
+            return $"{methodInfo.DeclaringType.FullName}.{methodInfo.Name}({arguments})";
         }
 
-        private string Serialize(object obj)
+        private string Serialize(object value)
         {
-            return JsonConvert.SerializeObject(obj);
+            return JsonConvert.SerializeObject(value);
         }
 
-        private object Deserialize(string serializedObj, Type type = null)
+        private object Deserialize(string json, Type type = null)
         {
             if (type != null)
-                return JsonConvert.DeserializeObject(serializedObj, type);
-            return JsonConvert.DeserializeObject(serializedObj);
+                return JsonConvert.DeserializeObject(json, type);
+            return JsonConvert.DeserializeObject(json);
         }
     }
 }
