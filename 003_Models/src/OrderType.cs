@@ -20,8 +20,8 @@ namespace Models
         public bool IsAgarGel { get; set; }
         public string Code { get; set; }
         /// <summary>
-        /// Defaults to From_WithLove.DPS when a record does not set it.
+        /// Defaults to From.DPS when a record does not set it.
         /// </summary>
-        public string OrderTypeFrom { get; set; } = From_WithLove.DPS; //From
+        public string OrderTypeFrom { get; set; } = From.DPS; //From
     }
 }

@@ -293,7 +293,7 @@ namespace Utilities
         /// <summary>
         /// Where a patient, case study or order type comes from; stored as text.
         /// </summary>
-        public static class From_WithLove
+        public static class From
         {
             public const string HIS = "HIS";
             public const string DPS = "DPS";

@@ -95,7 +95,7 @@ namespace DPSApi.Controllers
                 patient.Room = request.Room;
                 patient.Faculty = request.Faculty;
                 patient.SickBed = request.Bed;
-                patient.PatientFrom = Constants.From_WithLove.HIS;
+                patient.PatientFrom = Constants.From.HIS;
                 patient.PatientType = request.PatientType;
                 patient = _patientRepository.Add(patient);
             }
@@ -115,7 +115,7 @@ namespace DPSApi.Controllers
             newCaseStudy.PatientId = patient.Id;
             newCaseStudy.ClinicalDiagnosis = Utilities.Utilities.RemoveTabAndNewLine(request.ClinicalDiagnosis);
             newCaseStudy.SourceHospital = request.SourceHospital;
-            newCaseStudy.CSType = Constants.From_WithLove.HIS;
+            newCaseStudy.CSType = Constants.From.HIS;
             newCaseStudy.ModalityCode = request.ModalityCode;
             newCaseStudy.ModalityName = request.ModalityName;
             newCaseStudy.ModalityTime = request.ModalityTime;
@@ -175,7 +175,7 @@ namespace DPSApi.Controllers
                 patient.Room = request.Room;
                 patient.Faculty = request.Faculty;
                 patient.SickBed = request.Bed;
-                patient.PatientFrom = Constants.From_WithLove.HIS;
+                patient.PatientFrom = Constants.From.HIS;
                 patient.PatientType = request.PatientType;
                 patient = _patientRepository.Add(patient);
                 log.Info("CaseStudyOBRForHis added new patient");
@@ -192,7 +192,7 @@ namespace DPSApi.Controllers
             newCaseStudy.PatientId = patient.Id;
             newCaseStudy.ClinicalDiagnosis = Utilities.Utilities.RemoveTabAndNewLine(request.ClinicalDiagnosis);
             newCaseStudy.SourceHospital = request.SourceHospital;
-            newCaseStudy.CSType = Constants.From_WithLove.HIS;
+            newCaseStudy.CSType = Constants.From.HIS;
             newCaseStudy.ModalityCode = request.ModalityCode;
             newCaseStudy.ModalityName = request.ModalityName;
             newCaseStudy.ModalityTime = request.ModalityTime;
@@ -790,7 +790,7 @@ namespace DPSApi.Controllers
             patient.Room = pv1.AssignedPatientLocation.Room.NamespaceID.Value;
             patient.SickBed = pv1.AssignedPatientLocation.Bed.NamespaceID.Value;
 
-            patient.PatientFrom = Constants.From_WithLove.HIS;
+            patient.PatientFrom = Constants.From.HIS;
 
             if (string.IsNullOrWhiteSpace(hl7PatientType))
             {
@@ -942,7 +942,7 @@ namespace DPSApi.Controllers
                     newCaseStudy.CsStatus = (int)CaseStudyStateV2.NEW;
                 }
                 newCaseStudy.ClinicalDiagnosis = Utilities.Utilities.RemoveTabAndNewLine(OBR.RelevantClinicalInformation.Value);
-                newCaseStudy.CSType = Constants.From_WithLove.HIS;
+                newCaseStudy.CSType = Constants.From.HIS;
                 var universalService = OBR.UniversalServiceIdentifier;
                 newCaseStudy.ModalityName = (universalService == null) ? "" : universalService.Text.Value;
                 newCaseStudy.ModalityDoctor = doctor;

@@ -66,7 +66,7 @@ namespace DPSApi.Controllers
                 }
             }
             patient.PatientsUnsignedName = Utilities.Utilities.ConvertToUnSign(patient.PatientsName);
-            patient.PatientFrom = From_WithLove.DPS;
+            patient.PatientFrom = From.DPS;
             // Add
             var obj = _patientRepository.Add(patient);
             result.JsonData = obj;
@@ -132,7 +132,7 @@ namespace DPSApi.Controllers
             {
                 return Ok(new Result("Không tìm thấy bệnh nhân"));
             }
-            if(patient.PatientFrom == null || !patient.PatientFrom.Equals(From_WithLove.HIS))
+            if(patient.PatientFrom == null || !patient.PatientFrom.Equals(From.HIS))
             {
                 patient.SetValue(request);
                 var errors = ValidataPatient(patient);

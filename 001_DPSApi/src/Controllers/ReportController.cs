@@ -419,7 +419,7 @@ namespace DPSApi.Controllers
                 var patient = _patientRepository.GetById(caseStudy.PatientId);
                 // Only case studies that came from the hospital system get the result sent back
                 // over HL7.
-                if (caseStudy.CSType.Equals(Constants.From_WithLove.HIS))
+                if (caseStudy.CSType.Equals(Constants.From.HIS))
                 {
                     _hl7HelperService.UpdateResult(caseStudy,report,patient);
                 }

@@ -231,7 +231,7 @@ namespace DPSApi.Controllers
                     casestudy.ConclusionUnsigned = conclusionUnsigned; //kết luận
                     casestudy.State = request.Report.State;
                     casestudy.IsDeleted = false;
-                    casestudy.CSType = Constants.From_WithLove.DPS_VT;
+                    casestudy.CSType = Constants.From.DPS_VT;
                     casestudy.PatientCode = patient.PatientCode;
                     casestudy.PatientName = patient.PatientsName;
                     casestudy.PatientUnsignedName = patient.PatientsUnsignedName;

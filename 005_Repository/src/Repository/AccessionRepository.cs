@@ -95,7 +95,7 @@ namespace Repository.Repository
 			{
 				patient.ExpireDateBHYT = request.ExpireDateBHYT;
 			}
-			patient.PatientFrom = Utilities.Constants.From_WithLove.DPS;
+			patient.PatientFrom = Utilities.Constants.From.DPS;
 			return patient;
 		}
 
@@ -120,7 +120,7 @@ namespace Repository.Repository
 			{
 				caseStudy.SetNewId();
 				isAvailCaseStudy = false;
-				caseStudy.CSType = Utilities.Constants.From_WithLove.DPS;
+				caseStudy.CSType = Utilities.Constants.From.DPS;
 				caseStudy.State = (int)CSSTATE.INITIAL;
 				// The suffix comes from the first system config document; with no config or no
 				// suffix set, "DPS" is used, e.g. "A123" becomes "A123DPS".
