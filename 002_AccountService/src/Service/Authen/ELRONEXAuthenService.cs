@@ -35,9 +35,9 @@ namespace Service.Authen
         public async Task<object> GetByUsername(string username)
         {
             var elronexSystemId = _settings.Value.SystemId;
-            var regParamJson = JsonConvert.SerializeObject(new { username = username });
-            var regAccountResponse = _accountServiceSoapClient.CheckUserAccountExistedAsync(elronexSystemId, regParamJson);
-            var jsonString2 = await regAccountResponse;
+            var paramJson = JsonConvert.SerializeObject(new { username = username });
+            var existedResponse = _accountServiceSoapClient.CheckUserAccountExistedAsync(elronexSystemId, paramJson);
+            var jsonString2 = await existedResponse;
             return JsonConvert.DeserializeObject<object>(jsonString2.Body.
                 CheckUserAccountExistedResult);
         }
@@ -67,10 +67,10 @@ namespace Service.Authen
             }
             if (existUser != null)
             {
-                var Token = generateJwtToken(existUser, existUser.Roles);
+                var token = generateJwtToken(existUser, existUser.Roles);
                 return new UserToken()
                 {
-                    Value = Token,
+                    Value = token,
                     FullName = existUser.FullName,
                     UserName = existUser.Username,
                     UserId = existUser.Id.ToString(),
@@ -89,12 +89,12 @@ namespace Service.Authen
             if (Utilities.Utilities.RSAEncrypt(_settings.Value.ELRONEXPublicKeyXML, password, ref encryptPass))
             {
 
-                var regParamJson = JsonConvert.SerializeObject(new { username = username.Trim(), password = encryptPass});
+                var paramJson = JsonConvert.SerializeObject(new { username = username.Trim(), password = encryptPass});
 
-                Task<AccountService.CheckUserAccountResponse> regAccountResponse;
+                Task<AccountService.CheckUserAccountResponse> checkResponse;
                 try
                 {
-                    regAccountResponse = _accountServiceSoapClient.CheckUserAccountAsync(_settings.Value.SystemId, regParamJson);
+                    checkResponse = _accountServiceSoapClient.CheckUserAccountAsync(_settings.Value.SystemId, paramJson);
                 }
                 catch (Exception ex)
                 {
@@ -103,7 +103,7 @@ namespace Service.Authen
 
                 }
 
-                CheckUserAccountResultModel elronexResponse = JsonConvert.DeserializeObject<CheckUserAccountResultModel>(regAccountResponse.Result.Body.
+                CheckUserAccountResultModel elronexResponse = JsonConvert.DeserializeObject<CheckUserAccountResultModel>(checkResponse.Result.Body.
                         CheckUserAccountResult);
 
                 if (elronexResponse.code != 0)
@@ -129,8 +129,8 @@ namespace Service.Authen
 
                         return null;
                     }
-                    var data = int.Parse(elronexResponse.code.ToString() + "0");
-                    if (data == 0)
+                    var resCode = int.Parse(elronexResponse.code.ToString() + "0");
+                    if (resCode == 0)
                     {
                         LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
                             $"res = {(int)-1}");
@@ -138,7 +138,7 @@ namespace Service.Authen
                         return null;
                     }
                     LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                            $"res = {data}");
+                            $"res = {resCode}");
 
                     return null;
                 }
@@ -162,29 +162,29 @@ namespace Service.Authen
 
         public async Task<UserToken> LoginElients(string username, string password)
         {
-            var ELRONEX = await ELRONEXLogin(username, password);
-            if (ELRONEX == null)
+            var elronexAccount = await ELRONEXLogin(username, password);
+            if (elronexAccount == null)
             {
                 return null;
             }
 
-            var User = _usersRepository.GetUserByUserName(username);
-            if (User == null)
+            var user = _usersRepository.GetUserByUserName(username);
+            if (user == null)
             {
                 return null;
             }
 
             var fullname = string.Empty;
             var userID = string.Empty;
-            if (User != null)
+            if (user != null)
             {
-                var Token = generateJwtShortToken(User, new List<string>());
+                var token = generateJwtShortToken(user, new List<string>());
                 return new UserToken()
                 {
-                    Value = Token,
-                    FullName = User.FullName,
-                    UserName = User.Username,
-                    UserId = User.Id.ToString()
+                    Value = token,
+                    FullName = user.FullName,
+                    UserName = user.Username,
+                    UserId = user.Id.ToString()
                 };
             }
             else
@@ -208,13 +208,13 @@ namespace Service.Authen
                 phoneNo = user.PhoneNo
             };
 
-            var info = "";
+            var encryptedKey = "";
             var randomKey = new MongoObject().GenerateId(); //DES key
-            Utilities.Utilities.RSAEncrypt(publickey, randomKey, ref info);
+            Utilities.Utilities.RSAEncrypt(publickey, randomKey, ref encryptedKey);
 
             //TripleDES encrypt using randomKey
             var encryptReg = Utilities.Utilities.TripleDESEncrypt(JsonConvert.SerializeObject(registerRequestParam), randomKey);
-            var registerResponse = _accountServiceSoapClient.RegisterAccountAsync(elronexSystemId, info, encryptReg);
+            var registerResponse = _accountServiceSoapClient.RegisterAccountAsync(elronexSystemId, encryptedKey, encryptReg);
             var jsonString2 = await registerResponse;
             return jsonString2;
         }
@@ -226,28 +226,28 @@ namespace Service.Authen
             await _accountServiceSoapClient.RegisterSystemAsync(elronexSystemId, username);
             return true;
         }
-        public async Task<UserToken> TokenLogin(string info1, string info2)
+        public async Task<UserToken> TokenLogin(string encryptedUserId, string encryptedPassword)
         {
             try
             {
-                var username = "";
+                var userId = "";
                 var password = "";
-                Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, info1, ref username);
-                Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, info2, ref password);
-                var user = _usersRepository.GetById(username);
+                Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, encryptedUserId, ref userId);
+                Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, encryptedPassword, ref password);
+                var user = _usersRepository.GetById(userId);
                 if (user == null || await ELRONEXLogin(user.Username, password) == null)
                 {
                     return null;
                 }
-                var Token = new UserToken();
+                var userToken = new UserToken();
                 var roles = _roleRepository.GetByUserID(user.Id).Select(t => t.Name).ToList();
                 var jwtToken = generateJwtToken(user, roles);
-                Token.UserId = user.Id.ToString();
-                Token.Value = jwtToken;
-                Token.FullName = user.FullName;
-                Token.UserName = user.Username;
-                Token.UserTypes = roles;
-                return Token;
+                userToken.UserId = user.Id.ToString();
+                userToken.Value = jwtToken;
+                userToken.FullName = user.FullName;
+                userToken.UserName = user.Username;
+                userToken.UserTypes = roles;
+                return userToken;
             }
             catch (Exception e)
             {
@@ -291,24 +291,24 @@ namespace Service.Authen
         {
             try
             {
-                var username = "";
+                var userId = "";
 
                 var decodedToken = Utilities.Utilities.DecodeBase64(token);
-                Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, decodedToken, ref username);
-                var user = _usersRepository.GetById(username);
+                Utilities.Utilities.RSADecryptNoSlash(_settings.Value.SSOPrivateKey, decodedToken, ref userId);
+                var user = _usersRepository.GetById(userId);
                 if (user == null)
                 {
                     return null;
                 }
-                var Token = new UserToken();
+                var userToken = new UserToken();
                 var roles = _roleRepository.GetByUserID(user.Id).Select(t => t.Name).ToList();
                 var jwtToken = generateJwtToken(user, roles);
-                Token.UserId = user.Id.ToString();
-                Token.Value = jwtToken;
-                Token.FullName = user.FullName;
-                Token.UserName = user.Username;
-                Token.UserTypes = roles;
-                return Token;
+                userToken.UserId = user.Id.ToString();
+                userToken.Value = jwtToken;
+                userToken.FullName = user.FullName;
+                userToken.UserName = user.Username;
+                userToken.UserTypes = roles;
+                return userToken;
             }
             catch (Exception e)
             {

@@ -15,7 +15,7 @@ namespace Service.Authen
 
         Task<UserToken> LoginElients(string username, string password);
 
-        Task<UserToken> TokenLogin(string info1, string info2);
+        Task<UserToken> TokenLogin(string encryptedUserId, string encryptedPassword);
 
         Task<UserToken> SSOTokenLogin(string token);
 
