@@ -36,9 +36,8 @@ namespace Service.Authen
         {
             var elronexSystemId = _settings.Value.SystemId;
             var paramJson = JsonConvert.SerializeObject(new { username = username });
-            var existedResponse = _accountServiceSoapClient.CheckUserAccountExistedAsync(elronexSystemId, paramJson);
-            var jsonString2 = await existedResponse;
-            return JsonConvert.DeserializeObject<object>(jsonString2.Body.
+            var existedResponse = await _accountServiceSoapClient.CheckUserAccountExistedAsync(elronexSystemId, paramJson);
+            return JsonConvert.DeserializeObject<object>(existedResponse.Body.
                 CheckUserAccountExistedResult);
         }
 
@@ -56,13 +55,13 @@ namespace Service.Authen
             if (!Utilities.Utilities.RSADecrypt(_settings.Value.PrivateKeyXML, elronexAccount.id.ToString(), ref accountId))
             {
                 LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                    $"res = {(int)6}");
+                    "res = 6");
                 return null;
             }
             if (!ValidationObject.ValidObjectId(accountId))
             {
                 LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                    $"res = {(int)7}");
+                    "res = 7");
                 return null;
             }
             if (existUser != null)
@@ -111,21 +110,21 @@ namespace Service.Authen
                     if (elronexResponse.code == 1)
                     {
                         LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                            $"res = {(int)-1}");
+                            "res = -1");
 
                         return null;
                     }
                     if (elronexResponse.code == 2)
                     {
                         LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                            $"res = {(int)2}");
+                            "res = 2");
 
                         return null;
                     }
                     if (elronexResponse.code == 3)
                     {
                         LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                            $"res = {(int)3}");
+                            "res = 3");
 
                         return null;
                     }
@@ -133,7 +132,7 @@ namespace Service.Authen
                     if (resCode == 0)
                     {
                         LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                            $"res = {(int)-1}");
+                            "res = -1");
 
                         return null;
                     }
@@ -146,7 +145,7 @@ namespace Service.Authen
                 if (string.IsNullOrWhiteSpace(elronexResponse.id.ToString()))
                 {
                     LogManager.GetLogger(typeof(ELRONEXAuthenService)).Info(
-                            $"res = {(int)5}");
+                            "res = 5");
                     return null;
 
                 }
@@ -214,9 +213,7 @@ namespace Service.Authen
 
             //TripleDES encrypt using randomKey
             var encryptReg = Utilities.Utilities.TripleDESEncrypt(JsonConvert.SerializeObject(registerRequestParam), randomKey);
-            var registerResponse = _accountServiceSoapClient.RegisterAccountAsync(elronexSystemId, encryptedKey, encryptReg);
-            var jsonString2 = await registerResponse;
-            return jsonString2;
+            return await _accountServiceSoapClient.RegisterAccountAsync(elronexSystemId, encryptedKey, encryptReg);
         }
 
         public async Task<bool> RegisterSystemAsync(string username)
