@@ -37,13 +37,13 @@ namespace DPSApi.Helper
             if (userId == null)
             {
                 //Chưa đăng nhập
-                var isValid = context.HttpContext.Items["ShareCSId"];
-                if(isValid == null)
+                var shareCaseStudyId = context.HttpContext.Items["ShareCSId"];
+                if(shareCaseStudyId == null)
                 {
                     context.Result = new JsonResult(new ApiResponse<string>("Unauthorized")) { StatusCode = StatusCodes.Status401Unauthorized };
                 }
                 // a share link reads its own case study only
-                else if (context.RouteData.Values.TryGetValue("casestudyId", out var casestudyId) && !isValid.Equals(casestudyId))
+                else if (context.RouteData.Values.TryGetValue("casestudyId", out var casestudyId) && !shareCaseStudyId.Equals(casestudyId))
                 {
                     context.Result = new OkObjectResult(new Result(Utilities.ErrorConstants.CommonMessage.NOT_FOUND));
                 }

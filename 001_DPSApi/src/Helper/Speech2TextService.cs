@@ -30,9 +30,9 @@ namespace DPSApi.Helper
                 // Convert to MP3
                 string convertedAudioFile = audioFilePath + ".converted.mp3";
                 await ConvertToMp3Async(audioFilePath, convertedAudioFile);
-                string responseBody = await GetText2(convertedAudioFile);
-                var respArray = Newtonsoft.Json.JsonConvert.DeserializeObject<GroqTranscriptionResponse>(responseBody);
-                return respArray.text;
+                string responseBody = await RequestTranscription(convertedAudioFile);
+                var transcription = Newtonsoft.Json.JsonConvert.DeserializeObject<GroqTranscriptionResponse>(responseBody);
+                return transcription.text;
             }
             catch (Exception)
             {
@@ -41,7 +41,7 @@ namespace DPSApi.Helper
 
         }
 
-        private async Task<string> GetText2(string convertedAudioFile)
+        private async Task<string> RequestTranscription(string convertedAudioFile)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, _appSettings.GroqTranscriptionAPI);
             request.Headers.Add("Authorization", $"Bearer {_appSettings.GroqTranscriptionKey}");
@@ -56,8 +56,7 @@ namespace DPSApi.Helper
             var response = await _httpClient.SendAsync(request);
             response.EnsureSuccessStatusCode();
 
-            string responseBody = await response.Content.ReadAsStringAsync();
-            return responseBody;
+            return await response.Content.ReadAsStringAsync();
         }
 
         private async Task ConvertToMp3Async(string inputFilePath, string outputFilePath)
