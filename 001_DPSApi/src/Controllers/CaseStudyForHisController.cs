@@ -238,7 +238,7 @@ namespace DPSApi.Controllers
             ack.MSH.SendingFacility.NamespaceID.Value = "CYRETRO";
             ack.MSH.ReceivingApplication.NamespaceID.Value = "HIS";
             ack.MSH.ReceivingFacility.NamespaceID.Value = _setting.Value.HISName;
-            ack.MSH.DateTimeOfMessage.SetLongDateWithFractionOfSecond((DateTime)now);
+            ack.MSH.DateTimeOfMessage.SetLongDateWithFractionOfSecond(now);
             ack.MSH.MessageType.MessageCode.Value = "ORI";
             ack.MSH.MessageType.TriggerEvent.Value = "O24";
             ack.MSH.MessageType.MessageStructure.Value = "ORI_O24";
@@ -443,7 +443,7 @@ namespace DPSApi.Controllers
             ack.MSH.SendingFacility.NamespaceID.Value = "CYRETRO";
             ack.MSH.ReceivingApplication.NamespaceID.Value = "HIS";
             ack.MSH.ReceivingFacility.NamespaceID.Value = _setting.Value.HISName;
-            ack.MSH.DateTimeOfMessage.SetLongDateWithFractionOfSecond((DateTime)now);
+            ack.MSH.DateTimeOfMessage.SetLongDateWithFractionOfSecond(now);
             ack.MSH.MessageType.MessageCode.Value = "ACK";
             ack.MSH.MessageType.TriggerEvent.Value = "ADT^A08";
             ack.MSH.MessageType.MessageStructure.Value = "ACK";
@@ -534,7 +534,7 @@ namespace DPSApi.Controllers
             ack.MSH.SendingFacility.NamespaceID.Value = "CYRETRO";
             ack.MSH.ReceivingApplication.NamespaceID.Value = "HIS";
             ack.MSH.ReceivingFacility.NamespaceID.Value = _setting.Value.HISName;
-            ack.MSH.DateTimeOfMessage.SetLongDateWithFractionOfSecond((DateTime)now);
+            ack.MSH.DateTimeOfMessage.SetLongDateWithFractionOfSecond(now);
             ack.MSH.MessageType.MessageCode.Value = "ACK";
             ack.MSH.MessageType.TriggerEvent.Value = "ADT^A08";
             ack.MSH.MessageType.MessageStructure.Value = "ACK";
@@ -558,11 +558,11 @@ namespace DPSApi.Controllers
             {
                 do
                 {
-                    ORU_R01 adt = null;
+                    ORU_R01 oru = null;
                     try
                     {
                         NHapi.Base.Model.IMessage mesg = parser.Parse(AddNewLine(PreProcessMessage(orderMSG)), "2.7");
-                        adt = mesg as ORU_R01;
+                        oru = mesg as ORU_R01;
                     }
                     catch (Exception ex)
                     {
@@ -571,7 +571,7 @@ namespace DPSApi.Controllers
                         break;
                     }
 
-                    ORU_R01_PATIENT_RESULT _PATIENT_RESULT = adt.GetPATIENT_RESULT();
+                    ORU_R01_PATIENT_RESULT _PATIENT_RESULT = oru.GetPATIENT_RESULT();
                     var obr = _PATIENT_RESULT.GetORDER_OBSERVATION();
                     var OBRx = obr.OBR;
 
@@ -1030,9 +1030,7 @@ namespace DPSApi.Controllers
                 orderMSG = AddNewLine(PreProcessMessage(orderMSG));
                 LogManager.GetLogger("ProcessOrder").Info("OMI message: " + orderMSG);
                 mesg = parser.Parse(orderMSG, "2.7");
-                OMI_O23 orderOMI = null;
-                orderOMI = mesg as OMI_O23;
-                return orderOMI;
+                return mesg as OMI_O23;
             }
             catch (Exception ex)
             {
