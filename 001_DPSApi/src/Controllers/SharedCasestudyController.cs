@@ -109,24 +109,24 @@ namespace DPSApi.Controllers
                 }
                 if(ValidTime(request.Time))
                 {
-                    var casestudy = new SharedCasestudy();
-                    casestudy.UserId = _userService.GetUserIdOnline();
-                    casestudy.CasestudyId = request.CasestudyId;
-                    casestudy.StartTime = DateTime.Now;
-                    casestudy.HideInfo = request.HideInfo;
-                    casestudy.State = 1;
+                    var sharedCasestudy = new SharedCasestudy();
+                    sharedCasestudy.UserId = _userService.GetUserIdOnline();
+                    sharedCasestudy.CasestudyId = request.CasestudyId;
+                    sharedCasestudy.StartTime = DateTime.Now;
+                    sharedCasestudy.HideInfo = request.HideInfo;
+                    sharedCasestudy.State = 1;
 
                     if (request.Time == -1)
                     {
-                        casestudy.ExpiredTime = DateTime.MaxValue;
+                        sharedCasestudy.ExpiredTime = DateTime.MaxValue;
                     }
                     else
                     {
-                        casestudy.ExpiredTime = casestudy.StartTime.AddHours(request.Time);
+                        sharedCasestudy.ExpiredTime = sharedCasestudy.StartTime.AddHours(request.Time);
                     }
 
-                    var sharedcs = _sharedCasestudyRepository.AddSharedCasestudy(casestudy);
-                    _logService.Save(caseStudy.Id, Constants.LogType.LOG_SHARED_CASESTUDY, "Chia sẻ ca khám", "", casestudy.Id);
+                    var sharedcs = _sharedCasestudyRepository.AddSharedCasestudy(sharedCasestudy);
+                    _logService.Save(caseStudy.Id, Constants.LogType.LOG_SHARED_CASESTUDY, "Chia sẻ ca khám", "", sharedCasestudy.Id);
                     return Ok(new Result(true, new
                     { 
                         Id = sharedcs.Id, 
@@ -153,21 +153,21 @@ namespace DPSApi.Controllers
             {
                 var response = new Result();
                 var error = new ErrorObject();
-                var flag = false;
+                var isDisposed = false;
                 var sharedcs = _sharedCasestudyRepository.GetByToken(token);
                 if (sharedcs != null)
                 {
                     sharedcs.State = 99;
                     _sharedCasestudyRepository.Update(sharedcs.Id, sharedcs);
                     _logService.Save(sharedcs.CasestudyId, Constants.LogType.LOG_SHARED_CASESTUDY, "Hủy chia sẻ ca khám", "", sharedcs.Id);
-                    flag = true;
+                    isDisposed = true;
                 }
                 else
                 {
                     error.ErrorMessage = "Ca khám được chia sẻ hết hiệu lực";
                     response.Errors.Add(error);
                 }
-                response.IsValid = flag;
+                response.IsValid = isDisposed;
                 return Ok(new ApiResponse<Result>(response));
             }
             catch(Exception ex)
@@ -182,7 +182,7 @@ namespace DPSApi.Controllers
         {
             var response = new Result();
             var error = new ErrorObject();
-            bool flag = false;
+            bool isLinkValid = false;
             var sharedCasestudy = _sharedCasestudyRepository.GetByToken(token);
             if (sharedCasestudy != null)
             {
@@ -190,10 +190,10 @@ namespace DPSApi.Controllers
                 bool isValid = _sharedCasestudyRepository.CheckValidSharedLink(sharedCasestudyId);
                 if (isValid)
                 {
-                    flag = true;
+                    isLinkValid = true;
                 }
             }
-            response.IsValid = flag;
+            response.IsValid = isLinkValid;
             return Ok(new ApiResponse<Result>(response));
         }
 
