@@ -228,7 +228,7 @@ namespace DPSApi.Controllers
             try
             {
                 var userId = _userService.GetUserIdOnline();
-                var request1 = request.ToAnnotation();
+                var annotationToSave = request.ToAnnotation();
 
                 var lstExist = _annotationRepository.GetBySlide(request.SlideId);
                 bool isExist = false;
@@ -241,11 +241,11 @@ namespace DPSApi.Controllers
                 {
                     if (annotation.UUID == request.UUID)
                     {
-                        request1.Id = annotation.Id;
+                        annotationToSave.Id = annotation.Id;
 
-                        var upDated = _annotationRepository.Update(request1.Id, request1);
+                        var upDated = _annotationRepository.Update(annotationToSave.Id, annotationToSave);
                         
-                        _logService.Save(caseStudyId, LogType.UpdateAnnotation, "Cập nhật annotation", request.SlideId, request1.Id);
+                        _logService.Save(caseStudyId, LogType.UpdateAnnotation, "Cập nhật annotation", request.SlideId, annotationToSave.Id);
 
 
                         isExist = true;
@@ -255,14 +255,14 @@ namespace DPSApi.Controllers
 
                 if (isExist == false)
                 {
-                    request1.UserId = userId;
-                    _annotationRepository.Add(request1);
+                    annotationToSave.UserId = userId;
+                    _annotationRepository.Add(annotationToSave);
 
-                    _logService.Save(caseStudyId, LogType.CreateAnnotation, "Tạo annotation", request.SlideId, request1.Id);
+                    _logService.Save(caseStudyId, LogType.CreateAnnotation, "Tạo annotation", request.SlideId, annotationToSave.Id);
 
                 }
 
-                return Ok(new Result(true, request1));
+                return Ok(new Result(true, annotationToSave));
             }
             catch (Exception ex)
             {
@@ -540,12 +540,12 @@ namespace DPSApi.Controllers
                 var slides = _slideRepository.GetByCaseStudyID(id);
                 foreach(var slide in slides)
                 {
-                    SlideLabel obj = new SlideLabel();
-                    obj.SlideId = slide.Id;
-                    obj.UserId = userId;
-                    obj.Approved = LabelSlideStatus.Pending; // Yêu cầu duyệt
+                    SlideLabel slideLabel = new SlideLabel();
+                    slideLabel.SlideId = slide.Id;
+                    slideLabel.UserId = userId;
+                    slideLabel.Approved = LabelSlideStatus.Pending; // Yêu cầu duyệt
 
-                    _slideLabelRepository.Add(obj);
+                    _slideLabelRepository.Add(slideLabel);
                 }
 
                 cs.LabelStatus = UpdateCaseStudyNextStatus(cs.LabelStatus, labelingMode);
@@ -686,22 +686,22 @@ namespace DPSApi.Controllers
         {
             try
             {
-                var obj = _annotationRepository.GetById(id);
+                var annotation = _annotationRepository.GetById(id);
 
-                if (obj == null)
+                if (annotation == null)
                 {
                     return Ok(new Result(ErrorConstants.CommonMessage.NOT_FOUND));
                 }
 
 
 
-                var slideId = obj.SlideId;
+                var slideId = annotation.SlideId;
                 var slide = _slideRepository.GetById(slideId);
                 var caseStudyId = slide.CaseStudyId.ToString();
 
-                var result = _annotationRepository.Delete(obj);
+                var result = _annotationRepository.Delete(annotation);
 
-                _logService.Save(caseStudyId, LogType.DeleteAnnotation, "Xóa annotation", obj.SlideId, id);
+                _logService.Save(caseStudyId, LogType.DeleteAnnotation, "Xóa annotation", annotation.SlideId, id);
                 return Ok(new Result(true));
             }
             catch (Exception ex)
