@@ -61,8 +61,8 @@ namespace DPSApi.Controllers
             bool isValid = false;
             if (request != null && Utilities.ValidationObject.ValidObjectId(request.ReportId) && Utilities.ValidationObject.ValidObjectId(request.TemplateId))
             {
-                PrintTemplate obj = templateRepository.GetById(request.TemplateId);
-                if (obj == null)
+                PrintTemplate printTemplate = templateRepository.GetById(request.TemplateId);
+                if (printTemplate == null)
                 {
                     return Ok(new { result = new Result(Utilities.ErrorConstants.CommonMessage.NOT_FOUND) });
                 }
@@ -78,10 +78,10 @@ namespace DPSApi.Controllers
                             string imagePath = keyImage.ImagePath.Replace('/', Path.DirectorySeparatorChar);
                             var rootPath = string.IsNullOrEmpty(keyImage.FileDirectory) ? _settings.Value.WebRootPath : keyImage.FileDirectory;
                             string filePath = Path.Combine(rootPath, "Uploads", "KeyImage", imagePath);
-                            string filePath1 = filePath.Replace(".jpg", "_big.jpg");
-                            byte[] imageArray = System.IO.File.ReadAllBytes(filePath1);
+                            string bigImagePath = filePath.Replace(".jpg", "_big.jpg");
+                            byte[] imageArray = System.IO.File.ReadAllBytes(bigImagePath);
                             string base64ImageRepresentation = Convert.ToBase64String(imageArray);
-                            obj.Content = Regex.Replace(obj.Content, " src=\"{Image" + (i + 1) + "}", " src=\"data:image/jpeg;base64," + base64ImageRepresentation);
+                            printTemplate.Content = Regex.Replace(printTemplate.Content, " src=\"{Image" + (i + 1) + "}", " src=\"data:image/jpeg;base64," + base64ImageRepresentation);
                         }
                         else
                         {
@@ -95,8 +95,8 @@ namespace DPSApi.Controllers
                     {
                         string textFirst = "<img alt=\"Image" + (i + 1) + "\" class=\"fimg\" id=\"fimg" + (i + 1) + "\" onclick=\"editImage(this)\" src=\"{Image" + (i + 1) + "}\" style=\"width:400px;height:auto;\">";
                         string textSecond = "<img alt=\"Image" + (i + 1) + "\" class=\"fimg\" id=\"fimg" + (i + 1) + "\"  src=\"{Image" + (i + 1) + "}\" style=\"width:400px;height:auto;\" onclick=\"editImage(this)\">";
-                        obj.Content = obj.Content.Replace(textFirst, "");
-                        obj.Content = obj.Content.Replace(textSecond, "");
+                        printTemplate.Content = printTemplate.Content.Replace(textFirst, "");
+                        printTemplate.Content = printTemplate.Content.Replace(textSecond, "");
 
                     }
 
@@ -117,11 +117,11 @@ namespace DPSApi.Controllers
                             string val = value == null ? "" : value.ToString();
                             if (!string.IsNullOrEmpty(val))
                             {
-                                obj.Content = Regex.Replace(obj.Content, string.Format(".{0}.", autoCompleteField.Name), HttpUtility.HtmlDecode(val));
+                                printTemplate.Content = Regex.Replace(printTemplate.Content, string.Format(".{0}.", autoCompleteField.Name), HttpUtility.HtmlDecode(val));
                             }
                             else
                             {
-                                obj.Content = Regex.Replace(obj.Content, string.Format(".{0}.", autoCompleteField.Name), "");
+                                printTemplate.Content = Regex.Replace(printTemplate.Content, string.Format(".{0}.", autoCompleteField.Name), "");
                             }
                         }
                         catch (Exception ex)
@@ -134,7 +134,7 @@ namespace DPSApi.Controllers
                         try
                         {
                             string objectType = string.IsNullOrEmpty(report.BHYT) ? "Viện phí" : "BHYT";
-                            obj.Content = Regex.Replace(obj.Content, string.Format(".{0}.", autoCompleteField.Name), objectType);
+                            printTemplate.Content = Regex.Replace(printTemplate.Content, string.Format(".{0}.", autoCompleteField.Name), objectType);
                         }
                         catch (Exception ex)
                         {
@@ -142,14 +142,14 @@ namespace DPSApi.Controllers
                         }
                     }
                 }
-                obj.Content = Regex.Replace(obj.Content, ".GioHienTai.", DateTime.Now.Hour.ToString());
-                obj.Content = Regex.Replace(obj.Content, ".PhutHienTai.", DateTime.Now.Minute.ToString());
-                obj.Content = Regex.Replace(obj.Content, ".NgayHienTai.", DateTime.Now.Day.ToString());
-                obj.Content = Regex.Replace(obj.Content, ".ThangHienTai.", DateTime.Now.Month.ToString());
-                obj.Content = Regex.Replace(obj.Content, ".NamHienTai.", DateTime.Now.Year.ToString());
-                obj.Content = obj.Content;
+                printTemplate.Content = Regex.Replace(printTemplate.Content, ".GioHienTai.", DateTime.Now.Hour.ToString());
+                printTemplate.Content = Regex.Replace(printTemplate.Content, ".PhutHienTai.", DateTime.Now.Minute.ToString());
+                printTemplate.Content = Regex.Replace(printTemplate.Content, ".NgayHienTai.", DateTime.Now.Day.ToString());
+                printTemplate.Content = Regex.Replace(printTemplate.Content, ".ThangHienTai.", DateTime.Now.Month.ToString());
+                printTemplate.Content = Regex.Replace(printTemplate.Content, ".NamHienTai.", DateTime.Now.Year.ToString());
+                printTemplate.Content = printTemplate.Content;
                 isValid = true;
-                result.JsonData = obj;
+                result.JsonData = printTemplate;
 
             }
             else
@@ -237,8 +237,8 @@ namespace DPSApi.Controllers
         [HttpGet("{templateId}")]
         public ActionResult GetAll(string templateId)
         {
-            PrintTemplate templates = templateRepository.GetById(templateId);
-            return Ok(new Result(true, templates));
+            PrintTemplate template = templateRepository.GetById(templateId);
+            return Ok(new Result(true, template));
         }
 
         [Authorize("Quản lý mẫu báo cáo / mẫu in")]
