@@ -69,9 +69,9 @@ namespace DPSApi.Controllers
         {
             // All cassettes of the study are returned, deleted or not as the repository stores
             // them, with only Id and Code exposed.
-            List<Cassette> parts = _cassetteRepository.GetQueryable().Where(en => en.StudyId == studyId).ToList();
+            List<Cassette> cassettes = _cassetteRepository.GetQueryable().Where(en => en.StudyId == studyId).ToList();
             return Ok(new Result(true,
-                parts.Select(en => new { en.Id, en.Code })));
+                cassettes.Select(en => new { en.Id, en.Code })));
         }
 
         [HttpPost("StartGrossing")]

@@ -678,8 +678,8 @@ namespace DPSApi.Controllers
                 if (!string.IsNullOrEmpty(report.Diagnose)) {
                     // The regex removes anything written as tags but leaves HTML entities such as
                     // &nbsp; as they are.
-                    string text = Regex.Replace(report.Diagnose, "<[^>]*>", string.Empty);
-                    conclusion = conclusion + text + "; ";
+                    string diagnoseText = Regex.Replace(report.Diagnose, "<[^>]*>", string.Empty);
+                    conclusion = conclusion + diagnoseText + "; ";
                 }
             }
             var conclusionUnSign = Utilities.Utilities.ConvertToUnSign(conclusion);

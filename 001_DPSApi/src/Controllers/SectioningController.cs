@@ -193,7 +193,7 @@ namespace DPSApi.Controllers
 
                     // The next number follows the highest of the cassette's slides, as slides deleted
                     // at finish leave gaps.
-                    int totalCassetteSlide = _cassetteSlideRepository.GetQueryable().Where(en => en.CassetteId == cassette.Id).ToList()
+                    int nextSlideNumber = _cassetteSlideRepository.GetQueryable().Where(en => en.CassetteId == cassette.Id).ToList()
                         .Select(en => int.TryParse(en.Code.Substring(en.Code.LastIndexOf('.') + 1), out int index) ? index : 0)
                         .DefaultIfEmpty().Max() + 1;
                     var cassetteSlideItem = new CassetteSlide
@@ -209,7 +209,7 @@ namespace DPSApi.Controllers
                         Status = Constants.CASESTUDY_STATUS.CASSETTE_BEING_SECTIONED,
 
                         //cassetteCode.MANG_KINH_X => 1 cassette có nhiều lam kính
-                        Code = string.Format("{0}.{1}", cassette.Code, totalCassetteSlide),
+                        Code = string.Format("{0}.{1}", cassette.Code, nextSlideNumber),
                     };
                     cassette.SectioningData.CassetteSlideCodes.Add(cassetteSlideItem.Code);
 

@@ -415,13 +415,13 @@ namespace DPSApi.Controllers
                                     using (StreamReader fs = new StreamReader(physicalPath))
                                     {
                                         var json = fs.ReadToEnd();
-                                        var deserializer = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Models.TemplateItem>>(json);
+                                        var templates = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Models.TemplateItem>>(json);
 
 
                                         string backup = BackUpDB();
                                         if (!string.IsNullOrEmpty(backup))
                                         {
-                                            var rs = _templateRepository.CompareTemplate(Constants.OBJECT_ID_EMPTY, deserializer);
+                                            var rs = _templateRepository.CompareTemplate(Constants.OBJECT_ID_EMPTY, templates);
                                             if (rs == 1)
                                             {
                                                 result.JsonData = _templateRepository.GetAllTemPlate();
@@ -434,7 +434,7 @@ namespace DPSApi.Controllers
                                                     using (StreamReader backupStream = new StreamReader(backup))
                                                     {
                                                         var backupJson = backupStream.ReadToEnd();
-                                                        var backupDeserializer = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Models.TemplateItem>>(backupJson);
+                                                        var backupTemplates = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Models.TemplateItem>>(backupJson);
                                                     }
                                                     log.Info("[BackUP] [RestoreComplete] " + backup);
                                                 }

@@ -56,10 +56,10 @@ namespace DPSApi.Controllers
                     throw new MDataException("Mã của cassette không hợp lệ");
                 }
 
-                var existsCassette = cassettes.FirstOrDefault(en => en.Status != Constants.CASESTUDY_STATUS.CASSETTE_COMPLETE);
-                if (existsCassette != null)
+                var invalidCassette = cassettes.FirstOrDefault(en => en.Status != Constants.CASESTUDY_STATUS.CASSETTE_COMPLETE);
+                if (invalidCassette != null)
                 {
-                    throw new MDataException("Trạng thái của cassette " + existsCassette.Code + " không hợp lệ");
+                    throw new MDataException("Trạng thái của cassette " + invalidCassette.Code + " không hợp lệ");
                 }
 
                 if (!request.IsForce)
