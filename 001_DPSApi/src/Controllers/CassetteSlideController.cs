@@ -88,7 +88,7 @@ namespace DPSApi.Controllers
                         // slide's own MarkTypeId.
                         var orderType = orderTypes.FirstOrDefault(en => en.Id == study?.orderTypeId);
                         
-                        var create = new Models.Response.CassetteSlide.CassetteSlideSearchResponse
+                        var slideResponse = new Models.Response.CassetteSlide.CassetteSlideSearchResponse
                         {
                             Id = slide.Id,
                             Code = slide.Code,
@@ -99,7 +99,7 @@ namespace DPSApi.Controllers
                             MarkTypeId = slide.MarkTypeId,
                             SpecimenExpectedDate = study?.specimenExpectedDate,
                         };
-                        res.Add(create);
+                        res.Add(slideResponse);
                     }
                 }
 
@@ -131,7 +131,7 @@ namespace DPSApi.Controllers
                 }
 
                 var caseStudy = _caseStudyRepository.GetById(slide.Id);
-                var create = new Models.Response.CassetteSlideTray.GetCassetteSlideByCodeResponse
+                var response = new Models.Response.CassetteSlideTray.GetCassetteSlideByCodeResponse
                 {
                     Id = slide.Id,
                     Code = slide.Code,
@@ -139,7 +139,7 @@ namespace DPSApi.Controllers
                     CurrentUserFullname = slide.CurrentUserFullname
                 };
 
-                return Ok(new Result(true, create));
+                return Ok(new Result(true, response));
             }
             catch (Exception ex)
             {

@@ -36,8 +36,8 @@ namespace DPSApi.Controllers
         [HttpGet("{reportId}")]
         public ActionResult GetDraftReport(string reportId)
         {
-            DraftReport report = _draftReportRepository.GetByReportId(reportId);
-            return Ok(new Result(true, report));
+            DraftReport draftReport = _draftReportRepository.GetByReportId(reportId);
+            return Ok(new Result(true, draftReport));
         }
 
         /// <summary>

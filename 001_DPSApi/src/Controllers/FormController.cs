@@ -230,13 +230,13 @@ namespace DPSApi.Controllers
             {
                 // Only a missing record is reported as not found; the id format is not checked
                 // here.
-                var filter = _formRepository.GetById(id);
-                if (filter == null)
+                var form = _formRepository.GetById(id);
+                if (form == null)
                 {
                     return Ok(new Result(Utilities.ErrorConstants.CommonMessage.NOT_FOUND));
                 }
 
-                _formRepository.Delete(filter);
+                _formRepository.Delete(form);
 
                 return Ok(new Result(true));
             }

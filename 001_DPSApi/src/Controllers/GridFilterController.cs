@@ -53,8 +53,8 @@ namespace DPSApi.Controllers
         {
             try
             {
-                var group = _gridFilterRepository.GetById(id);
-                return Ok(new Result(true, group));
+                var filter = _gridFilterRepository.GetById(id);
+                return Ok(new Result(true, filter));
             }
             catch (Exception ex)
             {

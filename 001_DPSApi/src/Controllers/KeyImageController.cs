@@ -173,10 +173,10 @@ namespace DPSApi.Controllers
             if (Utilities.ValidationObject.ValidObjectId(keyImageId))
             {
                 var path = _keyImageRepository.GetImage(keyImageId);
-                string temp = path.Replace('\\', Path.DirectorySeparatorChar);
-                if (System.IO.File.Exists(temp))
+                string imagePath = path.Replace('\\', Path.DirectorySeparatorChar);
+                if (System.IO.File.Exists(imagePath))
                 {
-                    byte[] b = System.IO.File.ReadAllBytes(temp);
+                    byte[] b = System.IO.File.ReadAllBytes(imagePath);
                     return File(b, "image/jpeg");
                 }
             }
@@ -198,11 +198,11 @@ namespace DPSApi.Controllers
             if (Utilities.ValidationObject.ValidObjectId(keyImageId))
             {
                 var path = _keyImageRepository.GetImage(keyImageId);
-                string temp = path.Replace('\\', Path.DirectorySeparatorChar);
-                temp = temp.Replace(".jpg", "_big.jpg");
-                if (System.IO.File.Exists(temp))
+                string imagePath = path.Replace('\\', Path.DirectorySeparatorChar);
+                imagePath = imagePath.Replace(".jpg", "_big.jpg");
+                if (System.IO.File.Exists(imagePath))
                 {
-                    byte[] b = System.IO.File.ReadAllBytes(temp);
+                    byte[] b = System.IO.File.ReadAllBytes(imagePath);
                     return File(b, "image/jpeg");
                 }
             }
@@ -223,11 +223,11 @@ namespace DPSApi.Controllers
             if (Utilities.ValidationObject.ValidObjectId(keyImageId))
             {
                 var path = _keyImageRepository.GetImage(keyImageId);
-                string temp = path.Replace('\\', Path.DirectorySeparatorChar);
-                temp = temp.Replace(".jpg", "_clean2x.jpg");
-                if (System.IO.File.Exists(temp))
+                string imagePath = path.Replace('\\', Path.DirectorySeparatorChar);
+                imagePath = imagePath.Replace(".jpg", "_clean2x.jpg");
+                if (System.IO.File.Exists(imagePath))
                 {
-                    byte[] b = System.IO.File.ReadAllBytes(temp);
+                    byte[] b = System.IO.File.ReadAllBytes(imagePath);
                     return File(b, "image/jpeg");
                 }
 

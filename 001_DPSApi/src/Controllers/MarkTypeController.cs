@@ -119,9 +119,9 @@ namespace DPSApi.Controllers
         public ActionResult Search([FromBody] SearchAndSortRequest request)
         {
             var totalRecord = 0;
-            var markType = _markTypeRepository.SearchByName(request.Keyword, request.Take, request.Skip, ref totalRecord, request.SortField, request.SortDir);
+            var markTypes = _markTypeRepository.SearchByName(request.Keyword, request.Take, request.Skip, ref totalRecord, request.SortField, request.SortDir);
 
-            return Ok(new Result(true, new PageResponse(totalRecord, markType)));
+            return Ok(new Result(true, new PageResponse(totalRecord, markTypes)));
         }
     }
 }

@@ -52,8 +52,8 @@ namespace DPSApi.Controllers
                 var observations = _observationRepository.GetByCasestudyIdAndOTIds(OTIds, request.CasestudyId);
                 foreach (var observation in observations)
                 {
-                    var data = request.Observations.Where(t => t.OTId == observation.OTId).FirstOrDefault();
-                    observation.SetValue(data);
+                    var observationRequest = request.Observations.Where(t => t.OTId == observation.OTId).FirstOrDefault();
+                    observation.SetValue(observationRequest);
                     _observationRepository.Update(observation.Id, observation);
 
                     OTIds.Remove(observation.OTId);
@@ -62,11 +62,11 @@ namespace DPSApi.Controllers
                 foreach (var otId in OTIds)
                 {
                     var observation = new Observation();
-                    var data = request.Observations.Where(t => t.OTId == otId).FirstOrDefault();
+                    var observationRequest = request.Observations.Where(t => t.OTId == otId).FirstOrDefault();
                     observation.OTId = otId;
                     observation.CasestudyId = caseStudy.Id;
                     observation.PatientId = caseStudy.PatientId;
-                    observation.SetValue(data);
+                    observation.SetValue(observationRequest);
 
                     _observationRepository.Add(observation);
                 }

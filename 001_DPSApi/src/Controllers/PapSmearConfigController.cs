@@ -71,11 +71,11 @@ namespace DPSApi.Controllers
                 {
                     otIds.AddRange(item);
                 }
-                var observationType = _observationTypeRepository.GetByIds(otIds);
+                var severityObservationTypes = _observationTypeRepository.GetByIds(otIds);
                 var data = new
                 {
                     OTGroupConfigs = OTGroups,
-                    Severities = observationType,
+                    Severities = severityObservationTypes,
                     BodyParts = bodyParts,
                     PapSmearConfig = config,
                     ObservationTypes = observationTypes

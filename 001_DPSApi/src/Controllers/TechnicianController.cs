@@ -28,8 +28,8 @@ namespace DPSApi.Controllers
         public ActionResult Search([FromBody] SearchAndSortRequest request)
         {
             var total = 0;
-            List<Technician> examinations = _technicianRepository.SearchByName(request.Keyword, request.Take, request.Skip, ref total, request.SortField, request.SortDir);
-            return Ok(new Result(true, new PageResponse(total, examinations)));
+            List<Technician> technicians = _technicianRepository.SearchByName(request.Keyword, request.Take, request.Skip, ref total, request.SortField, request.SortDir);
+            return Ok(new Result(true, new PageResponse(total, technicians)));
         }
 
         [HttpGet]

@@ -49,10 +49,10 @@ namespace DPSApi.Controllers
                     return Ok(new Result(true, exist.Id));
                 }
 
-                UploadToolCode code = new UploadToolCode();
-                code.Code = request.Code;
-                code = _uploadToolCodeRepository.Add(code);
-                return Ok(new Result(true, code.Id));
+                UploadToolCode uploadToolCode = new UploadToolCode();
+                uploadToolCode.Code = request.Code;
+                uploadToolCode = _uploadToolCodeRepository.Add(uploadToolCode);
+                return Ok(new Result(true, uploadToolCode.Id));
             }
             catch (Exception ex)
             {
