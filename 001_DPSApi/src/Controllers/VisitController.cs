@@ -278,7 +278,7 @@ namespace DPSApi.Controllers
 
                     report.Consultation = request.Report.Consultation;
                     report.State = request.Report.State;
-                    if (request.Report.State == 4)
+                    if (request.Report.State == (int)Constants.ReportState.Approved)
                     {
                         report.ApproveTime = DateTime.Now;
                         report.ApproveDoctor = _userService.GetUserIdOnline();
