@@ -74,8 +74,7 @@ namespace DPSApi.Controllers
         {
             // Invariant culture keeps the exact-format parse independent of the server's regional
             // settings.
-            CultureInfo enUS = CultureInfo.InvariantCulture;
-            return DateTime.TryParseExact(date, format, enUS, DateTimeStyles.None, out output);
+            return DateTime.TryParseExact(date, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out output);
         }
 
         public static DateTime? Parse2Date(this NHapi.Model.V27.Datatype.DT dtm)
