@@ -262,7 +262,7 @@ namespace DPSApi.Controllers
                 omi = GetOMI23(message);
 
                 // Các thông tin của message thành công
-                ack.ELRONEX.MessageControlID.Value = omi.MSH.MessageControlID.Value;
+                ack.MSA.MessageControlID.Value = omi.MSH.MessageControlID.Value;
                 lock (_processOrderLock)
                 {
                     foreach (var orcSeg in omi.ORDERs)
@@ -279,7 +279,7 @@ namespace DPSApi.Controllers
                         if (string.IsNullOrWhiteSpace(orderId))
                         {
                             LogManager.GetLogger("ProcessOrder").Info("Parameter missing");
-                            ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                            ack.MSA.AcknowledgmentCode.Value = "AE";
                             ack.GetERR().HL7ErrorCode.Text.Value = "101";
                             ack.GetERR().ApplicationErrorCode.Text.Value = "1";
                             ack.GetERR().DiagnosticInformation.Value = "Thiếu parameter: OBRCode";
@@ -301,25 +301,25 @@ namespace DPSApi.Controllers
                                 var study = AddOrUpdateStudyFromHL7Segment(omi, orcSeg, orderControl, patient, out resultCode);
                                 if (resultCode == ResultCode.Success)
                                 {
-                                    ack.ELRONEX.AcknowledgmentCode.Value = "AA";
+                                    ack.MSA.AcknowledgmentCode.Value = "AA";
                                 }
                                 else if (resultCode == ResultCode.OBRCode_Invalid)
                                 {
-                                    ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                    ack.MSA.AcknowledgmentCode.Value = "AE";
                                     ack.GetERR().HL7ErrorCode.Text.Value = "101";
                                     ack.GetERR().ApplicationErrorCode.Text.Value = "1";
                                     ack.GetERR().DiagnosticInformation.Value = "Invalid parameter: OBRCode";
                                 }
                                 else if (resultCode == ResultCode.CaseStudy_AlreadyExist)
                                 {
-                                    ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                    ack.MSA.AcknowledgmentCode.Value = "AE";
                                     ack.GetERR().HL7ErrorCode.Text.Value = "100";
                                     ack.GetERR().ApplicationErrorCode.Text.Value = "10";
                                     ack.GetERR().DiagnosticInformation.Value = "Chỉ định với mã đầu vào đã có trong cơ sở dữ liệu";
                                 }
                                 else if (resultCode == ResultCode.CaseStudy_NotExist)
                                 {
-                                    ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                    ack.MSA.AcknowledgmentCode.Value = "AE";
                                     ack.GetERR().HL7ErrorCode.Text.Value = "204";
                                     ack.GetERR().ApplicationErrorCode.Text.Value = "10";
                                     ack.GetERR().DiagnosticInformation.Value = "Không tồn tại chỉ định có mã: " + orderId;
@@ -327,7 +327,7 @@ namespace DPSApi.Controllers
                             }
                             else
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                ack.MSA.AcknowledgmentCode.Value = "AE";
                                 ack.GetERR().HL7ErrorCode.Text.Value = "207";
                                 ack.GetERR().ApplicationErrorCode.Text.Value = "100";
                                 try
@@ -347,25 +347,25 @@ namespace DPSApi.Controllers
                             var study = AddOrUpdateStudyFromHL7Segment(omi, orcSeg, orderControl, null, out resultCode);
                             if (resultCode == ResultCode.Success)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AA";
+                                ack.MSA.AcknowledgmentCode.Value = "AA";
                             }
                             else if (resultCode == ResultCode.OBRCode_Invalid)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                ack.MSA.AcknowledgmentCode.Value = "AE";
                                 ack.GetERR().HL7ErrorCode.Text.Value = "101";
                                 ack.GetERR().ApplicationErrorCode.Text.Value = "1";
                                 ack.GetERR().DiagnosticInformation.Value = "Invalid parameter: OBRCode";
                             }
                             else if (resultCode == ResultCode.CaseStudy_NotExist)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                ack.MSA.AcknowledgmentCode.Value = "AE";
                                 ack.GetERR().HL7ErrorCode.Text.Value = "204";
                                 ack.GetERR().ApplicationErrorCode.Text.Value = "10";
                                 ack.GetERR().DiagnosticInformation.Value = "Không tồn tại chỉ định có mã: " + orderId;
                             }
                             else if (resultCode == ResultCode.CaseStudy_Status_Invalid)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                ack.MSA.AcknowledgmentCode.Value = "AE";
                                 ack.GetERR().HL7ErrorCode.Text.Value = "207";
                                 ack.GetERR().ApplicationErrorCode.Text.Value = "11";
                                 ack.GetERR().DiagnosticInformation.Value = "Chỉ định đã được thực hiện, không thể hủy";
@@ -377,7 +377,7 @@ namespace DPSApi.Controllers
                             var study = AddOrUpdateStudyFromHL7Segment(omi, orcSeg, orderControl, null, out resultCode);
                             if (resultCode == ResultCode.Success)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AA";
+                                ack.MSA.AcknowledgmentCode.Value = "AA";
                                 var res = ack.RESPONSE.AddORDER();
                                 res.ORC.OrderControl.Value = orderControl;
                                 res.OBR.PlacerOrderNumber.EntityIdentifier.Value = orderId;
@@ -385,20 +385,20 @@ namespace DPSApi.Controllers
                             }
                             else if (resultCode == ResultCode.OBRCode_Invalid)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                ack.MSA.AcknowledgmentCode.Value = "AE";
                                 ack.GetERR().HL7ErrorCode.Text.Value = "101";
                                 ack.GetERR().ApplicationErrorCode.Text.Value = "1";
                                 ack.GetERR().DiagnosticInformation.Value = "Invalid parameter: OBRCode";
                             }
                             else if (resultCode == ResultCode.CaseStudy_NotExist)
                             {
-                                ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                                ack.MSA.AcknowledgmentCode.Value = "AE";
                                 ack.GetERR().HL7ErrorCode.Text.Value = "204";
                                 ack.GetERR().ApplicationErrorCode.Text.Value = "10";
                                 ack.GetERR().DiagnosticInformation.Value = "Không tồn tại chỉ định có mã: " + orderId;
                             }
                         }
-                        if (ack.ELRONEX.AcknowledgmentCode.Value != "AA")
+                        if (ack.MSA.AcknowledgmentCode.Value != "AA")
                         {
                             string xmlErrorReturn = parser.Encode(ack);
                             log.Info(String.Format("Error! Return to HIS: \r\n{0}", xmlErrorReturn));
@@ -414,7 +414,7 @@ namespace DPSApi.Controllers
             {
                 LogManager.GetLogger("").Fatal("Exception.", ex);
 
-                ack.ELRONEX.AcknowledgmentCode.Value = "AE"; //Error
+                ack.MSA.AcknowledgmentCode.Value = "AE"; //Error
 
                 ack.GetERR().HL7ErrorCode.Text.Value = "207";
                 ack.GetERR().ApplicationErrorCode.Text.Value = "100";
@@ -475,7 +475,7 @@ namespace DPSApi.Controllers
                 catch (Exception ex)
                 {
                     LogManager.GetLogger("ProcessADTA08Order").Fatal("Exception when parsing ADTA08. Message: " + orderMSG, ex);
-                    ack.ELRONEX.AcknowledgmentCode.Value = "AE"; //Error
+                    ack.MSA.AcknowledgmentCode.Value = "AE"; //Error
                     ack.GetERR().HL7ErrorCode.Text.Value = "207";
                     ack.GetERR().ApplicationErrorCode.Text.Value = "100";
                     ack.GetERR().DiagnosticInformation.Value = "Exception: " + ex.Message;
@@ -492,12 +492,12 @@ namespace DPSApi.Controllers
                 if (patient != null)
                 {
                     _studyRepository.UpdatePatientInfo(patient);
-                    ack.ELRONEX.MessageControlID.Value = adt.MSH.MessageControlID.Value;
-                    ack.ELRONEX.AcknowledgmentCode.Value = "AA";
+                    ack.MSA.MessageControlID.Value = adt.MSH.MessageControlID.Value;
+                    ack.MSA.AcknowledgmentCode.Value = "AA";
                 }
                 else
                 {
-                    ack.ELRONEX.AcknowledgmentCode.Value = "AE";
+                    ack.MSA.AcknowledgmentCode.Value = "AE";
                     ack.GetERR().HL7ErrorCode.Text.Value = "207";
                     ack.GetERR().ApplicationErrorCode.Text.Value = "100";
                     ack.GetERR().DiagnosticInformation.Value = "Không tìm thấy bệnh nhân có mã " + pid.GetPatientIdentifierList(0).IDNumber.Value;
@@ -506,7 +506,7 @@ namespace DPSApi.Controllers
             catch (Exception ex)
             {
                 log.Fatal("Exception. " + ex.StackTrace + " - " + ex.InnerException?.ToString());
-                ack.ELRONEX.AcknowledgmentCode.Value = "AE"; //Error
+                ack.MSA.AcknowledgmentCode.Value = "AE"; //Error
                 ack.GetERR().HL7ErrorCode.Text.Value = "207";
                 ack.GetERR().ApplicationErrorCode.Text.Value = "100";
                 ack.GetERR().DiagnosticInformation.Value = "Exception: " + ex.Message;
@@ -709,7 +709,7 @@ namespace DPSApi.Controllers
             if (errs.errors.Count == 0)
                 errs.AddError("AA", "0", "0", "Cập nhật thành công");
 
-            ack.ELRONEX.AcknowledgmentCode.Value = errs.errors.First().AcknowledgmentCode;
+            ack.MSA.AcknowledgmentCode.Value = errs.errors.First().AcknowledgmentCode;
             ack.GetERR().HL7ErrorCode.Text.Value = errs.errors.First().HL7ErrorCode;
             ack.GetERR().ApplicationErrorCode.Text.Value = errs.errors.First().ApplicationErrorCode;
             ack.GetERR().DiagnosticInformation.Value = errs.errors.First().DiagnosticInformation;

@@ -133,13 +133,13 @@ namespace DPSApi.Helpers
             }
             var err = message.GetERR();
             string info = err.ApplicationErrorCode.Text.Value + " - " + err.DiagnosticInformation.Value;
-            if (message.ELRONEX.AcknowledgmentCode.Value == "AA")
+            if (message.MSA.AcknowledgmentCode.Value == "AA")
             {
-                _log.Info("HIS accepted result, message: " + message.ELRONEX.MessageControlID.Value + ", " + info);
+                _log.Info("HIS accepted result, message: " + message.MSA.MessageControlID.Value + ", " + info);
             }
             else
             {
-                _log.Error("HIS rejected result (" + message.ELRONEX.AcknowledgmentCode.Value + "), HL7 error: " + err.HL7ErrorCode.Text.Value + ", " + info);
+                _log.Error("HIS rejected result (" + message.MSA.AcknowledgmentCode.Value + "), HL7 error: " + err.HL7ErrorCode.Text.Value + ", " + info);
             }
         }
 

@@ -23,7 +23,7 @@ namespace NHapi.Model.V27.Message
 
         public MSH MSH => Get<MSH>("MSH");
         /// <summary>The MSA segment (message acknowledgment).</summary>
-        public MSA ELRONEX => Get<MSA>("MSA");
+        public MSA MSA => Get<MSA>("MSA");
         public ERR GetERR() => Get<ERR>("ERR");
         public ERR GetERR(int rep) => Get<ERR>("ERR", rep);
         public int ERRRepetitionsUsed => Count("ERR");
@@ -105,7 +105,7 @@ namespace NHapi.Model.V27.Message
 
         public MSH MSH => Get<MSH>("MSH");
         /// <summary>The MSA segment (message acknowledgment).</summary>
-        public MSA ELRONEX => Get<MSA>("MSA");
+        public MSA MSA => Get<MSA>("MSA");
         public ERR GetERR() => Get<ERR>("ERR");
         public ERR GetERR(int rep) => Get<ERR>("ERR", rep);
         public int ERRRepetitionsUsed => Count("ERR");
