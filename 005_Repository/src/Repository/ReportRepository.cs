@@ -56,7 +56,7 @@ namespace Repository.Repository
             foreach (var report in reports)
             {
                 var reportItem = new ReportItem();
-                if (!string.IsNullOrEmpty(report.ApproveDoctor) && report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && report.State >= 3)
+                if (!string.IsNullOrEmpty(report.ApproveDoctor) && report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && report.State >= (int)ReportState.Approving)
                 {
                     //duyet
                     var user = _context.Users.AsQueryable().FirstOrDefault(u => u.Id.Equals(report.ApproveDoctor));
@@ -64,7 +64,7 @@ namespace Repository.Repository
                     // throws.
                     reportItem.ApproveDoctor = user.GetFullName();
                     reportItem.ApproveDoctorId = user.Id.ToString();
-                    if (report.State == 4)
+                    if (report.State == (int)ReportState.Approved)
                     {
                         reportItem.ApproveTime = string.Format(DateFormat.FORMAT_ddMMYYY_HHmmss, report.ApproveTime);
                     }
@@ -75,13 +75,13 @@ namespace Repository.Repository
                     var user = _context.Users.AsQueryable().FirstOrDefault(u => u.Id.Equals(report.ReadDoctor));
                     reportItem.ReadDoctor = user.GetFullName();
                     reportItem.ReadDoctorId = user.Id.ToString();
-                    if (report.State >= 2)
+                    if (report.State >= (int)ReportState.Reported)
                     {
                         reportItem.ReadTime = string.Format(DateFormat.FORMAT_ddMMYYY_HHmmss, report.ReadTime);
                     }
                 }
                 DraftReport draft = null;
-                if (report.State == 1 || report.State == 3)
+                if (report.State == (int)ReportState.Reading || report.State == (int)ReportState.Approving)
                 {
                     draft = _context.DraftReports.AsQueryable().FirstOrDefault(dr => dr.ReportId.Equals(report.Id) && dr.State == true);
                 }
@@ -173,13 +173,13 @@ namespace Repository.Repository
         public ReportItem GetReportItemByReport(Report report)
         {
             var reportItem = new ReportItem();
-            if (!string.IsNullOrEmpty(report.ApproveDoctor) && report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && report.State >= 3)
+            if (!string.IsNullOrEmpty(report.ApproveDoctor) && report.ApproveDoctor != Constants.OBJECT_ID_EMPTY && report.State >= (int)ReportState.Approving)
             {
                 //duyet
                 var user = _context.Users.AsQueryable().FirstOrDefault(u => u.Id.Equals(report.ApproveDoctor));
                 reportItem.ApproveDoctor = user.GetFullName();
                 reportItem.ApproveDoctorId = user.Id.ToString();
-                if (report.State == 4)
+                if (report.State == (int)ReportState.Approved)
                 {
                     reportItem.ApproveTime = string.Format(DateFormat.FORMAT_ddMMYYY_HHmmss, report.ApproveTime);
                 }
@@ -190,7 +190,7 @@ namespace Repository.Repository
                 var user = _context.Users.AsQueryable().FirstOrDefault(u => u.Id.Equals(report.ReadDoctor));
                 reportItem.ReadDoctor = user.GetFullName();
                 reportItem.ReadDoctorId = user.Id.ToString();
-                if (report.State >= 2)
+                if (report.State >= (int)ReportState.Reported)
                 {
                     reportItem.ReadTime = string.Format(DateFormat.FORMAT_ddMMYYY_HHmmss, report.ReadTime);
                 }
