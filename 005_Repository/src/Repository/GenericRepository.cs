@@ -66,14 +66,12 @@ namespace Repository.Repository
         public virtual IEnumerable<TEntity> GetAll()
         {
             var filterBuilder = FilterDelete();
-            var result = DbSet.Find(filterBuilder).ToList();
-            return result;
+            return DbSet.Find(filterBuilder).ToList();
         }
         public virtual async Task<IEnumerable<TEntity>> GetAllAsync()
         {
             var filterBuilder = FilterDelete();
-            var result = (await DbSet.FindAsync(filterBuilder)).ToList();
-            return result;
+            return (await DbSet.FindAsync(filterBuilder)).ToList();
         }
 
         public TEntity GetById(string id)
@@ -128,8 +126,7 @@ namespace Repository.Repository
             // Count runs as its own query before the page query, so total and the page can differ
             // if writes happen in between.
             total = filter.Count();
-            var result = filter.Skip(skipNumber).Take(takeNumber).ToList();
-            return result;
+            return filter.Skip(skipNumber).Take(takeNumber).ToList();
         }
         /// <summary>
         /// partitionKey is accepted for signature compatibility and not used here.
@@ -138,28 +135,25 @@ namespace Repository.Repository
         {
             // Skip before Take: skipNumber counts documents, not pages. For example, page 3 of
             // size 50 is skip 100, take 50.
-            var result = await filter.Skip(skipNumber).Take(takeNumber).ToListAsync();
-            return result;
+            return await filter.Skip(skipNumber).Take(takeNumber).ToListAsync();
         }
         public virtual async Task<List<TEntity>> GetPaginatedAsync(FilterDefinition<TEntity> filter, int skipNumber = 0, int takeNumber = 50, string partitionKey = null)
         {
             var filterBuilder = FilterDelete();
             // The caller's filter is ANDed with the soft-delete filter, so a filter cannot widen
             // the result to deleted documents.
-            return (List<TEntity>)await DbSet.Find(Builders<TEntity>.Filter.And(filter, filterBuilder)).Skip(skipNumber).Limit(takeNumber).ToListAsync();
+            return await DbSet.Find(Builders<TEntity>.Filter.And(filter, filterBuilder)).Skip(skipNumber).Limit(takeNumber).ToListAsync();
         }
         public virtual async Task<List<TEntity>> FilterAync(FilterDefinition<TEntity> filter)
         {
             var filterBuilder = FilterDelete();
 
-            var result = await DbSet.Find(Builders<TEntity>.Filter.And(filter, filterBuilder)).ToListAsync();
-            return result;
+            return await DbSet.Find(Builders<TEntity>.Filter.And(filter, filterBuilder)).ToListAsync();
         }
         public List<TEntity> Filter(FilterDefinition<TEntity> filter)
         {
             var filterBuilder = FilterDelete();
-            var result = DbSet.Find(Builders<TEntity>.Filter.And(filter, filterBuilder)).ToList();
-            return result;
+            return DbSet.Find(Builders<TEntity>.Filter.And(filter, filterBuilder)).ToList();
         }
         /// <summary>
         /// Every id lookup built from this also requires IsDeleted false, so soft-deleted ids look
@@ -211,8 +205,7 @@ namespace Repository.Repository
             var filterField = Builders<TEntity>.Filter.Eq(field, value);
             var filterBuilder = FilterDelete();
             var filterBuilderFirst = Builders<TEntity>.Filter.And(filterField, filterBuilder);
-            var result = DbSet.Find(filterBuilderFirst).FirstOrDefault();
-            return result;
+            return DbSet.Find(filterBuilderFirst).FirstOrDefault();
         }
         public TEntity GetExist(string field, string value, string id)
         {
@@ -222,8 +215,7 @@ namespace Repository.Repository
             // duplicate of itself.
             var filterBuilderId = Builders<TEntity>.Filter.Ne(t => t.Id, id);
             var filterBuilderFirst = Builders<TEntity>.Filter.And(filterField, filterBuilder, filterBuilderId);
-            var result = DbSet.Find(filterBuilderFirst).FirstOrDefault();
-            return result;
+            return DbSet.Find(filterBuilderFirst).FirstOrDefault();
         }
         public Task<List<TEntity>> GetByIdsAsync(List<string> ids)
         {
@@ -231,16 +223,14 @@ namespace Repository.Repository
             var filterField = Builders<TEntity>.Filter.In(t => t.Id, ids);
             var filterBuilder = FilterDelete();
             var filterBuilderFirst = Builders<TEntity>.Filter.And(filterField, filterBuilder);
-            var result = DbSet.Find(filterBuilderFirst).ToListAsync();
-            return result;
+            return DbSet.Find(filterBuilderFirst).ToListAsync();
         }
         public List<TEntity> GetByIds(List<string> ids)
         {
             var filterField = Builders<TEntity>.Filter.In(t => t.Id, ids);
             var filterBuilder = FilterDelete();
             var filterBuilderFirst = Builders<TEntity>.Filter.And(filterField, filterBuilder);
-            var result = DbSet.Find(filterBuilderFirst).ToList();
-            return result;
+            return DbSet.Find(filterBuilderFirst).ToList();
         }
 
         /// <summary>
