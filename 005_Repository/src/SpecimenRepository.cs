@@ -229,8 +229,7 @@ namespace Repository
                                                .Set(x => x.CurrentUserFullname, specimen.CurrentUserFullname)
                                                .Set(x => x.StorageCollectionId, specimen.StorageCollectionId)
                                                .Set(x => x.ExpireStorageDate, specimen.ExpireStorageDate);
-            UpdateOneModel<Specimen> command = new UpdateOneModel<Specimen>(filter, update);
-            return command;
+            return new UpdateOneModel<Specimen>(filter, update);
         }
     }
 }

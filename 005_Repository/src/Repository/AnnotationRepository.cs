@@ -36,8 +36,7 @@ namespace Repository.Repository
         public List<Annotation> GetByCaseStudy(string caseStudyId)
 		{
 			var listSlideId = _context.Slides.AsQueryable().Where(s => s.CaseStudyId.Equals(caseStudyId)).Select(t => t.Id).ToList();
-			List<Annotation> result = GetQueryable().Where(t => listSlideId.Contains(t.SlideId)).ToList();
-			return result;
+			return GetQueryable().Where(t => listSlideId.Contains(t.SlideId)).ToList();
 		}
 
 		public List<Annotation> GetBySlide(string slideId)
@@ -62,10 +61,9 @@ namespace Repository.Repository
 		{
 			// Rectangle overlap test: an annotation is kept unless it lies entirely left, right,
 			// above or below the requested bounds, so touching edges count as overlap.
-			List<AnnotationInfo> list = GetQueryable()
+			return GetQueryable()
 				.Where(t => t.SlideId == slideId && !(t.MaxX < annotationBoundary.MinX || t.MinX > annotationBoundary.MaxX || t.MaxY < annotationBoundary.MinY || t.MinY > annotationBoundary.MaxY))
 				.Select(en => new AnnotationInfo { UUID = en.UUID }).ToList();
-			return list;
 		}
 
 		/// <summary>

@@ -387,14 +387,13 @@ namespace Repository.Repository
             {
                 newOrder = lastTray.NumOrder + 1;
             }
-            var slideTray = Add(new CassetteSlideTray
+            return Add(new CassetteSlideTray
             {
                 NumOrder = newOrder,
                 PathologyTechnique = trayType,
                 Status = TRAY_STATUS.DEFAULT,
                 CassetteSlidesOnTray = new List<CassetteSlideOnTray>()
             });
-            return slideTray;
         }
 
         /// <summary>

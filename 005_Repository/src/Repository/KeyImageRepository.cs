@@ -38,8 +38,7 @@ namespace Repository.Repository
         /// </summary>
         public int GetNumberKeyImageBySlideId(string slideID)
         {
-            var result = GetQueryable().Where(ki => ki.SlideId.Equals(slideID)).ToList().Count;
-            return result;
+            return GetQueryable().Where(ki => ki.SlideId.Equals(slideID)).ToList().Count;
         }
 
         /// <summary>
@@ -123,8 +122,7 @@ namespace Repository.Repository
                 : _setting.Value.WebRootPath;
             // Forward slashes become backslashes, so the resulting path is Windows-style.
             var strPath = Regex.Replace(key.ImagePath, @"/", @"\");
-            string path = directory + @"\Uploads\KeyImage\" + strPath;
-            return path;
+            return directory + @"\Uploads\KeyImage\" + strPath;
         }
 
         public List<KeyImages> GetManualUploadByCasestudyId(string casestudyId) {

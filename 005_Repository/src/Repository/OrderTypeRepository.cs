@@ -109,8 +109,7 @@ namespace Repository.Repository
             {
                 return null;
             }
-            var ot = this.GetAllOrderType().FirstOrDefault(en => en.Code == code);
-            return ot;
+            return this.GetAllOrderType().FirstOrDefault(en => en.Code == code);
         }
     }
 }

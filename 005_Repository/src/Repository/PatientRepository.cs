@@ -35,20 +35,17 @@ namespace Repository.Repository
         }
         public List<Patient> CheckCMND(string CMND)
         {
-            var pts = GetQueryable().Where(pt => pt.CMND == CMND).ToList();
-            return pts;
+            return GetQueryable().Where(pt => pt.CMND == CMND).ToList();
         }
 
         public List<Patient> CheckPatientCode(string PatientCode)
         {
-            var pts = GetQueryable().Where(pt => pt.PatientCode == PatientCode).ToList();
-            return pts;
+            return GetQueryable().Where(pt => pt.PatientCode == PatientCode).ToList();
         }
 
         public List<Patient> CheckValidNameDOB(string patientName, int YOB)
         {
-            var pts = GetQueryable().Where(pt => pt.PatientsName == patientName && pt.YOB == YOB).ToList();
-            return pts;
+            return GetQueryable().Where(pt => pt.PatientsName == patientName && pt.YOB == YOB).ToList();
         }
 
         public Patient GetPatientByCMND(string CMND)
@@ -144,13 +141,12 @@ namespace Repository.Repository
         {
             var upperName = name.ToUpper();
             var usignName = Utilities.Utilities.ConvertToUnSign(name).ToUpper();
-            var patients = GetQueryable()
+            return GetQueryable()
                 .Where(t => t.PatientsName.ToUpper().Contains(upperName) || t.PatientsUnsignedName.ToUpper().Contains(usignName) || t.PatientCode.ToUpper().Contains(upperName))
                 .OrderBy(t => t.CreatedDate)
                 .Skip(skip)
                 .Take(take)
                 .ToList();
-            return patients;
         }
 
         public async override Task<Patient> UpdateAsync(string id, Patient patient)

@@ -45,8 +45,7 @@ namespace Repository.Repository
 
         public List<PrintKeyImage> GetByCaseStudyId(string casestudyId)
         {
-            var printKeyImages = GetQueryable().Where(t => t.CaseStudyId == casestudyId).ToList();
-            return printKeyImages;
+            return GetQueryable().Where(t => t.CaseStudyId == casestudyId).ToList();
         }
         /// <summary>
         /// Returns one print record for a case study and key image pair, or null when there is
@@ -54,8 +53,7 @@ namespace Repository.Repository
         /// </summary>
         public PrintKeyImage GetByCaseStudyIdAndKeyImage(string caseStudyId, string keyImageId)
         {
-            var printKeyImages = GetQueryable().Where(t => t.CaseStudyId == caseStudyId && t.KeyImageId == keyImageId).FirstOrDefault();
-            return printKeyImages;
+            return GetQueryable().Where(t => t.CaseStudyId == caseStudyId && t.KeyImageId == keyImageId).FirstOrDefault();
         }
     }
 

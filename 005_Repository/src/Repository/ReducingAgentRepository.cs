@@ -78,8 +78,7 @@ namespace Repository.Repository
 
         public ReducingAgent GetByName(string name)
         {
-            var reducingAgent = GetQueryable().Where(t => t.Name == name).FirstOrDefault();
-            return reducingAgent;
+            return GetQueryable().Where(t => t.Name == name).FirstOrDefault();
         }
     }
 }

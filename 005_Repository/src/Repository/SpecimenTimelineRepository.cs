@@ -29,10 +29,8 @@ namespace Repository.Repository
 
         public List<SpecimenTimeline> GetTimelineBySpecimenId(string specimenId)
         {
-            var list = GetQueryable().Where(en => en.ObjectId == specimenId)
+            return GetQueryable().Where(en => en.ObjectId == specimenId)
                                      .OrderBy(en => en.CreatedDate).ToList();
-
-            return list;
         }
 
         /// <summary>
@@ -93,11 +91,10 @@ namespace Repository.Repository
         /// </summary>
         public List<SpecimenTimeline> GetSpecimenTimelines(Specimen specimen)
         {
-            var list = GetQueryable().Where(en => en.ObjectId == specimen.Id)
+            return GetQueryable().Where(en => en.ObjectId == specimen.Id)
                                      .OrderBy(en => en.CreatedDate)
                                      .ToList().GroupBy(x => x.PathologyStage)
                                      .Select(g => g.OrderByDescending(x => x.CreatedDate).First()).ToList();
-            return list;
         }
     }
 }

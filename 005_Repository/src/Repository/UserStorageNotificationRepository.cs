@@ -33,8 +33,7 @@ namespace Repository.Repository
                 filter.page = 1;
             }
 
-            var result = query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
-            return result;
+            return query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
         }
         public IMongoQueryable<UserStorageNotification> GetQuery(StorageNotificationFilterRequest request)
         {

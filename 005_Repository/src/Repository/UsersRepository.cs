@@ -115,20 +115,17 @@ namespace Repository.Repository
         public User GetUserByUserName(string userName)
         {
             // Returns the first match or null; uniqueness of Username is not enforced here.
-            var query = GetQueryable().Where(t => t.Username == userName).FirstOrDefault();
-            return query;
+            return GetQueryable().Where(t => t.Username == userName).FirstOrDefault();
         }
 
         public User GetUserByHisCode(string hisCode)
         {
-            var user = GetQueryable().Where(t => t.HisCode == hisCode).FirstOrDefault();
-            return user;
+            return GetQueryable().Where(t => t.HisCode == hisCode).FirstOrDefault();
         }
 
         public List<User> GetUsersByEmail(string email)
         {
-            var users = GetQueryable().Where(t => t.Email == email).ToList();
-            return users;
+            return GetQueryable().Where(t => t.Email == email).ToList();
         }
 
         /// <summary>
@@ -174,8 +171,7 @@ namespace Repository.Repository
         public List<String> GetUserIdsByRole(string role)
         {
             // This matches on the user's own Roles field, not on group membership.
-            var users = GetQueryable().Where(en => en.Roles.Contains(role)).Select(en => en.Id).ToList();
-            return users;
+            return GetQueryable().Where(en => en.Roles.Contains(role)).Select(en => en.Id).ToList();
         }
 
         public List<User> GetListByFilter(UserFilterRequest filter, ref int total)
@@ -192,8 +188,7 @@ namespace Repository.Repository
             }
 
             // page is 1-based. For example, page 3 with pageSize 20 skips 40 rows.
-            var result = query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
-            return result;
+            return query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
         }
         public IMongoQueryable<User> GetQuery(UserFilterRequest request)
         {
