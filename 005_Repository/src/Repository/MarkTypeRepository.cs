@@ -69,10 +69,7 @@ namespace Repository.Repository
             }
 
 
-            int iTotalRecords = 0;
-            List<MarkType> records = GetPaginated(query, out iTotalRecords, skip, take);
-            total = iTotalRecords;
-            return records;
+            return GetPaginated(query, out total, skip, take);
         }
     }
 }

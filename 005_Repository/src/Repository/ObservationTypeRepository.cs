@@ -89,10 +89,7 @@ namespace Repository.Repository
             }
 
 
-            int iTotalRecords = 0;
-            List<ObservationType> records = GetPaginated(query, out iTotalRecords, skip, take);
-            total = iTotalRecords;
-            return records;
+            return GetPaginated(query, out total, skip, take);
         }
 
         /// <summary>
