@@ -90,12 +90,12 @@ namespace Repository
                 query = query.Where(en => en.Id == request.Id);
             }
             string field = "";
-            bool sortType = true;
+            bool isSortAsc = true;
             // Only the first sort entry is used; any direction other than "asc" sorts descending.
             if (request.sort != null && request.sort.Length > 0)
             {
                 field = request.sort[0].field;
-                sortType = request.sort[0].dir == "asc";
+                isSortAsc = request.sort[0].dir == "asc";
             };
             // With no sort field, newest-first by Id is the default ordering.
             if (string.IsNullOrEmpty(field))
@@ -104,7 +104,7 @@ namespace Repository
             }
             else
             {
-                if (sortType)
+                if (isSortAsc)
                 {
                     // An unrecognised field name leaves the query unsorted, so paging order is
                     // then not guaranteed.

@@ -33,9 +33,7 @@ namespace Repository.Repository
 				filter.page = 1;
 			}
 			// Get data
-			var students = query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
-
-			return students;
+			return query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
 		}
 
 		public IMongoQueryable<Biomarker> GetQuery(BiomarkerFilterRequest request)
@@ -53,13 +51,13 @@ namespace Repository.Repository
 			}
 
 			string sortField = "";
-			bool sortOrder = true;
+			bool sortAscending = true;
 
 			// Only the first sort entry is used; any direction other than "asc" sorts descending.
 			if (request.sort != null && request.sort.Length > 0)
 			{
 				sortField = request.sort[0].field;
-				sortOrder = request.sort[0].dir == "asc";
+				sortAscending = request.sort[0].dir == "asc";
 			}
 
 			// With no sort field the newest ids come first; an unknown field leaves the query
@@ -70,7 +68,7 @@ namespace Repository.Repository
 			}
 			else
 			{
-				if (sortOrder)
+				if (sortAscending)
 				{
 					switch (sortField)
 					{

@@ -41,14 +41,14 @@ namespace Repository.Repository
 			}
 			else
 			{
-				var direction = sortDir == "asc";
+				var asc = sortDir == "asc";
 				switch (sortField)
 				{
 					case "Name":
-						query = direction ? query.OrderBy(t => t.Name) : query.OrderByDescending(t => t.Name);
+						query = asc ? query.OrderBy(t => t.Name) : query.OrderByDescending(t => t.Name);
 						break;
 					case "Disable":
-						query = direction ? query.OrderBy(t => t.Disable) : query.OrderByDescending(t => t.Disable);
+						query = asc ? query.OrderBy(t => t.Disable) : query.OrderByDescending(t => t.Disable);
 						break;
 				}
 			}

@@ -169,11 +169,11 @@ namespace Repository.Repository
             var query = GetQueryable();
 
             string column = "";
-            bool dir = true;
+            bool asc = true;
             if (request.sort != null && request.sort.Length > 0)
             {
                 column = request.sort[0].field;
-                dir = request.sort[0].dir == "asc";
+                asc = request.sort[0].dir == "asc";
             }
 
             if (string.IsNullOrEmpty(column))
@@ -182,7 +182,7 @@ namespace Repository.Repository
             }
             else
             {
-                if (dir)
+                if (asc)
                 {
                     if (column == "CreatedDate")
                         query = query.OrderBy(t => t.CreatedDate);
