@@ -54,8 +54,8 @@ namespace Repository.Repository
 
         public List<CassetteBatch> GetListByFilter(Models.Request.CassetteBatch.CassetteBatchFilterRequest filter, ref int total)
         {
-            var collection = GetQuery(filter);
-            total = collection.Count();
+            var query = GetQuery(filter);
+            total = query.Count();
             // A page size of 0 means return everything as one page; 10000 is only used when the
             // count is zero.
             if (filter.pageSize == 0)
@@ -63,7 +63,7 @@ namespace Repository.Repository
                 filter.pageSize = total > 0 ? total : 10000;
                 filter.page = 1;
             }
-            return collection.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
+            return query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
         }
         public IMongoQueryable<CassetteBatch> GetQuery(Models.Request.CassetteBatch.CassetteBatchFilterRequest request)
         {

@@ -43,8 +43,8 @@ _timelineRepository = timelineRepository;
         }
         public List<Cassette> GetListByFilter(Models.Request.Cassette.GetCassetteRequest request, ref int total)
         {
-            var collection = GetCassetteQuery(request);
-            total = collection.Count();
+            var query = GetCassetteQuery(request);
+            total = query.Count();
             // A page size of 0 returns every match as one page and resets the page to 1 in the
             // caller's request object.
             if (request.pageSize == 0)
@@ -52,20 +52,20 @@ _timelineRepository = timelineRepository;
                 request.pageSize = total > 0 ? total : 10000;
                 request.page = 1;
             }
-            return collection.Skip((request.page - 1) * request.pageSize).Take(request.pageSize).ToList();
+            return query.Skip((request.page - 1) * request.pageSize).Take(request.pageSize).ToList();
         }
         public List<Cassette> GetListByFilter(Models.Request.Cassette.GetCassetteRequest request, string currentUserId, ref int total)
         {
-            var collection = GetCassetteQuery(request);
+            var query = GetCassetteQuery(request);
             // Keeps cassettes held by this user together with those held by nobody.
-            collection = collection.Where(en => en.CurrentUserId == currentUserId || en.CurrentUserId == null);
-            total = collection.Count();
+            query = query.Where(en => en.CurrentUserId == currentUserId || en.CurrentUserId == null);
+            total = query.Count();
             if (request.pageSize == 0)
             {
                 request.pageSize = total > 0 ? total : 10000;
                 request.page = 1;
             }
-            return collection.Skip((request.page - 1) * request.pageSize).Take(request.pageSize).ToList();
+            return query.Skip((request.page - 1) * request.pageSize).Take(request.pageSize).ToList();
         }
         public IMongoQueryable<Cassette> GetCassetteQuery(Models.Request.Cassette.GetCassetteRequest request)
         {

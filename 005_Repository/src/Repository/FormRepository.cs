@@ -27,7 +27,7 @@ namespace Repository.Repository
         {
             string keyword = request.Keyword.ToUpper();
             string unsignKeyword = Utilities.Utilities.ConvertToUnSign(keyword);
-            var fQ = GetQueryable().Where(t => t.FormType == request.FormType &&
+            var query = GetQueryable().Where(t => t.FormType == request.FormType &&
                                                (t.Name.ToUpper().Contains(keyword) ||
                                                 t.UnsignName.ToUpper().Contains(unsignKeyword)
                                                )
@@ -35,7 +35,7 @@ namespace Repository.Repository
 
             if (string.IsNullOrEmpty(request.SortField) || string.IsNullOrEmpty(request.SortDir))
             {
-                fQ = fQ.OrderByDescending(t => t.Id);
+                query = query.OrderByDescending(t => t.Id);
             }
             else
             {
@@ -44,16 +44,16 @@ namespace Repository.Repository
                 switch (request.SortField)
                 {
                     case "Name":
-                        fQ = isAsc ? fQ.OrderBy(t => t.Name) : fQ.OrderByDescending(t => t.Name);
+                        query = isAsc ? query.OrderBy(t => t.Name) : query.OrderByDescending(t => t.Name);
                         break;
                     case "Id":
-                        fQ = isAsc ? fQ.OrderBy(t => t.Id) : fQ.OrderByDescending(t => t.Id);
+                        query = isAsc ? query.OrderBy(t => t.Id) : query.OrderByDescending(t => t.Id);
                         break;
                     // Unknown sort fields leave the query unsorted.
                     default: break;
                 }
             }
-            return GetPaginated(fQ, out total, request.Skip, request.Take);
+            return GetPaginated(query, out total, request.Skip, request.Take);
         }
 
         /// <summary>

@@ -22,8 +22,8 @@ namespace Repository.Repository
         /// </summary>
         public List<ICD10> GetListByFilter(ICD10FilterRequest filter, ref int total)
         {
-            var data = GetQuery(filter);
-            total = data.Count();
+            var query = GetQuery(filter);
+            total = query.Count();
 
             if (filter.pageSize == 0)
             {
@@ -32,7 +32,7 @@ namespace Repository.Repository
             }
 
             // page is 1-based; page 3 with size 20 skips 40 records.
-            return data.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
+            return query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
         }
 
         public IMongoQueryable<ICD10> GetQuery(ICD10FilterRequest request)

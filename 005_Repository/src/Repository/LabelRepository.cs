@@ -26,12 +26,12 @@ namespace Repository.Repository
         public List<Label> SearchByName(string name, int take, int skip, ref int total, string sortField, string sortDir)
         {
             name = name.ToUpper();
-            var data = GetQueryable().Where(t => t.Name.ToUpper().Contains(name));
+            var query = GetQueryable().Where(t => t.Name.ToUpper().Contains(name));
 
             //sort
             if (string.IsNullOrEmpty(sortField) || string.IsNullOrEmpty(sortDir))
             {
-                data = data.OrderByDescending(t => t.Id);
+                query = query.OrderByDescending(t => t.Id);
             }
             else
             {
@@ -40,23 +40,23 @@ namespace Repository.Repository
                 switch (sortField)
                 {
                     case "Name":
-                        data = asc ? data.OrderBy(t => t.Name) : data.OrderByDescending(t => t.Name);
+                        query = asc ? query.OrderBy(t => t.Name) : query.OrderByDescending(t => t.Name);
                         break;
                     case "Disable":
-                        data = asc ? data.OrderBy(t => t.Disable) : data.OrderByDescending(t => t.Disable);
+                        query = asc ? query.OrderBy(t => t.Disable) : query.OrderByDescending(t => t.Disable);
                         break;
                     case "Priority":
-                        data = asc ? data.OrderBy(t => t.Priority) : data.OrderByDescending(t => t.Priority);
+                        query = asc ? query.OrderBy(t => t.Priority) : query.OrderByDescending(t => t.Priority);
                         break;
                     case "Color":
-                        data = asc ? data.OrderBy(t => t.Color) : data.OrderByDescending(t => t.Color);
+                        query = asc ? query.OrderBy(t => t.Color) : query.OrderByDescending(t => t.Color);
                         break;
                     default:
                         break;
                 }
             }
 
-            return GetPaginated(data, out total, skip, take);
+            return GetPaginated(query, out total, skip, take);
         }
     }
 }
