@@ -305,7 +305,7 @@ namespace Repository.Repository
                 int countSlide = orderedSlides.Count();
                 // Lấy tray trống 
                 var availTray = GetAvailTray(countSlide, trayType);
-                var cassetteIdJoinedTray = JoinSlideOnTray(availTray, ref cassetteIds, ref orderedSlides);
+                var slideIdsJoinedTray = JoinSlideOnTray(availTray, ref cassetteIds, ref orderedSlides);
                 // A tray that receives slides is marked ON_SHELF even when it still has free
                 // slots.
                 availTray.Status = TRAY_STATUS.ON_SHELF;
@@ -314,7 +314,7 @@ namespace Repository.Repository
                 availTray = Update(availTray.Id, availTray);
                 // Sets TrayId only on slides that are not deleted.
                 _context.CassetteSlides.UpdateMany(
-                    Builders<CassetteSlide>.Filter.And(Builders<CassetteSlide>.Filter.In(en => en.Id, cassetteIdJoinedTray), Builders<CassetteSlide>.Filter.Eq(en => en.IsDeleted, false)),
+                    Builders<CassetteSlide>.Filter.And(Builders<CassetteSlide>.Filter.In(en => en.Id, slideIdsJoinedTray), Builders<CassetteSlide>.Filter.Eq(en => en.IsDeleted, false)),
                     Builders<CassetteSlide>.Update.Set(en => en.TrayId, availTray.Id));
             }
             while (orderedSlides.Count() > 0);

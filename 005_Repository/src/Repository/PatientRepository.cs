@@ -140,9 +140,9 @@ namespace Repository.Repository
         public List<Patient> SearchByName(string name, int take, int skip)
         {
             var upperName = name.ToUpper();
-            var usignName = Utilities.Utilities.ConvertToUnSign(name).ToUpper();
+            var unsignedName = Utilities.Utilities.ConvertToUnSign(name).ToUpper();
             return GetQueryable()
-                .Where(t => t.PatientsName.ToUpper().Contains(upperName) || t.PatientsUnsignedName.ToUpper().Contains(usignName) || t.PatientCode.ToUpper().Contains(upperName))
+                .Where(t => t.PatientsName.ToUpper().Contains(upperName) || t.PatientsUnsignedName.ToUpper().Contains(unsignedName) || t.PatientCode.ToUpper().Contains(upperName))
                 .OrderBy(t => t.CreatedDate)
                 .Skip(skip)
                 .Take(take)

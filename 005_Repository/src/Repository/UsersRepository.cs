@@ -134,7 +134,7 @@ namespace Repository.Repository
         /// </summary>
         public List<User> GetUsersByRole(string role)
         {
-            var res = new List<User>(); 
+            var users = new List<User>(); 
 
             var RolesQueryable = _context.Roles.AsQueryable();
             var GroupRolesQueryable = _context.GroupRoles.AsQueryable();
@@ -144,7 +144,7 @@ namespace Repository.Repository
             // An unknown role name yields an empty list rather than null.
             if(_role == null)
             {
-                return res;
+                return users;
             }
 
             var grps = GroupRolesQueryable.Where(_gl => _gl.RoleId.Equals(_role.Id)).ToList();
@@ -162,10 +162,10 @@ namespace Repository.Repository
             {
                 // Mapped ids with no user document are skipped. Each kept user is fetched twice.
                 if(GetById(item) != null)
-                    res.Add(GetById(item));
+                    users.Add(GetById(item));
             }
 
-            return res;
+            return users;
         }
 
         public List<String> GetUserIdsByRole(string role)
