@@ -36,7 +36,7 @@ namespace Repository.Repository
             {
                 return;
             }
-            if (arr.Contains(pathology))
+            if (histoplasmosisCodeTechniques.Contains(pathology))
             {
                 pathology = Constants.PathologyTechnique.Histoplasmosis;
             }
@@ -47,8 +47,8 @@ namespace Repository.Repository
             {
                 // If a later request exists, just mark this request as rejected
 
-                var oldestRequest = GetQueryable().Where(en => (int)en.PathologyTechnique == (int)pathology && en.Year == year && en.Increment > increment).FirstOrDefault();
-                if (oldestRequest != null)
+                var laterRequest = GetQueryable().Where(en => (int)en.PathologyTechnique == (int)pathology && en.Year == year && en.Increment > increment).FirstOrDefault();
+                if (laterRequest != null)
                 {
                     _context.SpecimentCodeRequests.UpdateOne(
                     Builders<SpecimentCodeRequest>.Filter.And(new FilterDefinition<SpecimentCodeRequest>[]
@@ -120,7 +120,7 @@ namespace Repository.Repository
             {
                 return;
             }
-            if (arr.Contains(pathology))
+            if (histoplasmosisCodeTechniques.Contains(pathology))
             {
                 pathology = Constants.PathologyTechnique.Histoplasmosis;
             }
@@ -145,7 +145,7 @@ namespace Repository.Repository
         /// <summary>
         /// Techniques whose codes are issued, processed and cancelled under Histoplasmosis.
         /// </summary>
-        private static readonly List<Constants.PathologyTechnique> arr = new List<Constants.PathologyTechnique>() {
+        private static readonly List<Constants.PathologyTechnique> histoplasmosisCodeTechniques = new List<Constants.PathologyTechnique>() {
             Constants.PathologyTechnique.Histoplasmosis,
             Constants.PathologyTechnique.ImmunohistochemistryMorphologyDecalcification,
             Constants.PathologyTechnique.MorphologyDecalcification,
@@ -169,7 +169,7 @@ namespace Repository.Repository
 
                 // These techniques share one sequence stored under Histoplasmosis; other
                 // techniques keep their own. Each sequence restarts each year.
-                if (arr.Contains(pathology))
+                if (histoplasmosisCodeTechniques.Contains(pathology))
                 {
                     pathology = Constants.PathologyTechnique.Histoplasmosis;
                 }

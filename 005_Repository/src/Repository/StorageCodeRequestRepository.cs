@@ -48,8 +48,8 @@ namespace Repository.Repository
             {
                 // If a later request exists, just mark this request as rejected
 
-                var oldestRequest = GetQueryable().Where(en => en.Date == date && (int)en.PartOfDay == (int)partOfDay && en.UserLastName == userLastname && en.Increment > increment).FirstOrDefault();
-                if (oldestRequest != null)
+                var laterRequest = GetQueryable().Where(en => en.Date == date && (int)en.PartOfDay == (int)partOfDay && en.UserLastName == userLastname && en.Increment > increment).FirstOrDefault();
+                if (laterRequest != null)
                 {
                     _context.StorageCodeRequests.UpdateOne(
                     Builders<StorageCodeRequest>.Filter.And(new FilterDefinition<StorageCodeRequest>[]
