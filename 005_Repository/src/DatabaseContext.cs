@@ -30,8 +30,7 @@ namespace Repository
 
         public DatabaseContext(string connectionString, string dbName)
         {
-            var MongoUrl = connectionString;
-            var mongoSetting = MongoClientSettings.FromConnectionString(MongoUrl);
+            var mongoSetting = MongoClientSettings.FromConnectionString(connectionString);
             // Allows up to 100 pooled connections per client. Each DatabaseContext instance has
             // its own client and therefore its own pool.
             mongoSetting.MaxConnectionPoolSize = 100;

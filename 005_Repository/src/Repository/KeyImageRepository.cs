@@ -91,8 +91,7 @@ namespace Repository.Repository
         /// </summary>
         public List<KeyImages> SearchKeyImage(string title, int x, int y, int w, int h)
         {
-            var result = new List<KeyImages>();
-            result = GetQueryable().Where(ki => ki.Title.Contains(title)).ToList();
+            var result = GetQueryable().Where(ki => ki.Title.Contains(title)).ToList();
 
             if (x >= 10 && y >= 10 && w >= 10)
             {

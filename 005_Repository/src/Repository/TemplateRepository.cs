@@ -100,20 +100,20 @@ namespace Repository.Repository
         /// Mutates the TemplateName of each item in place; the same items also stay in the tree
         /// returned by GetAllTemPlate.
         /// </summary>
-        private void GetChildName(List<TemplateItem> templateItems, TemplateItem template, int c)
+        private void GetChildName(List<TemplateItem> templateItems, TemplateItem template, int depth)
         {
             if (template.Child != null)
             {
-                c++;
+                depth++;
 
                 for (int i = 0; i < template.Child.Count; i++)
                 {
-                    // Prefixes c times, e.g. a third-level item at c = 3 becomes "-- -- -- Name".
-                    for (int j = 0; j < c; j++)
+                    // Prefixes depth times, e.g. a third-level item at depth = 3 becomes "-- -- -- Name".
+                    for (int j = 0; j < depth; j++)
                         template.Child[i].TemplateName = "-- " + template.Child[i].TemplateName;
 
                     templateItems.Add(template.Child[i]);
-                    GetChildName(templateItems, template.Child[i], c);
+                    GetChildName(templateItems, template.Child[i], depth);
                 }
             }
         }
@@ -196,8 +196,7 @@ namespace Repository.Repository
         /// </summary>
         public Template GetTemplate(string templateId)
         {
-            Template template = new Template();
-            template = _context.Templates.AsQueryable()
+            Template template = _context.Templates.AsQueryable()
                                         .Where(tmp => tmp.Id.Equals(templateId) && tmp.IsDeleted == false)
                                         .FirstOrDefault();
             if (template != null)
