@@ -153,12 +153,12 @@ namespace Repository.Repository
 		{
 			int total = GetQueryable().Count();
 			int size = 50;
-			int start2 = start;
-			int end2 = end > total ? total : end;
+			int position = start;
+			int rangeEnd = end > total ? total : end;
 
-			while (start2 < end2)
+			while (position < rangeEnd)
 			{ 
-				var list = GetQueryable().Skip(start2).Take(Math.Min(size, end2 - start2)).ToList();
+				var list = GetQueryable().Skip(position).Take(Math.Min(size, rangeEnd - position)).ToList();
 				foreach (var annotation in list)
 				{
 					if (annotation.Points != null && annotation.Points.Count > 0)
@@ -168,8 +168,8 @@ namespace Repository.Repository
 					}
 				}
 				ILog log = LogManager.GetLogger("Migrate");
-				log.Info($"Start {start2} end {start2 + size}");
-				start2 += size;
+				log.Info($"Start {position} end {position + size}");
+				position += size;
 			}
 		}
 
