@@ -36,8 +36,7 @@ namespace Repository.Repository
         public List<Annotation> GetByCaseStudy(string caseStudyId)
 		{
 			var listSlideId = _context.Slides.AsQueryable().Where(s => s.CaseStudyId.Equals(caseStudyId)).Select(t => t.Id).ToList();
-			List<Annotation> result = GetQueryable().Where(t => listSlideId.Contains(t.SlideId)).ToList();
-			return result;
+			return GetQueryable().Where(t => listSlideId.Contains(t.SlideId)).ToList();
 		}
 
 		public List<Annotation> GetBySlide(string slideId)
@@ -62,10 +61,9 @@ namespace Repository.Repository
 		{
 			// Rectangle overlap test: an annotation is kept unless it lies entirely left, right,
 			// above or below the requested bounds, so touching edges count as overlap.
-			List<AnnotationInfo> list = GetQueryable()
+			return GetQueryable()
 				.Where(t => t.SlideId == slideId && !(t.MaxX < annotationBoundary.MinX || t.MinX > annotationBoundary.MaxX || t.MaxY < annotationBoundary.MinY || t.MinY > annotationBoundary.MaxY))
 				.Select(en => new AnnotationInfo { UUID = en.UUID }).ToList();
-			return list;
 		}
 
 		/// <summary>
@@ -155,12 +153,12 @@ namespace Repository.Repository
 		{
 			int total = GetQueryable().Count();
 			int size = 50;
-			int start2 = start;
-			int end2 = end > total ? total : end;
+			int position = start;
+			int rangeEnd = end > total ? total : end;
 
-			while (start2 < end2)
+			while (position < rangeEnd)
 			{ 
-				var list = GetQueryable().Skip(start2).Take(Math.Min(size, end2 - start2)).ToList();
+				var list = GetQueryable().Skip(position).Take(Math.Min(size, rangeEnd - position)).ToList();
 				foreach (var annotation in list)
 				{
 					if (annotation.Points != null && annotation.Points.Count > 0)
@@ -170,8 +168,8 @@ namespace Repository.Repository
 					}
 				}
 				ILog log = LogManager.GetLogger("Migrate");
-				log.Info($"Start {start2} end {start2 + size}");
-				start2 += size;
+				log.Info($"Start {position} end {position + size}");
+				position += size;
 			}
 		}
 

@@ -38,8 +38,7 @@ namespace Repository.Repository
         /// </summary>
         public int GetNumberKeyImageBySlideId(string slideID)
         {
-            var result = GetQueryable().Where(ki => ki.SlideId.Equals(slideID)).ToList().Count;
-            return result;
+            return GetQueryable().Where(ki => ki.SlideId.Equals(slideID)).ToList().Count;
         }
 
         /// <summary>
@@ -92,8 +91,7 @@ namespace Repository.Repository
         /// </summary>
         public List<KeyImages> SearchKeyImage(string title, int x, int y, int w, int h)
         {
-            var result = new List<KeyImages>();
-            result = GetQueryable().Where(ki => ki.Title.Contains(title)).ToList();
+            var result = GetQueryable().Where(ki => ki.Title.Contains(title)).ToList();
 
             if (x >= 10 && y >= 10 && w >= 10)
             {
@@ -123,8 +121,7 @@ namespace Repository.Repository
                 : _setting.Value.WebRootPath;
             // Forward slashes become backslashes, so the resulting path is Windows-style.
             var strPath = Regex.Replace(key.ImagePath, @"/", @"\");
-            string path = directory + @"\Uploads\KeyImage\" + strPath;
-            return path;
+            return directory + @"\Uploads\KeyImage\" + strPath;
         }
 
         public List<KeyImages> GetManualUploadByCasestudyId(string casestudyId) {

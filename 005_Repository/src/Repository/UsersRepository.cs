@@ -115,20 +115,17 @@ namespace Repository.Repository
         public User GetUserByUserName(string userName)
         {
             // Returns the first match or null; uniqueness of Username is not enforced here.
-            var query = GetQueryable().Where(t => t.Username == userName).FirstOrDefault();
-            return query;
+            return GetQueryable().Where(t => t.Username == userName).FirstOrDefault();
         }
 
         public User GetUserByHisCode(string hisCode)
         {
-            var user = GetQueryable().Where(t => t.HisCode == hisCode).FirstOrDefault();
-            return user;
+            return GetQueryable().Where(t => t.HisCode == hisCode).FirstOrDefault();
         }
 
         public List<User> GetUsersByEmail(string email)
         {
-            var users = GetQueryable().Where(t => t.Email == email).ToList();
-            return users;
+            return GetQueryable().Where(t => t.Email == email).ToList();
         }
 
         /// <summary>
@@ -137,7 +134,7 @@ namespace Repository.Repository
         /// </summary>
         public List<User> GetUsersByRole(string role)
         {
-            var res = new List<User>(); 
+            var users = new List<User>(); 
 
             var RolesQueryable = _context.Roles.AsQueryable();
             var GroupRolesQueryable = _context.GroupRoles.AsQueryable();
@@ -147,7 +144,7 @@ namespace Repository.Repository
             // An unknown role name yields an empty list rather than null.
             if(_role == null)
             {
-                return res;
+                return users;
             }
 
             var grps = GroupRolesQueryable.Where(_gl => _gl.RoleId.Equals(_role.Id)).ToList();
@@ -165,17 +162,16 @@ namespace Repository.Repository
             {
                 // Mapped ids with no user document are skipped. Each kept user is fetched twice.
                 if(GetById(item) != null)
-                    res.Add(GetById(item));
+                    users.Add(GetById(item));
             }
 
-            return res;
+            return users;
         }
 
         public List<String> GetUserIdsByRole(string role)
         {
             // This matches on the user's own Roles field, not on group membership.
-            var users = GetQueryable().Where(en => en.Roles.Contains(role)).Select(en => en.Id).ToList();
-            return users;
+            return GetQueryable().Where(en => en.Roles.Contains(role)).Select(en => en.Id).ToList();
         }
 
         public List<User> GetListByFilter(UserFilterRequest filter, ref int total)
@@ -192,8 +188,7 @@ namespace Repository.Repository
             }
 
             // page is 1-based. For example, page 3 with pageSize 20 skips 40 rows.
-            var result = query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
-            return result;
+            return query.Skip((filter.page - 1) * filter.pageSize).Take(filter.pageSize).ToList();
         }
         public IMongoQueryable<User> GetQuery(UserFilterRequest request)
         {
