@@ -41,16 +41,16 @@ namespace Models
         {
             switch (State)
             {
-                case 1:
+                case (int)ReportState.Reading:
                     return "Đang đọc";
 
-                case 2:
+                case (int)ReportState.Reported:
                     return "Chờ duyệt";
 
-                case 3:
+                case (int)ReportState.Approving:
                     return "Đang duyệt";
 
-                case 4:
+                case (int)ReportState.Approved:
                     return "Đã duyệt";
 
                 default:
