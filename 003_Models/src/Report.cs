@@ -65,7 +65,7 @@ namespace Models
         /// </summary>
         public ReportVersion ConvertToReportVersion()
         {
-            var reportVersion = new ReportVersion
+            return new ReportVersion
             {
                 ReportId = this.Id,
                 CaseStudyId = this.CaseStudyId,
@@ -79,7 +79,6 @@ namespace Models
                 ApproveDoctor = this.ApproveDoctor,
                 ApproveTime = this.ApproveTime,
             };
-            return reportVersion;
         }
     }
 }
