@@ -13,36 +13,36 @@ namespace Models.ItemView
         /// Copies every Slides field by hand, so a field added to Slides stays unset here until it
         /// is added to this list.
         /// </summary>
-        public SlideDetail(Slides s)
+        public SlideDetail(Slides slide)
         {
-            Id = s.Id;
-            ModifiedDate = s.ModifiedDate;
-            CreatedDate = s.CreatedDate;
-            UserId = s.UserId;
-            MarkerType = s.MarkerType;
-            MarkerTypeName = s.MarkerTypeName;
-            MachineType = s.MachineType;
-            SlideCode = s.SlideCode;
-            Description = s.Description;
-            CaseStudyId = s.CaseStudyId;
-            FilePath = s.FilePath;
-            ImagePath = s.ImagePath;
-            KeyImageIds = s.KeyImageIds;
-            IsMotic = s.IsMotic;
-            FileName = s.FileName;
-            FileSize = s.FileSize;
-            FileType = s.FileType;
-            Width = s.Width.HasValue==false? 0: s.Width;
-            Height = s.Height.HasValue == false ? 0 : s.Height;
-            XRes = s.XRes.HasValue == false ? 0 : s.XRes;
-            YRes = s.YRes.HasValue == false ? 0 : s.YRes;
+            Id = slide.Id;
+            ModifiedDate = slide.ModifiedDate;
+            CreatedDate = slide.CreatedDate;
+            UserId = slide.UserId;
+            MarkerType = slide.MarkerType;
+            MarkerTypeName = slide.MarkerTypeName;
+            MachineType = slide.MachineType;
+            SlideCode = slide.SlideCode;
+            Description = slide.Description;
+            CaseStudyId = slide.CaseStudyId;
+            FilePath = slide.FilePath;
+            ImagePath = slide.ImagePath;
+            KeyImageIds = slide.KeyImageIds;
+            IsMotic = slide.IsMotic;
+            FileName = slide.FileName;
+            FileSize = slide.FileSize;
+            FileType = slide.FileType;
+            Width = slide.Width.HasValue==false? 0: slide.Width;
+            Height = slide.Height.HasValue == false ? 0 : slide.Height;
+            XRes = slide.XRes.HasValue == false ? 0 : slide.XRes;
+            YRes = slide.YRes.HasValue == false ? 0 : slide.YRes;
             // Null Vendor becomes an empty string, and null magnification becomes zero.
-            Vendor = s.Vendor == null ? "" : s.Vendor;
-            MaxMagnification = s.MaxMagnification.HasValue == false? 0: s.MaxMagnification;
-            State = s.State;
-            IsRead = s.IsRead;
-            LabelPath = s.LabelPath;
-            LabelThumbnailPath = s.LabelThumbnailPath;    
+            Vendor = slide.Vendor == null ? "" : slide.Vendor;
+            MaxMagnification = slide.MaxMagnification.HasValue == false? 0: slide.MaxMagnification;
+            State = slide.State;
+            IsRead = slide.IsRead;
+            LabelPath = slide.LabelPath;
+            LabelThumbnailPath = slide.LabelThumbnailPath;    
 
             // Null Width, Height, XRes and YRes are zeroed above, so the .Value reads below cannot
             // throw. Example: 40000 px at 0.25 per px over 1000 gives 10.
