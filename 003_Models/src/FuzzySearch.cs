@@ -87,11 +87,11 @@ namespace Models
         /// Similarity in 0..1 for two strings, with 1 meaning equal; returns NaN when both are
         /// empty.
         /// </summary>
-        public static double CaculatorScore(string word, string wordList)
+        public static double CaculatorScore(string word, string otherWord)
         {
-            int levDistance = LevenshteinDistance(word, wordList);
+            int levDistance = LevenshteinDistance(word, otherWord);
 
-            int longestStringLength = Math.Max(word.Length, wordList.Length);
+            int longestStringLength = Math.Max(word.Length, otherWord.Length);
 
             return 1 - (double)levDistance / (double)longestStringLength;
         }
