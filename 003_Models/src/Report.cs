@@ -41,16 +41,16 @@ namespace Models
         {
             switch (State)
             {
-                case 1:
+                case (int)ReportState.Reading:
                     return "Đang đọc";
 
-                case 2:
+                case (int)ReportState.Reported:
                     return "Chờ duyệt";
 
-                case 3:
+                case (int)ReportState.Approving:
                     return "Đang duyệt";
 
-                case 4:
+                case (int)ReportState.Approved:
                     return "Đã duyệt";
 
                 default:
@@ -65,7 +65,7 @@ namespace Models
         /// </summary>
         public ReportVersion ConvertToReportVersion()
         {
-            var reportVersion = new ReportVersion
+            return new ReportVersion
             {
                 ReportId = this.Id,
                 CaseStudyId = this.CaseStudyId,
@@ -79,7 +79,6 @@ namespace Models
                 ApproveDoctor = this.ApproveDoctor,
                 ApproveTime = this.ApproveTime,
             };
-            return reportVersion;
         }
     }
 }
